@@ -1,0 +1,11 @@
+using LevelEditor;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Asset that holds every arena definition; entries are reached by list index.
+/// </summary>
+public class DungeonArenaEditor : ScriptableObject
+{
+    public List<ArenaClass> arenaList;
+}

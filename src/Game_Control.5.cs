@@ -1,0 +1,834 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using System.Linq;
+using UnityEngine.Advertisements;
+
+
+public partial class Game_Control : MonoBehaviour {
+
+    private void InitializeLevels_rush()
+    {
+        List<LevelEditor> list = new List<LevelEditor>();
+        list.AddRange(Resources.LoadAll<LevelEditor>("Game/Levels Rush"));
+        // Any LevelClass built by an earlier call is discarded and rebuilt from the assets.
+        gameLevel = new LevelClass[list.Count];
+        for (int i = 0; i < list.Count; i++)
+        {
+            gameLevel[i] = new LevelClass();
+            gameLevel[i].sectorDir = list[i].sectorDir;
+            gameLevel[i].setType = list[i].setType;
+
+            gameLevel[i].loadingScreen = list[i].loadingScreen;
+            gameLevel[i].nameID = list[i].dungeonName;
+            gameLevel[i].spawnLvl = list[i].spawnLvl;
+            gameLevel[i].type = list[i].type;
+            gameLevel[i].pathToHub = list[i].pathToSector;
+            gameLevel[i].stageIndex = 0;
+            if (list[i].tier != null)
+                gameLevel[i].tier = list[i].tier;
+            // dungeonIndex is the position in the order Resources.LoadAll returned. The hub,
+            // dungeon and hell index tables used by InitLoadDungeon refer to these positions.
+            gameLevel[i].dungeonIndex = i;
+            gameLevel[i].blueprints = list[i].blueprints;
+
+            gameLevel[i].hasCheckpoint = list[i].hasCheckpoint;
+
+            gameLevel[i].entities = new List<LevelClass.strEntities>();
+            if (list[i].entities.Count > 0) gameLevel[i].entities = ImportEntities(list[i].entities);
+
+            gameLevel[i].maxEnemyCount = list[i].maxEnemyCount;
+            gameLevel[i].enemyGroup = list[i].enemyGroup.ToArray();
+            gameLevel[i].championChance = list[i].championChance;
+            gameLevel[i].championMax = list[i].championMax;
+            gameLevel[i].championMaxSector = list[i].championMaxSector;
+            gameLevel[i].rareChance = list[i].rareChance;
+            gameLevel[i].rareMax = list[i].rareMax;
+            gameLevel[i].rareMaxSector = list[i].rareMaxSector;
+
+            gameLevel[i].maxBreakableCount = list[i].maxBreakableCount;
+
+            gameLevel[i].maxChestCount = list[i].maxChestCount;
+            gameLevel[i].randomChest = list[i].randomChest.ToArray();
+            gameLevel[i].treasureChance = list[i].treasureChance;
+            gameLevel[i].treasure = list[i].treasure;
+
+            gameLevel[i].hellgateChance = list[i].hellgateChance;
+            // This placeholder exists only so the field is not null between the two passes. The
+            // loop below replaces it with the linked level's real LevelClass, except on hell-type
+            // levels, which keep the empty placeholder.
+            if (list[i].hellgateLevel != null) gameLevel[i].hellgateLevel = new LevelClass();
+
+            gameLevel[i].shrineChance = list[i].shrineChance;
+            gameLevel[i].shrineList = new List<LevelEditor.strShrine>();
+            foreach (LevelEditor.strShrine shrine in list[i].shrineList)
+            {
+                gameLevel[i].shrineList.Add(shrine);
+            }
+
+            gameLevel[i].experienceScale = list[i].experienceScale;
+            gameLevel[i].gold = list[i].gold;
+
+            gameLevel[i].startMessage = list[i].startMessage;
+            gameLevel[i].endMessage = list[i].endMessage;
+
+            gameLevel[i].sfxOnLoaded = list[i].sfxOnLoaded;
+            gameLevel[i].sfxAmbientMusic = list[i].sfxAmbientMusic;
+            gameLevel[i].ambientLoop = list[i].ambientLoop;
+            gameLevel[i].ambientClips = list[i].ambientClips;
+            gameLevel[i].ambientDelay = list[i].ambientDelay;
+
+            gameLevel[i].ambientLightIntensity = list[i].ambientLightIntensity;
+            gameLevel[i].torchLightIntensity = list[i].torchLightIntensity;
+            gameLevel[i].torchLightRange = list[i].torchLightRange;
+            gameLevel[i].torchLightHeight = list[i].torchLightHeight;
+
+            // This writes back onto the loaded LevelEditor asset so the second pass can turn a
+            // hellgate editor reference into its LevelClass.
+            list[i].thisLevelClass = gameLevel[i];
+        }
+
+        // This second pass runs only after every LevelClass exists. A hellgate link can then point
+        // at any level, even one with a higher index, and receive its finished LevelClass through
+        // thisLevelClass. Hell levels never get a link, so a gate cannot lead from hell into hell.
+        for (int i = 0; i < list.Count; i++)
+        {
+            if (gameLevel[i].type != eLevelType.hell)
+            {
+                if (list[i].hellgateLevel != null) gameLevel[i].hellgateLevel = list[i].hellgateLevel.thisLevelClass;
+            }
+        }
+    }
+
+  public void initStopEventMusic()
+  {
+    this.stopEventMusic = true;
+    this.startEventMusic = false;
+  }
+
+  public void SfxPlay(eUIsoundType soundType, eUIspeakerType speaker = eUIspeakerType.ambient, AudioClip clip = null)
+  {
+    int num = 0;
+    if (soundType != eUIsoundType.user)
+    {
+      // Event music switches between two speakers: slot 9 plays the loading track and slot 6 plays
+      // every other event track. Only one of them is left at full volume.
+      if (this.soundClip[(int)soundType].speakerType == eUIspeakerType.musicEvent)
+      {
+        // If slot 6 is already at full volume, slot 9 is silenced. This stops the loading track
+        // from playing alongside a new event track.
+        bool flag = (double)this.soundPlayer[6].speaker.volume == 1.0;
+        if (flag)
+        {
+          this.soundPlayer[9].speaker.volume = 0f;
+          this.soundPlayer[6].speaker.volume = 1f;
+        }
+        if (soundType == eUIsoundType.eventMusicLoading)
+        {
+          this.soundPlayer[9].speaker.volume = 1f;
+          this.soundPlayer[6].speaker.volume = 0f;
+        }
+        else
+        {
+          this.startEventMusic = true;
+          this.stopEventMusic = false;
+        }
+      }
+      num = (int)this.soundClip[(int)soundType].speakerType;
+      // One clip is picked at random from the clips for this sound type. Random.Range with int
+      // arguments excludes the upper bound, so every index is valid. An empty clip array would
+      // throw here.
+      this.soundPlayer[num].speaker.clip = this.soundClip[(int)soundType].clip[UnityEngine.Random.Range(0, this.soundClip[(int)soundType].clip.Length)];
+    }
+    else
+    {
+      bool flag2 = clip != null;
+      if (flag2)
+      {
+        num = (int)speaker;
+        this.soundPlayer[num].speaker.clip = clip;
+      }
+    }
+    // Play restarts the speaker from the start of its clip, so a sound still playing on the same
+    // speaker is cut off.
+    this.soundPlayer[num].speaker.Play();
+  }
+
+  public void SfxPause(eUIspeakerType speaker = eUIspeakerType.ambient, bool all = false)
+  {
+    bool flag = all;
+    if (flag)
+    {
+      // The loop bound is the number of speaker type names, so soundPlayer must have at least that
+      // many entries.
+      for (int i = 0; i < Game_Control.eUIspeakerTypeNames.Length; i++)
+      {
+        this.soundPlayer[i].speaker.Pause();
+      }
+    }
+    else
+    {
+      this.soundPlayer[(int)speaker].speaker.Pause();
+    }
+  }
+
+  public void SfxUnPause()
+  {
+    // Only speaker slot 6 is resumed, whatever SfxPause paused.
+    this.soundPlayer[6].speaker.UnPause();
+  }
+
+  public bool SfxIsPlaying(eUIspeakerType speaker = eUIspeakerType.music)
+  {
+    return this.soundPlayer[(int)speaker].speaker.isPlaying;
+  }
+
+  private void CleanUpTempObjects()
+  {
+    this.remote.spawnControl.CleanUp();
+    this.remote.missileControl.CleanUp();
+    this.remote.grenadeControl.CleanUp();
+    this.remote.tileEffectControl.CleanUp();
+    this.remote.dungeonControl.removeBait();
+    this.CleanParticleFX();
+  }
+
+  private void CleanLevel()
+  {
+    bool flag = this.remote.playerControl != null;
+    if (flag)
+    {
+      this.remote.playerControl.transform.parent = null;
+      this.remote.playerControl.AI.sleep = true;
+    }
+    this.remote.lootControl.Reset();
+    bool flag2 = this.remote.dungeonControl.activeSectors != null;
+    if (flag2)
+    {
+      for (int i = 0; i < this.remote.dungeonControl.activeSectors.Length; i++)
+      {
+        bool flag3 = this.remote.dungeonControl.activeSectors[i] != null;
+        if (flag3)
+        {
+          UnityEngine.Object.Destroy(this.remote.dungeonControl.activeSectors[i].ROOT);
+        }
+      }
+    }
+  }
+
+  private void SetUpDefaultPlayer()
+  {
+    ItemClass itemClass = new ItemClass();
+    itemClass = this.remote.itemControl.GetItem(eItemType.ranged, eItemQuality.lowQ, 1, eWeaponType.bow, true, 1, false, eSocketType.gem, eSocketGemType.Amber, eSocketRuneType.Fehu, eSocketQuality.cracked);
+    itemClass.priceSell = 1;
+    this.remote.inventoryControl.body[4] = itemClass;
+    this.remote.playerControl.AddItem(itemClass, true);
+    itemClass = this.remote.itemControl.GetItem(eItemType.melee, eItemQuality.lowQ, 1, eWeaponType.scepter, false, 1, false, eSocketType.gem, eSocketGemType.Amber, eSocketRuneType.Fehu, eSocketQuality.cracked);
+    itemClass.priceSell = 1;
+    this.remote.inventoryControl.body[5] = itemClass;
+    this.remote.playerControl.AddItem(itemClass, true);
+    itemClass = this.remote.itemControl.GetItem(eItemType.potion, eItemQuality.lowQ, 1, eWeaponType.all, false, 1, false, eSocketType.gem, eSocketGemType.Amber, eSocketRuneType.Fehu, eSocketQuality.cracked);
+    itemClass.priceSell = 1;
+    this.remote.inventoryControl.body[3] = itemClass;
+    this.remote.playerControl.AddItem(itemClass, true);
+    this.remote.playerControl.potion.life = this.remote.playerControl.potion.lifeMax;
+    this.remote.playerControl.updatePotionBar();
+    this.remote.playerControl.UpdateStats();
+    this.remote.playerControl.skillReset = 3;
+    this.remote.skillControl.skillsEquip[4] = new Vector2Int(0, 0);
+    this.remote.skillControl.skillsEquip[3] = new Vector2Int(1, 0);
+    this.remote.skillControl.skillsEquip[2] = new Vector2Int(2, 0);
+    this.remote.skillControl.UpdateSkillButtonControl();
+  }
+
+  public void StartParticleFX(Vector3 pos, eParticleFX pType, float duration = 0f)
+  {
+    strParticleFX strParticleFX = default(strParticleFX);
+    strParticleFX.go = UnityEngine.Object.Instantiate(this.particleFX[(int)pType].go);
+    strParticleFX.go.transform.position = pos;
+    // The effect is parented under the VIS object of the sector that contains pos. It is therefore
+    // shown and hidden along with that sector. Pos2Sector must return the index of a sector that
+    // is loaded, or this line throws.
+    strParticleFX.go.transform.parent = this.remote.dungeonControl.activeSectors[this.remote.dungeonControl.Pos2Sector(pos)].VIS.transform;
+    strParticleFX.particleSystem = strParticleFX.go.transform.GetComponentInChildren<ParticleSystem>();
+    strParticleFX.startTime = Time.time;
+    strParticleFX.duration = duration;
+    strParticleFX.sfx = this.particleFX[(int)pType].sfx;
+    // Every spawned effect is tracked, so CleanParticleFX can destroy it even if it never finishes
+    // on its own.
+    this.activeParticleFX.Add(strParticleFX);
+    bool flag = strParticleFX.sfx != null;
+    if (flag)
+    {
+      this.SfxPlay(eUIsoundType.user, eUIspeakerType.effect, strParticleFX.sfx);
+    }
+  }
+
+  private void CleanParticleFX()
+  {
+    foreach (strParticleFX strParticleFX in this.activeParticleFX)
+    {
+      UnityEngine.Object.Destroy(strParticleFX.go);
+    }
+    // The list is cleared only after every entry has been destroyed. Clearing it inside the
+    // foreach would throw, because the collection would change while it is being iterated.
+    this.activeParticleFX.Clear();
+  }
+
+  public void InitLoadDungeon(eLevelType type)
+  {
+    // Enemies are put to sleep and the player's damage-over-time effects are cleared before the
+    // old level is torn down. This stops any damage or AI from running during the load.
+    this.allEnemiesSleep = true;
+    this.remote.spawnControl.SetEnemiesSleep();
+    this.ambientLoopSpeaker.Stop();
+    this.remote.tileEffectControl.CleanUp();
+    bool flag = this.remote.playerControl != null;
+    if (flag)
+    {
+      this.remote.playerControl.DoT.Clear();
+      this.remote.playerControl.AI.sleep = true;
+    }
+    this.SfxPlay(eUIsoundType.eventMusicLoading, eUIspeakerType.ambient, null);
+    this.LevelLoadingEvent.dungeonIsReadyToPlay = false;
+    this.LevelLoadingEvent.inProgress = true;
+    this.LevelLoadingEvent.newGameStart = false;
+    // The progress starts just above zero, presumably so it can be told apart from an idle state
+    // of 0.
+    this.LevelLoadingEvent.progress = 0.001f;
+    this.ShowHUD(false);
+    switch (this.gameSettings.arcadeMode)
+    {
+      case eArcadeMode.rush:
+        this.UpdateDungeonTier();
+        break;
+      case eArcadeMode.arena:
+        this.UpdateArena();
+        break;
+      case eArcadeMode.defend:
+        break;
+      default:
+        break;
+    }
+    switch (type)
+    {
+      case eLevelType.hub:
+        this.LevelLoadingEvent.levelToLoad = this.gameLevel[this.arcade.hubIndexOnDifficulty[(int)this.arcade.difficulty]];
+        break;
+      case eLevelType.standard:
+        this.LevelLoadingEvent.levelToLoad = this.gameLevel[this.arcade.dungeonIndexOnDifficulty[(int)this.arcade.difficulty]];
+        break;
+      case eLevelType.hell:
+        this.LevelLoadingEvent.levelToLoad = this.gameLevel[this.arcade.hellIndexOnDifficulty[(int)this.arcade.difficulty]];
+        bool flag2 = this.arcade.difficulty == eGameDifficulty.Inferno;
+        if (flag2)
+        {
+          // On Inferno, the hell level's spawn level is changed to match the player's level. This
+          // writes to the shared LevelClass in gameLevel, so the value stays for later loads of
+          // that level.
+          this.LevelLoadingEvent.levelToLoad.spawnLvl = this.remote.playerControl.lvl;
+        }
+        break;
+      case eLevelType.arena:
+        // The arena always uses the first loaded level. It also skips ahead to the sector-creation
+        // stage and sets dungeon at once.
+        this.LevelLoadingEvent.levelToLoad = this.gameLevel[0];
+        this.dungeon = this.LevelLoadingEvent.levelToLoad;
+        this.LevelLoadingEvent.stage = eLoadLevelStage.create_sectors;
+        break;
+    }
+    // levelToLoad must be set by one of the cases above. A level type not listed there would leave
+    // it unchanged from the last load.
+    this.loadingScreen = this.LevelLoadingEvent.levelToLoad.loadingScreen;
+    this.showLoadingScreen = true;
+  }
+
+  public void ResetDungeonStats(int stageIndex, bool all = false)
+  {
+    bool flag = all;
+    if (flag)
+    {
+      for (int i = 0; i < this.stats.Length; i++)
+      {
+        this.stats[i].playtime = 0f;
+        for (int j = 0; j < this.stats[i].killedEnemies.Length; j++)
+        {
+          this.stats[i].killedEnemies[j] = 0;
+          this.stats[i].totalEnemies[j] = 0;
+        }
+        this.stats[i].damageOutMelee = 0f;
+        this.stats[i].damageOutRanged = 0f;
+        this.stats[i].gotDamage = 0f;
+        this.stats[i].attackMelee = 0;
+        this.stats[i].attackRanged = 0;
+        this.stats[i].averagePlayTime = 0;
+        this.stats[i].gotHitMelee = 0;
+        this.stats[i].gotHitRanged = 0;
+        this.stats[i].gotHitTileEffect = 0;
+      }
+    }
+    else
+    {
+      // A stageIndex past the end of the array is ignored silently. A negative index is not
+      // checked and would throw.
+      bool flag2 = this.stats.Length >= stageIndex + 1;
+      if (flag2)
+      {
+        this.stats[stageIndex].playtime = 0f;
+        for (int k = 0; k < this.stats[stageIndex].killedEnemies.Length; k++)
+        {
+          this.stats[stageIndex].killedEnemies[k] = 0;
+          this.stats[stageIndex].totalEnemies[k] = 0;
+        }
+        this.stats[stageIndex].damageOutMelee = 0f;
+        this.stats[stageIndex].damageOutRanged = 0f;
+        this.stats[stageIndex].gotDamage = 0f;
+        this.stats[stageIndex].attackMelee = 0;
+        this.stats[stageIndex].attackRanged = 0;
+        this.stats[stageIndex].averagePlayTime = 0;
+        this.stats[stageIndex].gotHitMelee = 0;
+        this.stats[stageIndex].gotHitRanged = 0;
+        this.stats[stageIndex].gotHitTileEffect = 0;
+      }
+    }
+  }
+
+  /// <summary>
+  /// Negative values are treated as corrupt and replaced. Most fall back to 0, but playtime falls
+  /// back to 300 and totalEnemies falls back to 10. A nonzero fallback keeps ratios built from
+  /// these two values away from dividing by zero.
+  /// </summary>
+  public void CheckDungeonStats(int stageIndex)
+  {
+    bool flag = this.stats[stageIndex].playtime < 0f;
+    if (flag)
+    {
+      this.stats[stageIndex].playtime = 300f;
+    }
+    for (int i = 0; i < this.stats[stageIndex].killedEnemies.Length; i++)
+    {
+      bool flag2 = this.stats[stageIndex].killedEnemies[i] < 0;
+      if (flag2)
+      {
+        this.stats[stageIndex].killedEnemies[i] = 0;
+      }
+      bool flag3 = this.stats[stageIndex].totalEnemies[i] < 0;
+      if (flag3)
+      {
+        this.stats[stageIndex].totalEnemies[i] = 10;
+      }
+    }
+    bool flag4 = this.stats[stageIndex].damageOutMelee < 0f;
+    if (flag4)
+    {
+      this.stats[stageIndex].damageOutMelee = 0f;
+    }
+    bool flag5 = this.stats[stageIndex].damageOutRanged < 0f;
+    if (flag5)
+    {
+      this.stats[stageIndex].damageOutRanged = 0f;
+    }
+    bool flag6 = this.stats[stageIndex].gotDamage < 0f;
+    if (flag6)
+    {
+      this.stats[stageIndex].gotDamage = 0f;
+    }
+    bool flag7 = this.stats[stageIndex].attackMelee < 0;
+    if (flag7)
+    {
+      this.stats[stageIndex].attackMelee = 0;
+    }
+    bool flag8 = this.stats[stageIndex].attackRanged < 0;
+    if (flag8)
+    {
+      this.stats[stageIndex].attackRanged = 0;
+    }
+    bool flag9 = this.stats[stageIndex].averagePlayTime < 0;
+    if (flag9)
+    {
+      this.stats[stageIndex].averagePlayTime = 0;
+    }
+    bool flag10 = this.stats[stageIndex].gotHitMelee < 0;
+    if (flag10)
+    {
+      this.stats[stageIndex].gotHitMelee = 0;
+    }
+    bool flag11 = this.stats[stageIndex].gotHitRanged < 0;
+    if (flag11)
+    {
+      this.stats[stageIndex].gotHitRanged = 0;
+    }
+    bool flag12 = this.stats[stageIndex].gotHitTileEffect < 0;
+    if (flag12)
+    {
+      this.stats[stageIndex].gotHitTileEffect = 0;
+    }
+  }
+
+  /// <summary>
+  /// Each kill adds an amount that depends on the enemy's quality, and pauses the drain by
+  /// resetting it to 0. The meter value is capped at 1.
+  /// </summary>
+  public void PushSkillBoost(eEnemyQualityType enemyType)
+  {
+    this.skillBoost.value += this.skillBoost.killPush[(int)enemyType];
+    this.skillBoost.drain = 0f;
+    bool flag = this.skillBoost.value > 1f;
+    if (flag)
+    {
+      this.skillBoost.value = 1f;
+    }
+  }
+
+  private void AdjustSkillBoost(int stage, bool add = true)
+  {
+    this.skillBoost.isActive[stage] = add;
+    this.skillBoost.goGlow[stage].SetActive(add);
+    int num = this.skillBoost.attackSpeed[stage];
+    int num2 = this.skillBoost.critChance[stage];
+    int num3 = this.skillBoost.attackRating[stage];
+    this.skillBoost.drain = 0f;
+    // The drain rate depends on which stage was changed last, so switching stages on or off
+    // changes how fast the meter falls.
+    this.skillBoost.drainMod = this.skillBoost.drainBase * this.skillBoost.drainModStage[stage];
+    bool flag = !add;
+    if (flag)
+    {
+      // Turning a stage off applies its bonuses with the sign flipped. This undoes exactly what
+      // turning it on added, as long as the bonus table did not change while the stage was active.
+      num *= -1;
+      num2 *= -1;
+      num3 *= -1;
+      bool flag2 = stage > 0;
+      if (flag2)
+      {
+        // Only the highest active stage keeps its glow. Turning a stage off passes the glow down
+        // to the stage below, and turning one on takes it from that stage.
+        this.skillBoost.goGlow[stage - 1].SetActive(true);
+      }
+    }
+    else
+    {
+      this.InitTutorialHint(4);
+      this.skillBoost.particle.Play();
+      this.SfxPlay(eUIsoundType.user, eUIspeakerType.skillBoost, this.skillBoost.clip[stage]);
+      bool flag3 = stage > 0;
+      if (flag3)
+      {
+        this.skillBoost.goGlow[stage - 1].SetActive(false);
+      }
+    }
+    // Attack speed and cast speed share the same attackSpeed bonus.
+    this.remote.playerControl.setComp(this.remote.playerControl.component, eCompType.aSpeedTotal, (int)this.remote.playerControl.getComp(this.remote.playerControl.component, eCompType.aSpeedTotal).x + num, 0);
+    this.remote.playerControl.setComp(this.remote.playerControl.component, eCompType.castSpeedMod, (int)this.remote.playerControl.getComp(this.remote.playerControl.component, eCompType.castSpeedMod).x + num, 0);
+    this.remote.playerControl.setComp(this.remote.playerControl.component, eCompType.critChTotal, (int)this.remote.playerControl.getComp(this.remote.playerControl.component, eCompType.critChTotal).x + num2, 0);
+    this.remote.playerControl.setComp(this.remote.playerControl.component, eCompType.attackTotal, (int)this.remote.playerControl.getComp(this.remote.playerControl.component, eCompType.attackTotal).x + num3, 0);
+    this.remote.playerControl.UpdateStats();
+  }
+
+  private void ManageSkillBoost()
+  {
+    // Stages are checked from the top down, so a large jump can turn on several stages in one
+    // frame. Each one that turns on resets stayDelay to 5 seconds.
+    for (int i = 3; i >= 0; i--)
+    {
+      bool flag = this.skillBoost.value > this.skillBoost.triggerValue[i] && !this.skillBoost.isActive[i];
+      if (flag)
+      {
+        this.skillBoost.stayDelay = 5f;
+        this.AdjustSkillBoost(i, true);
+      }
+    }
+    for (int j = 0; j < 4; j++)
+    {
+      bool flag2 = this.skillBoost.value < this.skillBoost.triggerValue[j] && this.skillBoost.isActive[j];
+      if (flag2)
+      {
+        this.AdjustSkillBoost(j, false);
+      }
+    }
+    // The drain speeds up over time and is capped at drainMax. For example, with drainMod 0.1 the
+    // drain reaches 0.05 after half a second.
+    this.skillBoost.drain += this.skillBoost.drainMod * Time.deltaTime;
+    bool flag3 = this.skillBoost.drain > this.skillBoost.drainMax;
+    if (flag3)
+    {
+      this.skillBoost.drain = this.skillBoost.drainMax;
+    }
+    // The meter only drains once the 5-second stayDelay has run out. When it reaches 0, the drain
+    // is reset so the next fill starts slowly.
+    bool flag4 = this.skillBoost.stayDelay < 0f;
+    if (flag4)
+    {
+      this.skillBoost.value -= this.skillBoost.drain * Time.deltaTime;
+      bool flag5 = this.skillBoost.value < 0f;
+      if (flag5)
+      {
+        this.skillBoost.value = 0f;
+        this.skillBoost.drain = 0f;
+      }
+    }
+    this.skillBoost.stayDelay -= Time.deltaTime;
+    // The shader offset is half the meter value, so a full meter (1) gives an offset of 0.5.
+    this.skillBoost.matEnergy.SetFloat("_vOffset", this.skillBoost.value / 2f);
+  }
+
+  public void SaveGame()
+  {
+    this.remote.gameSettingsControl.SaveArcadeGame(this.playerName);
+  }
+
+  public void SaveStash()
+  {
+    this.remote.gameSettingsControl.SaveStash();
+  }
+
+  private void SetupPVS()
+  {
+    for (int i = 0; i < this.remote.dungeonControl.activeSectors.Length; i++)
+    {
+      bool flag = this.remote.dungeonControl.activeSectors[i] != null;
+      if (flag)
+      {
+        bool flag2 = false;
+        // A sector stays active only if its index is in the PVS list of the player's current
+        // sector. Every other sector is hidden, and its enemies are taken off the active enemy
+        // list.
+        foreach (int num in this.remote.dungeonControl.activeSectors[this.remote.playerControl.movement.sectorNow].PVS)
+        {
+          bool flag3 = i == num;
+          if (flag3)
+          {
+            flag2 = true;
+            break;
+          }
+        }
+        bool flag4 = flag2;
+        if (flag4)
+        {
+          this.remote.dungeonControl.activeSectors[i].ROOT.SetActive(true);
+        }
+        else
+        {
+          this.remote.dungeonControl.activeSectors[i].ROOT.SetActive(false);
+          foreach (Enemy_Control enemy_Control in this.remote.dungeonControl.activeSectors[i].enemy)
+          {
+            this.remote.spawnControl.RemoveFromEnemyList(eEnemyList.active, enemy_Control);
+          }
+        }
+      }
+    }
+  }
+
+  public void setGUI(eGuiMode mode, bool state)
+  {
+    // Opening any window turns off slot 0, the HUD state. Closing a window turns the HUD back on
+    // only when none of the window slots from 1 to 10 is still open.
+    this.guiInfo[(int)mode].on = state;
+    bool flag = state;
+    if (flag)
+    {
+      this.controlsHUD.SetActive(false);
+      this.SfxPlay(eUIsoundType.windowOpen, eUIspeakerType.ambient, null);
+      this.guiInfo[0].on = false;
+    }
+    else
+    {
+      this.SfxPlay(eUIsoundType.windowClose, eUIspeakerType.ambient, null);
+      bool flag2 = !this.guiInfo[1].on && !this.guiInfo[2].on && !this.guiInfo[4].on && !this.guiInfo[5].on && !this.guiInfo[6].on && !this.guiInfo[3].on && !this.guiInfo[8].on && !this.guiInfo[9].on && !this.guiInfo[10].on && !this.guiInfo[7].on;
+      if (flag2)
+      {
+        this.guiInfo[0].on = true;
+        // waitMouseUp is set so that the click which closed the window is not also read as
+        // gameplay input.
+        this.remote.inputControl.waitMouseUp = true;
+        this.controlsHUD.SetActive(true);
+      }
+    }
+    // If the mouse button is already held when a window opens or closes, that window waits for the
+    // button to be released before it accepts input.
+    bool mouseButton = Input.GetMouseButton(0);
+    bool waitMouseUp = mouseButton;
+    switch (mode)
+    {
+      case eGuiMode.inventory:
+        this.remote.inventoryControl.guiActive = state;
+        this.remote.inventoryControl.waitMouseUp = waitMouseUp;
+        this.remote.inventoryControl.bagNumber = 0;
+        break;
+      case eGuiMode.trade:
+        this.remote.tradeControl.guiActive = state;
+        this.remote.tradeControl.waitMouseUp = waitMouseUp;
+        if (state)
+        {
+          // Opening trade hides the banner and shows an interstitial ad. Closing it brings the
+          // banner back.
+          ADHelper.Instance.CloseBanner();
+          ADHelper.Instance.ShowInsert("");
+        }
+        else
+        {
+          ADHelper.Instance.ShowBanner("");
+        }
+        break;
+      case eGuiMode.stats:
+        this.remote.statControl.guiActive = state;
+        if (state)
+        {
+          ADHelper.Instance.CloseBanner();
+        }
+        else
+        {
+          ADHelper.Instance.ShowBanner("");
+        }
+        break;
+      case eGuiMode.skills:
+        {
+          bool flag3 = state;
+          if (flag3)
+          {
+            this.remote.targetInfoControl.InitEnemyInfo(null);
+            this.remote.skillControl.remote.playerControl = InstanceFinder.Find<Player_Control>();
+            ADHelper.Instance.CloseBanner();
+          }
+          else
+          {
+            ADHelper.Instance.ShowBanner("");
+          }
+          this.ShowHUD(!state);
+          this.remote.skillControl.guiActive = state;
+          this.remote.skillControl.waitMouseUp = waitMouseUp;
+          break;
+        }
+      case eGuiMode.questLog:
+        this.remote.questControl.guiActive = state;
+        break;
+      case eGuiMode.options:
+        {
+          bool flag4 = state;
+          if (flag4)
+          {
+            this.remote.gameSettingsControl.oldGraphicsQuality = this.gameSettings.graphicsQuality;
+            this.remote.targetInfoControl.InitEnemyInfo(null);
+            ADHelper.Instance.CloseBanner();
+          }
+          else
+          {
+            ADHelper.Instance.ShowBanner("");
+          }
+          this.ShowHUD(!state);
+          this.remote.gameSettingsControl.guiActive = state;
+          this.remote.gameSettingsControl.waitMouseUp = waitMouseUp;
+          break;
+        }
+      case eGuiMode.stash:
+        this.remote.stashControl.guiActive = state;
+        this.remote.stashControl.bagNumber = 0;
+        this.remote.stashControl.waitMouseUp = waitMouseUp;
+        break;
+      case eGuiMode.merchant:
+        this.remote.merchantControl.guiActive = state;
+        this.remote.merchantControl.bagNumber = 0;
+        this.remote.merchantControl.waitMouseUp = waitMouseUp;
+        break;
+      case eGuiMode.cheat:
+        this.guiCheatActive = state;
+        this.command = string.Empty;
+        break;
+      case eGuiMode.crafting:
+        this.remote.craftingControl.guiActive = state;
+        this.remote.craftingControl.waitMouseUp = waitMouseUp;
+        break;
+    }
+  }
+
+  /// <summary>
+  /// Every closing call plays the window-close sound, so this plays it once for each mode listed.
+  /// </summary>
+  private void CloseGUIInterfaces()
+  {
+    this.setGUI(eGuiMode.inventory, false);
+    this.setGUI(eGuiMode.trade, false);
+    this.setGUI(eGuiMode.skills, false);
+    this.setGUI(eGuiMode.questLog, false);
+    this.setGUI(eGuiMode.options, false);
+    this.setGUI(eGuiMode.stats, false);
+    this.setGUI(eGuiMode.merchant, false);
+    this.setGUI(eGuiMode.cheat, false);
+    this.setGUI(eGuiMode.stash, false);
+    this.remote.itemInfoControl.toggleInfo(false);
+  }
+
+  public void InitDamageMessage(Vector3 pos, DamageClass damage, bool crit = false, bool missed = false, bool blocked = false)
+  {
+    bool showDamageNumbers = this.gameSettings.showDamageNumbers;
+    if (showDamageNumbers)
+    {
+      strDamageMessage strDamageMessage = default(strDamageMessage);
+      strDamageMessage.pos = this.gameCamera.WorldToScreenPoint(pos);
+      // WorldToScreenPoint puts y = 0 at the bottom of the screen, and this flips it so y = 0 is
+      // at the top. For example, on a 1080-pixel-high screen a point at y = 1000 becomes y = 80.
+      strDamageMessage.pos.y = (float)Screen.height - strDamageMessage.pos.y;
+      // The jitter is scaled by boxSide. Horizontal jitter only moves the number left, by up to
+      // 0.2 boxes. Vertical jitter ranges from 1.2 boxes up to 0.8 boxes down, so numbers from
+      // repeated hits do not sit exactly on top of each other.
+      strDamageMessage.pos.x = strDamageMessage.pos.x + UnityEngine.Random.Range(-0.2f, 0f) * this.boxSide;
+      strDamageMessage.pos.y = strDamageMessage.pos.y + UnityEngine.Random.Range(-1.2f, 0.8f) * this.boxSide;
+      strDamageMessage.scale = 1f;
+      bool flag = missed;
+      if (flag)
+      {
+        strDamageMessage.damage = "闪避";
+        strDamageMessage.color = this.colorMiss;
+      }
+      else
+      {
+        bool flag2 = blocked;
+        if (flag2)
+        {
+          strDamageMessage.damage = "格挡";
+          strDamageMessage.color = this.colorBlock;
+        }
+        else
+        {
+          // The damage value is truncated toward zero before it is shown, so 12.9 is displayed as
+          // 12.
+          strDamageMessage.damage = ((int)damage.scale).ToString();
+          strDamageMessage.scale = 0.8f;
+          bool flag3 = crit;
+          if (flag3)
+          {
+            strDamageMessage.scale = 1.6f;
+          }
+          strDamageMessage.color = this.colorDamageType[(int)damage.type];
+        }
+      }
+      strDamageMessage.progress = 0f;
+      // The box width grows with the character count, so a 3-digit number gets three times the
+      // width of a 1-digit one; the next line then shifts the box left by half that width to
+      // centre it on the hit point.
+      strDamageMessage.width = (float)strDamageMessage.damage.Length * this.boxSide;
+      strDamageMessage.pos.x = strDamageMessage.pos.x - strDamageMessage.width / 2f;
+      // The scale is set to 0.8 here for every message type, after the branches above have chosen
+      // their own scale.
+      strDamageMessage.scale = 0.8f;
+      this.damageList.Add(strDamageMessage);
+    }
+  }
+
+  public void AddArenaMultiplierPos(Vector3 pos)
+  {
+    Vector2 vector = this.gameCamera.WorldToScreenPoint(pos);
+    vector.y = (float)Screen.height - vector.y - 0.5f * this.boxSide;
+    this.arenaMultiplierPos.Add(vector);
+  }
+
+  private void AdjustDynamicLight()
+  {
+    this.torchLight.transform.localPosition = new Vector3(this.torchLight.transform.localPosition.x, this.dungeon.torchLightHeight, this.torchLight.transform.localPosition.z);
+    this.torchLight.range = this.dungeon.torchLightRange;
+    this.torchLight.intensity = this.dungeon.torchLightIntensity;
+    this.ambientLight.intensity = this.dungeon.ambientLightIntensity;
+  }
+}
