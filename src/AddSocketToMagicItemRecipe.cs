@@ -8,8 +8,8 @@ public class AddSocketToMagicItemRecipe : CraftingRecipe
 	//add socket to Magic Item
 	public override bool CheckRecipe (List<ItemClass> bagItems, List<ItemClass>[,] gemItems, List<ItemClass>[] runeItems, IngredientToCraft ingredientToCraft)
 	{
-		// Needs exactly two bag items and a nonzero gem count equal to the gems in slot [7, 4].
-		if (bagItems.Count == 2 && ingredientToCraft.gemCount > 0 && ingredientToCraft.gemCount == gemItems[7, 4].Count) 
+		// Needs exactly two bag items and a nonzero gem count equal to the flawless skulls.
+		if (bagItems.Count == 2 && ingredientToCraft.gemCount > 0 && ingredientToCraft.gemCount == gemItems[(int)eSocketGemType.Skull, (int)eSocketQuality.flawless].Count) 
 		{
 
 			bool itemB = false;

@@ -8,7 +8,7 @@ public class AddSocketToRareItemRecipe : CraftingRecipe
 	public override bool CheckRecipe (List<ItemClass> bagItems, List<ItemClass>[,] gemItems, List<ItemClass>[] runItems, IngredientToCraft ingredientToCraft)
 	{
 		// Needs two bag items and exactly three gems in slot [7, 4].
-		if (bagItems.Count == 2 && ingredientToCraft.gemCount == 3 && gemItems[7, 4].Count == 3) 
+		if (bagItems.Count == 2 && ingredientToCraft.gemCount == 3 && gemItems[(int)eSocketGemType.Skull, (int)eSocketQuality.flawless].Count == 3) 
 		{
 
 			bool itemA = CheckItem(bagItems, eItemQuality.rare, ref ingredientToCraft.ItemA, eCompare.none);

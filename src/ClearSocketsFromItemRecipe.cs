@@ -9,7 +9,7 @@ public class ClearSocketsFromItemRecipe : CraftingRecipe {
 	{
 		// Needs one bag item that has at least one inserted socket item, plus three gems in slot
 		// [7, 4].
-		if (bagItems.Count == 1 && ingredientToCraft.gemCount == 3 && gemItems[7, 4].Count == 3 && bagItems[0].insertedSocketItem.Count > 0) 
+		if (bagItems.Count == 1 && ingredientToCraft.gemCount == 3 && gemItems[(int)eSocketGemType.Skull, (int)eSocketQuality.flawless].Count == 3 && bagItems[0].insertedSocketItem.Count > 0) 
 		{
 			return true;
 		}

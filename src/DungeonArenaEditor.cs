@@ -1,4 +1,4 @@
-using LevelEditor;
+using static LevelEditor;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-using LevelEditor;
+using static LevelEditor;
 using UnityEngine;
 
 /// <summary>

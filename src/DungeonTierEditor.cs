@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using LevelEditor;
+using static LevelEditor;
 using System;
 using Random = UnityEngine.Random;
 

@@ -1351,7 +1351,7 @@ public class Dungeon_Control : MonoBehaviour {
 						{
 							EnemySpawn _enemySpawn = new EnemySpawn();
 							_enemySpawn.isEntity = true;
-							_enemySpawn.entityID = (int) entity.entity.uniqueID;
+							_enemySpawn.entityID = entity.entity.uniqueID;
 							_enemySpawn.monClass = entity.entity.monClass;
 							_enemySpawn.quality = entity.entity.monClass.quality;
 							if (entity.entity.spawnLvl == 0)
@@ -1409,7 +1409,7 @@ public class Dungeon_Control : MonoBehaviour {
 							tmpEntity.transform.parent = activeSectors[Pos2Sector (tmpLogicObject.position)].LOGIC.transform;
 							
 							_tmpTriggerClass.isEntity = true;
-							_tmpTriggerClass.entityID = (int) entity.entity.uniqueID;
+							_tmpTriggerClass.entityID = entity.entity.uniqueID;
 							tmpLogicObject.isEntity = _tmpTriggerClass.isEntity;
 							tmpLogicObject.entityID = _tmpTriggerClass.entityID;
 							if (entity.entity.spawnLvl == 0)
@@ -1456,7 +1456,7 @@ public class Dungeon_Control : MonoBehaviour {
 								TriggerClass _tmpTriggerClass = _trigger.GetComponent<TriggerClass>();
 								_tmpTriggerClass.questLinked = entity.entity.questLinked;
 								_tmpTriggerClass.isEntity = true;
-								_tmpTriggerClass.entityID = (int) entity.entity.uniqueID;
+								_tmpTriggerClass.entityID = entity.entity.uniqueID;
 								if (entity.entity.spawnLvl == 0)
 								{
 									_tmpTriggerClass.spawnLvl = gameControl.dungeon.spawnLvl;

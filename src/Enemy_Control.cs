@@ -174,7 +174,7 @@ public class Enemy_Control : MonoBehaviour {
 				// Outside arcade mode an enemy beyond 1.2× visible range goes dormant, and so does
 				// one that has lost sight longer than agroDuration. Both checks are skipped while
 				// a state change is pending.
-				if (this.distanceToPlayer > this.AI.visibleRange * 1.2f && this.remote.gameControl.gameSettings.arcadeMode == eArcadeMode.none) {
+				if (this.distanceToPlayer > this.AI.visibleRange * 1.2f && this.remote.gameControl.gameSettings.arcadeMode == eArcadeMode.rush) {
 					this.AI.isActive = false;
 					this.UpdateVisibility(false);
 					this.remote.spawnControl.RemoveFromEnemyList(eEnemyList.active, this);
@@ -354,7 +354,7 @@ public class Enemy_Control : MonoBehaviour {
 							this.AI.state = eEnemyState.attack;
 						}
 						this.AI.doInit = true;
-					} else if (this.distanceToTarget > this.AI.rushRange && this.remote.gameControl.gameSettings.arcadeMode == eArcadeMode.none) {
+					} else if (this.distanceToTarget > this.AI.rushRange && this.remote.gameControl.gameSettings.arcadeMode == eArcadeMode.rush) {
 						this.GetReadyToFight(false);
 					} else if (!this.Move(this.movement.rushSpeed)) {
 						if (this.remote.gameControl.gameSettings.arcadeMode == eArcadeMode.arena) {
@@ -741,7 +741,7 @@ public class Enemy_Control : MonoBehaviour {
 							this.AI.state = eEnemyState.attack;
 						}
 						this.AI.doInit = true;
-					} else if (this.distanceToTarget > this.AI.rushRange && this.remote.gameControl.gameSettings.arcadeMode == eArcadeMode.none) {
+					} else if (this.distanceToTarget > this.AI.rushRange && this.remote.gameControl.gameSettings.arcadeMode == eArcadeMode.rush) {
 						this.GetReadyToFight(false);
 					} else {
 						if (this.AI.firstAgro) {

@@ -291,7 +291,7 @@ public class EventControl : MonoBehaviour
             case eActionEventType.damDouble:
                 if (singleEnemy == null)
                 {
-                    damageScale[(int)eDamageType.physical] = 2.0f;
+                    damageScale[(int)eDamageType.physic] = 2.0f;
                     playerControl.AddComponentOverTime(eCompType.defense, -100.0f * activeEvent.scale, activeEvent.lifeTime);
                     if (spawnControl.enemies[0].Count > 0)
                     {

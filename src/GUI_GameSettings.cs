@@ -1918,7 +1918,7 @@ public class GUI_GameSettings : MonoBehaviour
                     inventoryControl.bagNumberMax = 5;
                 }
             }
-            else if (gameControl.arcade.difficulty == eGameDifficulty.Normal)
+            else if (gameControl.arcade.difficulty == eGameDifficulty.Atrium)
             {
                 inventoryControl.bagNumberMax = 3;
                 if (gameControl.arcade.stageIndex >= gameControl.arcade.maxStage)

@@ -380,7 +380,7 @@ public class GUI_Inventory : MonoBehaviour {
 									gold = Mathf.Clamp (gold + GetSellValue (mouseItem), 0, maxGold);
 									gameControl.SfxPlay (eUIsoundType.tradeSell, eUIspeakerType.ambient, null);
 								} else if (craftingControl.guiActive && craftingControl.rectWindow.Contains (mousePosGUI())) {
-									if (!craftingControl.drop2Bag (mouseItem)) {
+									if (!craftingControl.drop2Bag (mouseItem, Vector2.zero)) {
 										if (mouseFromBody) {
 											Drop2Body (mouseItem);
 											playerControl.AddItem (mouseItem, true);
@@ -942,7 +942,7 @@ public class GUI_Inventory : MonoBehaviour {
 								if (bag [w] [i] != null) {
 									// Items that the stash or crafting window rejects stay in the
 									// bag.
-									if (stashControl.Drop2Bag (bag [w] [i])) {
+									if (stashControl.Drop2Bag (bag [w] [i], Vector2.zero)) {
 										if (bag [w] [i].invBig) {
 											bag [w] [i + 5] = null;
 										}
@@ -959,7 +959,7 @@ public class GUI_Inventory : MonoBehaviour {
 					for (int w = 0; w < bag.Count; w++) {
 						for (int i = 0; i < bag [w].Length; i++) {
 							if (bag [w] [i] != null) {
-								if (craftingControl.drop2Bag (bag [w] [i])) {
+								if (craftingControl.drop2Bag (bag [w] [i], Vector2.zero)) {
 									if (bag [w] [i].invBig) {
 										bag [w] [i + 5] = null;
 									}

@@ -204,14 +204,14 @@ public class GUI_crafting : MonoBehaviour {
 	}
 	void AddGem(ItemClass newItem){	
 		if(newItem.type == eItemType.socket){
-			if(newItem.socketType == eSocketType.regular ){
+			if(newItem.socketType == eSocketType.gem ){
 				gemItems[(int)newItem.gemType,(int)newItem.socketQuality].Add(newItem);
 			}
 		}
 	}
 	void RemoveGem(ItemClass newItem){
 		if(newItem.type == eItemType.socket){
-			if(newItem.socketType == eSocketType.regular ){
+			if(newItem.socketType == eSocketType.gem ){
 				// The Contains guard makes removing an item that was never added a no-op.
 				if(gemItems[(int)newItem.gemType,(int)newItem.socketQuality].Contains(newItem)){
 					gemItems[(int)newItem.gemType,(int)newItem.socketQuality].Remove(newItem);
@@ -293,7 +293,7 @@ public class GUI_crafting : MonoBehaviour {
 								int bagPos = Mathf.FloorToInt(mousePos.x/boxSide) + Mathf.FloorToInt(mousePos.y/boxSide)*5; 
 								gameControl.SfxPlay(eUIsoundType.itemPickup, eUIspeakerType.ambient);
 								if(bag[bagPos].type == eItemType.socket){
-									if(bag[bagPos].socketType == eSocketType.regular ){
+									if(bag[bagPos].socketType == eSocketType.gem ){
 										RemoveGem(bag[bagPos]);
 									} else if(bag[bagPos].socketType == eSocketType.rune ){
 										RemoveRune(bag[bagPos]);
@@ -542,7 +542,7 @@ public class GUI_crafting : MonoBehaviour {
 		// play a sound.
 		if(added){
 			if(newItem.type == eItemType.socket){
-				if(newItem.socketType == eSocketType.regular){
+				if(newItem.socketType == eSocketType.gem){
 					AddGem(newItem);
 				} else if(newItem.socketType == eSocketType.rune){
 					AddRune(newItem);
@@ -1014,7 +1014,7 @@ public class GUI_crafting : MonoBehaviour {
 										rectBag[b].y,
 										boxSide,
 										boxSide*2
-									));		
+									), false);		
 								}
 								if(craftedItem.compareItems){
 									if(bag[b] == ingredientToCraft.ItemA){
@@ -1043,7 +1043,7 @@ public class GUI_crafting : MonoBehaviour {
 						}
 						GUI.DrawTexture( rectBag[b] , bag[b].icon);
 						if(bag[b].socketCount > 0){
-							inventoryControl.DrawSockets(bag[b],false, rectBag[b]);		
+							inventoryControl.DrawSockets(bag[b],false, rectBag[b], false);		
 						}
 						if(craftedItem.compareItems){
 							if(bag[b] == ingredientToCraft.ItemA){

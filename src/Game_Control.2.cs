@@ -1,4 +1,3 @@
-using Methods.Text;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -263,7 +262,7 @@ public partial class Game_Control : MonoBehaviour
                             // The fallback searches near the blocked point; the 5 passed in is the
                             // search argument of GetEmptyTile. If the result is still invalid, the
                             // tick ends and this entry stays queued.
-                            spawnPos = new Vector2Int(remote.dungeonControl.GetEmptyTile(spawnPos, 5));
+                            spawnPos = remote.dungeonControl.GetEmptyTile(spawnPos, 5);
                             if (!remote.dungeonControl.TileIsValidSpawn(spawnPos))
                             {
                                 break;

@@ -398,7 +398,7 @@ public partial class Game_Control : MonoBehaviour {
 								GUI.color = Color.white;
 								// Dying in the first stage on Penance offers no revive; the button
 								// ends the game instead.
-								if(arcade.stageIndex == 0 && arcade.difficulty == eGameDifficulty.Penance){				//	do not revive : give up !
+								if(arcade.stageIndex == 0 && arcade.difficulty == eGameDifficulty.Atrium){				//	do not revive : give up !
 									if(GUI.Button(message.rectButtonCenter, message.texBtContinue, "button")){ //----- left button (return to hub)--------
 										message.showGUI = false;
 										message.requestActive = false;
@@ -583,7 +583,7 @@ public partial class Game_Control : MonoBehaviour {
 									arcade.stageIndex = 0;
 
 									switch(arcade.difficulty) {
-									case eGameDifficulty.Penance:
+									case eGameDifficulty.Atrium:
 										arcade.difficulty = eGameDifficulty.Purgatory;
 										break;
 									case eGameDifficulty.Purgatory:

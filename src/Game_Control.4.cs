@@ -509,7 +509,7 @@ public partial class Game_Control : MonoBehaviour
 		case eAudioMixerType.Ambient:
 			newAudioSource.outputAudioMixerGroup = mixerAmbient;
 			break;
-		case eAudioMixerType.Interface:
+		case eAudioMixerType.UI:
 			newAudioSource.outputAudioMixerGroup = mixerUI;
 			break;
 		case eAudioMixerType.Music:

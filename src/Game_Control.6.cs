@@ -526,7 +526,7 @@ private void ManageLevelLoadingEvent()
 
             arenaControl.controlStage = eArenaControlStage.start;
           }
-          else if(gameSettings.arcadeMode == eArcadeMode.normal)
+          else if(gameSettings.arcadeMode == eArcadeMode.rush)
           {
             if(dungeon.type == eLevelType.dungeon || dungeon.type == eLevelType.hell)
             {
@@ -579,7 +579,7 @@ private void ManageLevelLoadingEvent()
                   InitOnScreenMessage(eMessageType.center, s, eMessagePos.down, 8,0,0);
                 }
                 else
-                if(arcade.difficulty == eGameDifficulty.Hell)
+                if(arcade.difficulty == eGameDifficulty.Atrium)
                 {
                   gameSettings.difficultyLimit = eGameDifficulty.Purgatory;
                   s.Add(keyword.msg_masteredDiff01 + " " + keyword.enumDifficulty[1]);

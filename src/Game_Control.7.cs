@@ -366,25 +366,25 @@ using Random = UnityEngine.Random;
 					int chanceToBlock = int.Parse(commandline);
 					// Each of these speed and chance commands writes an absolute percentage into
 					// the player component and then recomputes stats so it takes effect.
-					remote.playerControl.setComp(remote.playerControl.component, eCompType.blockChance, chanceToBlock);
+					remote.playerControl.setComp(remote.playerControl.component, eCompType.blockChance, chanceToBlock, 0);
 					remote.playerControl.UpdateStats();
 					break;
 				case "attackspeed":
 				case "ias":
 					int attackSpeed = int.Parse(commandline);
-					remote.playerControl.setComp(remote.playerControl.component, eCompType.aSpeedTotal, attackSpeed);
+					remote.playerControl.setComp(remote.playerControl.component, eCompType.aSpeedTotal, attackSpeed, 0);
 					remote.playerControl.UpdateStats();
 					break;
 				case "walkspeed":
 				case "ws":
 					int walkSpeed = int.Parse(commandline);
-					remote.playerControl.setComp(remote.playerControl.component, eCompType.walkSpeed, walkSpeed);
+					remote.playerControl.setComp(remote.playerControl.component, eCompType.walkSpeed, walkSpeed, 0);
 					remote.playerControl.UpdateStats();
 					break;
 				case "magicfind":
 				case "mf":
 					int magicFind = int.Parse(commandline);
-					remote.playerControl.setComp(remote.playerControl.component, eCompType.findMagic, magicFind);
+					remote.playerControl.setComp(remote.playerControl.component, eCompType.findMagic, magicFind, 0);
 					remote.playerControl.UpdateStats();
 					break;
 				case "dropall":

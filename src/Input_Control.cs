@@ -113,7 +113,7 @@ public class Input_Control : MonoBehaviour
             case KeyCode.Escape:
                 if (!joystickColPressed)
                 {
-                    gameControl.setGUI(eGuiMode.options);
+                    gameControl.setGUI(eGuiMode.options, true);
                 }
                 break;
             case KeyCode.Space:
@@ -135,7 +135,7 @@ public class Input_Control : MonoBehaviour
                 skillButtonControl.InitSkillStart(4);
                 break;
             case KeyCode.F9:
-                gameControl.setGUI(eGuiMode.cheat);
+                gameControl.setGUI(eGuiMode.cheat, true);
                 break;
         }
     }
@@ -509,7 +509,7 @@ public class Input_Control : MonoBehaviour
                                         if (!joystickColPressed)
                                         {
                                             skillTreeControl.waitMouseUp = true;
-                                            gameControl.setGUI(eGuiMode.skills);
+                                            gameControl.setGUI(eGuiMode.skills, true);
                                             gameControl.goSkillButton.SetActive(false);
                                         }
                                         break;
@@ -519,9 +519,9 @@ public class Input_Control : MonoBehaviour
                                             // The stats mode is set first and the inventory mode
                                             // right after it. inventoryControl.waitMouseUp stops
                                             // the opening press from acting inside the inventory.
-                                            gameControl.setGUI(eGuiMode.stats);
+                                            gameControl.setGUI(eGuiMode.stats, true);
                                             inventoryControl.waitMouseUp = true;
-                                            gameControl.setGUI(eGuiMode.inventory);
+                                            gameControl.setGUI(eGuiMode.inventory, true);
 
                                             gameControl.goStatsButton.SetActive(false);
                                         }
@@ -556,7 +556,7 @@ public class Input_Control : MonoBehaviour
                                     case "MenuButton":
                                         if (!joystickColPressed)
                                         {
-                                            gameControl.setGUI(eGuiMode.options);
+                                            gameControl.setGUI(eGuiMode.options, true);
                                         }
                                         break;
                                     // The flask and the numbered skill buttons still respond while

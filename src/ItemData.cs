@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 
@@ -18,23 +19,23 @@ public class ItemData
 
     public bool identified;
     public float durability;
-    public int maxDurability;
+    public float maxDurability;
     public int qLvl;
-    public int type;
-    public int quality;
+    public eItemType type;
+    public eItemQuality quality;
 
     public int reqStrength;
     public int reqDexterity;
     public int reqVitality;
     public int reqLevel;
 
-    public int defense;
+    public float defense;
     public int blockChance;
     public float blockRate;
 
     public float damMin;
     public float damMax;
-    public int wType;
+    public eWeaponType wType;
     public bool twoHand;
     public float attSpeed;
     public float attackRange;
@@ -52,8 +53,8 @@ public class ItemData
     public string setDataPath;
     public string setItemId;
 
-    public ItemComponent[] component;
-    public PropertyClassNew[] property;
+    public List<ItemComponent> component;
+    public List<PropertyClassNew> property;
 
     
 }

@@ -1996,7 +1996,7 @@ private static readonly string[] eSocketItemTypeNames = Enum.GetNames(typeof(eSo
             for (int i = 0; i < newItem.property.Count; i++)
             {
                 
-                if (newItem.property[i].execMode == eExecMode.onItem && newItem.property[i].powerUpEffect == ePowerUpEffect.None)
+                if (newItem.property[i].execMode == eExecMode.onItem && newItem.property[i].powerUpEffect == ePowerUp.none)
                 {
                     if (newItem.property[i].modType == ePropModType.assign)
                     {
@@ -2315,7 +2315,7 @@ private static readonly string[] eSocketItemTypeNames = Enum.GetNames(typeof(eSo
         {
             newItem.propertyFromSocket.Add(new PropertyClassNew(item));
             var index = newItem.propertyFromSocket.Count -1;
-            if (newItem.propertyFromSocket[index].execMode == eExecMode.onItem && newItem.propertyFromSocket[index].powerUpEffect == ePowerUpEffect.None)
+            if (newItem.propertyFromSocket[index].execMode == eExecMode.onItem && newItem.propertyFromSocket[index].powerUpEffect == ePowerUp.none)
             {
                 switch (newItem.propertyFromSocket[index].modType)
                 {
@@ -2390,7 +2390,7 @@ private static readonly string[] eSocketItemTypeNames = Enum.GetNames(typeof(eSo
         {
             foreach (var item in newItem.propertyFromSocket)
             {
-                if (item.execMode == eExecMode.onItem && item.powerUpEffect == ePowerUpEffect.None)
+                if (item.execMode == eExecMode.onItem && item.powerUpEffect == ePowerUp.none)
                 {
                     switch (item.modType)
                     {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using LevelEditor;
+using static LevelEditor;
 
 /// <summary>
 /// Layout template on a grid of size.x by size.y, holding marked positions by role.

@@ -31,6 +31,8 @@ public class LoadLevelClass
     public int enemyCount;
     public int enemyIndex;
     public float progress;
+    // loading bar drawn by the loading screen; Game_Control.asyncLoad sets its size
+    public Rect bar;
 
     public float respawnStartTime;
 

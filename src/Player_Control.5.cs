@@ -640,7 +640,7 @@ public partial class Player_Control : MonoBehaviour
                 {
                     if (newUserAttack.chargeAttackBooster)
                     {
-                        remote.gameControl.PushSkillBoost();
+                        remote.gameControl.PushSkillBoost(enemyToAttack.quality);
                     }
                     if (newUserAttack.getDamage > 0f)
                     {

@@ -267,7 +267,7 @@ public partial class Player_Control : MonoBehaviour
             foreach (PropertyClassNew pp in removedItem.property)
             {
                 //check if its a power up
-                if (pp.powerUpEffect != ePowerupEffect.none)
+                if (pp.powerUpEffect != ePowerUp.none)
                 {
                     //is on hit effect??
                     if (pp.chanceOnHit > 0)
@@ -284,7 +284,7 @@ public partial class Player_Control : MonoBehaviour
                 }
 
                 //its not a power up but a stat modifier or skill modifier
-                else if (pp.execMode == ePropTime.onEquip)
+                else if (pp.execMode == eExecMode.none)
                 {
                     //direct change
                     if (pp.modType == ePropModType.modifier)
@@ -454,7 +454,7 @@ public partial class Player_Control : MonoBehaviour
             foreach (PropertyClassNew pp in removedItem.propertyFromSocket)
             {
                 //check if its a power up
-                if (pp.powerUpEffect != ePowerupEffect.none)
+                if (pp.powerUpEffect != ePowerUp.none)
                 {
                     //is on hit effect??
                     if (pp.chanceOnHit > 0)
@@ -471,7 +471,7 @@ public partial class Player_Control : MonoBehaviour
                 }
 
                 //its not a power up but a stat modifier or skill modifier
-                else if (pp.execMode == ePropTime.onEquip)
+                else if (pp.execMode == eExecMode.none)
                 {
                     //direct change
                     if (pp.modType == ePropModType.modifier)

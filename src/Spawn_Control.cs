@@ -209,7 +209,7 @@ public class Spawn_Control : MonoBehaviour
 
                         // In arcade modes the evicted enemy stays ready to fight, even though it
                         // leaves the lists.
-                        if (gameControl.gameSettings.arcadeMode == eArcadeMode.off) {
+                        if (gameControl.gameSettings.arcadeMode == eArcadeMode.rush) {
                             enemyLastStanding.GetReadyToFight(false);
                         }
 
@@ -267,7 +267,7 @@ public class Spawn_Control : MonoBehaviour
                 case eEnemyList.inFight:
                     return;
                 default:
-                    if (gameControl.gameSettings.arcadeMode == eArcadeMode.off) {
+                    if (gameControl.gameSettings.arcadeMode == eArcadeMode.rush) {
                         enemies[(int)eEnemyList.visible].Remove(enemy);
                         enemy.GetReadyToFight(false);
                     }
@@ -521,7 +521,7 @@ public class Spawn_Control : MonoBehaviour
             enemy.entityID = spawnData.entityID;
 
             // let dungeon know stats
-            if (gameControl.gameSettings.arcadeMode == eArcadeMode.off) {
+            if (gameControl.gameSettings.arcadeMode == eArcadeMode.rush) {
                 // Only normal mode counts the enemy toward stage clearance. The arena instead
                 // raises the wave size and the number of enemies left to kill.
                 gameControl.stats[gameControl.arcade.stageIndex].totalEnemies[(int)enemy.quality]++;
@@ -660,7 +660,7 @@ public class Spawn_Control : MonoBehaviour
             return enemy;
 
         // boss Prefix
-        if (enemy.monClass.auraType == eAuraType.off && (enemy.quality == eEnemyQualityType.super || enemy.quality == eEnemyQualityType.unique)) {
+        if (enemy.monClass.auraType == eAuraType.none && (enemy.quality == eEnemyQualityType.super || enemy.quality == eEnemyQualityType.unique)) {
             return enemy;
         }
 
@@ -674,13 +674,13 @@ public class Spawn_Control : MonoBehaviour
         // the arena. Earlier stages keep only what the class defines.
         if (gameControl.arcade.stageIndex > 1 || gameControl.gameSettings.arcadeMode == eArcadeMode.arena) {
             // select a special Aura if not set by MonsterClass
-            if (enemy.monClass.auraType == eAuraType.off) {
+            if (enemy.monClass.auraType == eAuraType.none) {
                 // An aura already set on the enemy, for example from spawn data, is written into
                 // the class when the class defines none.
                 enemy.monClass.auraType = enemy.auraType;
             }
 
-            if (enemy.monClass.auraType == eAuraType.off) {
+            if (enemy.monClass.auraType == eAuraType.none) {
                 if (UnityEngine.Random.value < enemy.monClass.auraChance) {
                     if (enemy.monClass.noDamageAura) {
                         // The upper bound is exclusive, so 0 to 3 are picked normally. Thorns,
@@ -713,7 +713,7 @@ public class Spawn_Control : MonoBehaviour
                         // to the number of names minus 1.
                         enemy.monClass.auraType = (eAuraType)UnityEngine.Random.Range(1, eAuraTypeNames.Length);
                         // dirty, but thorns are only available brutal
-                        if (enemy.monClass.auraType == eAuraType.thorns && gameControl.gameSettings.arcadeMode == eArcadeMode.off) {
+                        if (enemy.monClass.auraType == eAuraType.thorns && gameControl.gameSettings.arcadeMode == eArcadeMode.rush) {
                             // In normal mode, thorns outside Inferno hell become ice, so thorns
                             // only appear there.
                             if (gameControl.arcade.difficulty != eGameDifficulty.Inferno || gameControl.dungeon.type != eLevelType.hell) {
@@ -814,7 +814,7 @@ public class Spawn_Control : MonoBehaviour
 
         // re-apply eventually adjusted values - only works for special created Monsters!
         enemy.auraType = enemy.monClass.auraType;
-        if (enemy.monClass.auraType != eAuraType.off) {
+        if (enemy.monClass.auraType != eAuraType.none) {
             enemy.InitAura(enemy.monClass.auraType, newAuraValue, newAuraRange);
         }
         
@@ -822,7 +822,7 @@ public class Spawn_Control : MonoBehaviour
         // General Spawn changes
         if (enemy.quality == eEnemyQualityType.champion || enemy.quality == eEnemyQualityType.rare) {
             string prefixCreature = string.Empty;
-            if(enemy.monClass.auraType != eAuraType.off) {
+            if(enemy.monClass.auraType != eAuraType.none) {
                 // The aura's value is used as an index into the prefix table, so the table needs
                 // an entry for every aura.
                 int nameIndex = Random.Range(0, enemyAuraPrefix.monSpecialStats[(int)enemy.monClass.auraType].nameID.Length);
@@ -861,7 +861,7 @@ public class Spawn_Control : MonoBehaviour
     /// </summary>
     public void EnemyDied(Enemy_Control enemy) {
         
-        if (gameControl.gameSettings.arcadeMode == eArcadeMode.off) {
+        if (gameControl.gameSettings.arcadeMode == eArcadeMode.rush) {
 
             // clear Level if Unique in circle is dead
             if (enemy.quality == eEnemyQualityType.unique) {

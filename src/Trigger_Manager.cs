@@ -749,7 +749,7 @@ public class Trigger_Manager : MonoBehaviour
         switch (trigger.type)
         {
             case eTriggerType.shrine:
-                if (gameControl.gameSettings.arcadeMode == eArcadeMode.normal)
+                if (gameControl.gameSettings.arcadeMode == eArcadeMode.rush)
                 {
                     SwitchTriggerComponent(eTriggerFunction.getTriggered, trigger);
                     trigger.activated = true;

@@ -981,7 +981,7 @@ public class item_info : MonoBehaviour {
 								string tmpStr = string.Empty;
 								for(int j = 0;j < equipedItems;j++)
 								{
-									if(tmpData.set.bonusProp[j].property.powerUpEffect != ePowerUpEffect.none)
+									if(tmpData.set.bonusProp[j].property.powerUpEffect != ePowerUp.none)
 									{
 										CreatePropertyReactText(i,tmpData.set.bonusProp[j].property,true);
 									}
@@ -1018,7 +1018,7 @@ public class item_info : MonoBehaviour {
 								// as the full-set bonus.
 								if(equipedItems == tmpData.set.items.Count)
 								{
-									if(tmpData.set.bonusProp[tmpData.set.bonusProp.Count-1].property.powerUpEffect != ePowerUpEffect.none)
+									if(tmpData.set.bonusProp[tmpData.set.bonusProp.Count-1].property.powerUpEffect != ePowerUp.none)
 									{
 										CreatePropertyReactText(i,tmpData.set.bonusProp[tmpData.set.bonusProp.Count-1].property);
 									}
@@ -1136,7 +1136,7 @@ public class item_info : MonoBehaviour {
 
 				foreach(PropertyClassNew Prop in property)
 				{
-					if(Prop.powerUpEffect != ePowerUpEffect.none)
+					if(Prop.powerUpEffect != ePowerUp.none)
 					{
 						CreatePropertyReactText(itemIndex,Prop);
 					}

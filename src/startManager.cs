@@ -1141,7 +1141,7 @@ public class startManager : MonoBehaviour {
                 GUI.color = Color.white;
                 if (guiButtonsActive && GUI.Button(new Rect(1f * boxSide, 0f, 2f * boxSide, boxSide), texBtShop, "button")) {
                     PlaySfx("click");
-                    shopControl.InitShop(eShopFrom.startMenue);
+                    shopControl.InitShop(eShopFrom.startMenue, 0f);
                 }
                 if (shopControl.GetSoulpoints(false) > 0) {
                     GUI.color = colorFinished;
@@ -1705,9 +1705,9 @@ public class startManager : MonoBehaviour {
         gsLocal.audioVolume[(int)eAudioMixerType.Ambient] = 0.61f;
         gsLocal.audioVolumeSave[(int)eAudioMixerType.Ambient] = 0f;
         gsLocal.audioMute[(int)eAudioMixerType.Ambient] = false;
-        gsLocal.audioVolume[(int)eAudioMixerType.Effect] = 0.67f;
-        gsLocal.audioVolumeSave[(int)eAudioMixerType.Effect] = 0f;
-        gsLocal.audioMute[(int)eAudioMixerType.Effect] = false;
+        gsLocal.audioVolume[(int)eAudioMixerType.Action] = 0.67f;
+        gsLocal.audioVolumeSave[(int)eAudioMixerType.Action] = 0f;
+        gsLocal.audioMute[(int)eAudioMixerType.Action] = false;
 
         // COMBAT
         // minimap - map visual help for mapping your way through dungeons by displaying it in the passing dock
