@@ -4,6 +4,7 @@ using UnityEngine;
 /// <summary>
 /// Socket gem or rune stored in an item; it holds only type data, no properties.
 /// </summary>
+[System.Serializable]
 public class InsertedSocketItem
 {
     public eSocketType type;

@@ -1746,8 +1746,8 @@ private static readonly string[] eSocketItemTypeNames = Enum.GetNames(typeof(eSo
                             // both sit at the same point of their ranges.
                             newItem.property.Add(new PropertyClassNew
                             {
-                                value = (int)(currAffix[j].min[0] + (currAffix[j].max[0] - currAffix[j].min[0]) * propFactor),
-                                value2 = (int)(currAffix[j].secMin[0] + (currAffix[j].secMax[0] - currAffix[j].secMin[0]) * propFactor),
+                                value = (int)(currAffix[j].min[k] + (currAffix[j].max[k] - currAffix[j].min[k]) * propFactor),
+                                value2 = (int)(currAffix[j].secMin[k] + (currAffix[j].secMax[k] - currAffix[j].secMin[k]) * propFactor),
                                 chanceOnHit = currAffix[j].prop[k].chanceOnHit,
                                 chanceOnStrike = currAffix[j].prop[k].chanceOnStrike,
                                 powerUpEffect = currAffix[j].prop[k].powerUpEffect,

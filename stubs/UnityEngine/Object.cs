@@ -186,7 +186,7 @@ namespace UnityEngine
 
         internal static ScriptableObject CreateInstance(Type type)
         {
-            return (ScriptableObject)Activator.CreateInstance(type);
+            return (ScriptableObject)Serialized.Fill(Activator.CreateInstance(type), 0);
         }
     }
 
@@ -256,7 +256,7 @@ namespace UnityEngine
 
         internal Component AddComponent(Type type)
         {
-            Component c = (Component)Activator.CreateInstance(type);
+            Component c = (Component)Serialized.Fill(Activator.CreateInstance(type), 0);
             c.owner = this;
             components.Add(c);
             MonoBehaviour mb = c as MonoBehaviour;
@@ -550,6 +550,29 @@ namespace UnityEngine
         public WaitForSeconds(float seconds)
         {
             this.seconds = seconds;
+        }
+    }
+
+    // Unity's serializer never leaves a serialized field of a script null: strings are empty,
+    // arrays and lists are empty, serializable classes are made (not nested containers, which it
+    // doesn't serialize). Scripts and assets rely on it.
+    static class Serialized
+    {
+        internal static object Fill(object o, int depth)
+        {
+            foreach (System.Reflection.FieldInfo f in o.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public))
+            {
+                if (f.IsNotSerialized || f.IsInitOnly || f.GetValue(o) != null) continue;
+                Type t = f.FieldType;
+                Type item = t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
+                if (item != null && (item.IsArray || (item.IsGenericType && item.GetGenericTypeDefinition() == typeof(List<>)) || (t.IsArray && t.GetArrayRank() > 1))) continue;
+                if (t == typeof(string)) f.SetValue(o, "");
+                else if (t.IsArray) f.SetValue(o, Array.CreateInstance(t.GetElementType(), 0));
+                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(o, Activator.CreateInstance(t));
+                else if (depth < 7 && t.IsClass && !t.IsAbstract && t.IsSerializable && !typeof(Object).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null)
+                    f.SetValue(o, Fill(Activator.CreateInstance(t), depth + 1));
+            }
+            return o;
         }
     }
 }
