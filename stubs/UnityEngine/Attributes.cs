@@ -1,23 +1,20 @@
-// Stand-in for the Unity engine: the inspector attributes that src/ puts on its fields. They
-// only label fields in Unity's editor, so here they carry their text and do nothing.
+// Stand-in for the Unity engine: the inspector attributes that src/ puts on its fields. They only
+// label fields in Unity's editor, so here they do nothing.
 using System;
 
 namespace UnityEngine
 {
+    // DungeonTierEditor puts two headers on one field.
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public class HeaderAttribute : Attribute
     {
-        public readonly string header;
-
-        public HeaderAttribute(string header) { this.header = header; }
+        public HeaderAttribute(string header) { }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
     public class TooltipAttribute : Attribute
     {
-        public readonly string tooltip;
-
-        public TooltipAttribute(string tooltip) { this.tooltip = tooltip; }
+        public TooltipAttribute(string tooltip) { }
     }
 
     [AttributeUsage(AttributeTargets.Field)]

@@ -36,15 +36,11 @@ namespace UnityEngine
         Chinese
     }
 
-    // src/ tests for Repaint (and its old spelling repaint, the same value); MouseDown, MouseUp
-    // and KeyDown are the events that the stand-in's input passes to OnGUI.
+    // Repaint and its old spelling repaint are one value.
     public enum EventType
     {
         Repaint,
-        repaint = Repaint,
-        MouseDown,
-        MouseUp,
-        KeyDown
+        repaint = Repaint
     }
 
     // What Application.logMessageReceived reports for Debug.Log, LogWarning, LogError and for an

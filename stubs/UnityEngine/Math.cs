@@ -343,7 +343,7 @@ namespace UnityEngine
         public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
         public static Color black { get { return new Color(0f, 0f, 0f, 1f); } }
         public static Color red { get { return new Color(1f, 0f, 0f, 1f); } }
-        public static Color yellow { get { return new Color(1f, 0.92156863f, 0.015686275f, 1f); } }
+        public static Color yellow { get { return new Color(1f, 1f, 0f, 1f); } }
         public static Color cyan { get { return new Color(0f, 1f, 1f, 1f); } }
         public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
         public static Color grey { get { return gray; } }
@@ -359,10 +359,10 @@ namespace UnityEngine
 
     public struct Color32
     {
-        public byte r;
-        public byte g;
-        public byte b;
-        public byte a;
+        internal byte r;
+        internal byte g;
+        internal byte b;
+        internal byte a;
 
         internal Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
 
@@ -373,8 +373,7 @@ namespace UnityEngine
 
         internal Color ToColor()
         {
-            Color32 c = this;
-            return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
+            return new Color(r / 255f, g / 255f, b / 255f, a / 255f);
         }
 
         static byte ToByte(float f) { return (byte)Math.Round(Mathf.Clamp01(f) * 255f); }
@@ -403,7 +402,7 @@ namespace UnityEngine
 
     public struct LayerMask
     {
-        public int value;
+        int value;
 
         // The layers named in src/: 8 floor (the tile map and height casts hit 1 << 8), 9 walls
         // (the full colliders that block sight, throws and chain jumps), 14 obstacles, 16 the

@@ -146,7 +146,7 @@ namespace UnityEngine
             float x = (position.x / Screen.width * 2f - 1f) * tan * Aspect;
             float y = (position.y / Screen.height * 2f - 1f) * tan;
             Quaternion q = transform.rotation;
-            return new Ray(transform.position, q * new Vector3(x, y, 1f));
+            return new Ray(q * new Vector3(x, y, 1f));
         }
 
         float Aspect { get { return Screen.height > 0 ? (float)Screen.width / Screen.height : 1f; } }

@@ -34,10 +34,9 @@ namespace UnityEngine
 
     public struct Ray
     {
-        public Vector3 origin;
         public Vector3 direction;
 
-        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
+        internal Ray(Vector3 direction) { this.direction = direction.normalized; }
     }
 
     public struct RaycastHit
