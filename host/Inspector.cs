@@ -27,15 +27,29 @@ static class Inspector
         return a;
     }
 
-    // The objects made for the scene being built.
-    static List<GameObject> made = new List<GameObject>();
+    // The components added to the scene being built.
+    static List<Component> added = new List<Component>();
 
-    /// <summary>A new GameObject named `name` under `parent` (or at the root).</summary>
+    /// <summary>AddComponent, noting the component for FillScene.</summary>
+    public static T Add<T>(GameObject go) where T : Component
+    {
+        T c = go.AddComponent<T>();
+        added.Add(c);
+        return c;
+    }
+
+    /// <summary>A new GameObject named `name` under `parent` (or at the root), placed as a scene
+    /// holds it: at its parent's origin, turned with it (setting transform.parent keeps the world
+    /// pose, so the local one is set after).</summary>
     public static GameObject Make(string name, Transform parent = null)
     {
         GameObject go = new GameObject(name);
-        if (parent != null) go.transform.parent = parent;
-        made.Add(go);
+        if (parent != null)
+        {
+            go.transform.parent = parent;
+            go.transform.localPosition = Vector3.zero;
+            go.transform.rotation = parent.rotation;
+        }
         return go;
     }
 
@@ -43,17 +57,9 @@ static class Inspector
     public static GameObject Mesh(string name, Transform parent = null)
     {
         GameObject go = Make(name, parent);
-        go.AddComponent<MeshFilter>();
-        go.AddComponent<MeshRenderer>();
+        Add<MeshFilter>(go);
+        Add<MeshRenderer>(go);
         return go;
-    }
-
-    /// <summary>n blank mesh objects named name0 .. name(n-1) under `parent`.</summary>
-    public static GameObject[] Meshes(string name, int n, Transform parent)
-    {
-        GameObject[] a = new GameObject[n];
-        for (int i = 0; i < n; i++) a[i] = Mesh(name + i, parent);
-        return a;
     }
 
     // ---------------- prefabs ----------------
@@ -76,10 +82,9 @@ static class Inspector
     /// serialization would: call at the end of a builder.</summary>
     public static void FillScene()
     {
-        foreach (GameObject go in made)
-            foreach (MonoBehaviour c in go.GetComponents<MonoBehaviour>())
-                if (c.GetType().Assembly != typeof(GameObject).Assembly) Fill(c, "");
-        made.Clear();
+        foreach (Component c in added)
+            if (c.GetType().Assembly != typeof(GameObject).Assembly) Fill(c, "");
+        added.Clear();
         holder = null;
     }
 
@@ -147,7 +152,7 @@ static class Inspector
     // A [Serializable] class or struct of the game (not abstract, not generic).
     static bool Custom(Type t)
     {
-        return t.Assembly != typeof(GameObject).Assembly && !t.IsPrimitive && !t.IsEnum && !t.IsAbstract && !t.IsGenericType
+        return t.Assembly == typeof(Game_Control).Assembly && !t.IsEnum && !t.IsAbstract && !t.IsGenericType
             && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(UnityEngine.Object).IsAssignableFrom(t)
             && (t.IsValueType || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null);
     }

@@ -211,7 +211,8 @@ namespace UnityEngine
             }
             if (e != null && e.type == KeyDown && hasFocus && Input.typed != null)
             {
-                text = (text ?? "") + Input.typed;
+                foreach (char ch in Input.typed)
+                    text = ch == '\b' ? (string.IsNullOrEmpty(text) ? "" : text.Substring(0, text.Length - 1)) : (text ?? "") + ch;
                 if (maxLength > 0 && text.Length > maxLength) text = text.Substring(0, maxLength);
             }
             Record(kind, r, text);

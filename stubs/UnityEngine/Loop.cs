@@ -472,7 +472,7 @@ namespace UnityEngine
         }
 
         // ---------------- the frame ----------------
-        /// <summary>Runs one frame: input of this frame, Time, Start (once), Update, coroutines,
+        /// <summary>Runs one frame: input of this frame, Time, Start (once), Update, coroutines, LateUpdate,
         /// Destroy, OnGUI (an input pass if there was a click, key or text, then the repaint pass
         /// that is recorded) and a pending scene switch.</summary>
         public static void Frame()
@@ -503,6 +503,9 @@ namespace UnityEngine
             foreach (MonoBehaviour b in all)
                 foreach (Coroutine c in b.coroutines.ToArray())
                     if (!b.destroyed) Step(b, c);
+
+            foreach (MonoBehaviour b in all)
+                if (b.started && !b.destroyed && b.enabled && b.owner.activeInHierarchy) Call(b, "LateUpdate");
 
             RunDestroyQueue();
             RunLoads();
