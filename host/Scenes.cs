@@ -6,7 +6,7 @@ using System;
 using UnityEngine;
 using UnityEngine.Audio;
 
-static class Scenes
+public static class Scenes
 {
     // The data assets that the scenes reference in the inspector (Resources/<path>.json).
     public const string BasePlayerStatsPath = "Data/BasePlayerStats";
