@@ -208,7 +208,7 @@ public static class Scenes
         s.posArcadePortraitName = R(3.5f, 4.6f, 0f, 0f);
         s.posArcadePortraitLvl = R(3.5f, 5f, 0f, 0f);
         s.posArcadePortraitText = R(3.5f, 2.3f, 0f, 0f);
-        s.posArcadePortraitDelete = R(1.3f, 0.5f, 1f, 1f);
+        s.posArcadePortraitDelete = R(1.3f, 1f, 1f, 1f);
         s.fontsizePortraitText = 0.35f;
         s.fontsizePortraitLvl = 0.25f;
         s.fontsizePortraitInfo = 0.3f;

@@ -14,6 +14,9 @@ static class Play
 {
     public static string Begin()
     {
+        // The language table is static in Localization and a second LoadLanguage in one process
+        // throws on the first repeated key, so it starts empty as in a new process.
+        ((System.Collections.IDictionary)typeof(Localization).GetField("sTranslations", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
         StandIn.Reset();
         string folder = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(folder);
