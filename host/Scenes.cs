@@ -422,16 +422,7 @@ public static class Scenes
         {
             dungeon.setPrefabs[set].prefabShrine = new GameObject[Count<eShrineType>()];
             for (int i = 0; i < Count<eShrineType>(); i++)
-            {
-                GameObject shrine = Inspector.Prefab("shrine_" + (eShrineType)i);
-                TriggerClass trigger = Inspector.Add<TriggerClass>(shrine);
-                trigger.type = eTriggerType.shrine;
-                trigger.shrineType = (eShrineType)i;
-                trigger.nameID = "shrine." + (eShrineType)i;
-                Inspector.Add<BoxCollider>(shrine);
-                shrine.layer = 15;
-                dungeon.setPrefabs[set].prefabShrine[i] = shrine;
-            }
+                dungeon.setPrefabs[set].prefabShrine[i] = Resources.Load<GameObject>("models/trigger/shrine/shrine_" + (eShrineType)i);
         }
 
         Spawn_Control spawn = Inspector.Add<Spawn_Control>(Inspector.Make("SpawnControl", managers.transform));

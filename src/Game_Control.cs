@@ -551,6 +551,8 @@ public partial class Game_Control : MonoBehaviour {
 			stats[0].totalEnemies = new int[eEnemyQualityTypeNames.Length];
 			InitLoadDungeon(eLevelType.arena);
 		}
+		// The quests that continue no other quest open once their levels exist; follow-ups open from ExecQuest.
+		foreach (QuestEditor quest in Resources.LoadAll<QuestEditor>("Game/Quests")) if (string.IsNullOrEmpty(quest.rootQuestID)) remote.questControl.CreateQuest(quest);
 
 		remote.inputControl.Initialize();
 		remote.lootControl.Initialize();
