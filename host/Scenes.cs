@@ -396,6 +396,9 @@ public static class Scenes
         // the minimap, top right
         GameObject minimapGO = HudMesh("Minimap", rightHUD, 0.75f, 0.3f);
         MinimapControl minimap = Inspector.Add<MinimapControl>(minimapGO);
+        // the fog of war is cleared with this stamp: white where the player's sight reaches
+        minimap.FoWShape = Inspector.Texture("FoWShape");
+        minimap.FoWShape.SetPixels(new Color[] { Color.white });
 
         GameObject lights = Inspector.Make("Lights");
         Light ambientLight = Inspector.Add<Light>(Inspector.Make("AmbientLight", lights.transform));
@@ -502,6 +505,11 @@ public static class Scenes
         SlotTextures(trade);
         trade.colorHeader = Color.white;
 
+        // the stash takes a press outside its window (and saves) before the inventory closes it
+        GUI_stash stash = Inspector.Add<GUI_stash>(Inspector.Make("Stash", managers.transform));
+        stash.guiSkinIblis = Skin;
+        stash.texBagNumber = Inspector.Textures("texBagNumber", 3);
+
         GUI_Inventory inventory = Inspector.Add<GUI_Inventory>(Inspector.Make("Inventory", managers.transform));
         InventoryLayout(inventory);
 
@@ -516,7 +524,7 @@ public static class Scenes
         {
             crafting.craftScale[i].quality = (eItemQuality)i;
             crafting.craftScale[i].qualityScale = 10 * (Count<eItemQuality>() - i);
-            crafting.craftScale[i].qualityTable = 15 * i;
+            crafting.craftScale[i].qualityTable = 15 * (8 - Math.Min(i, 7));   // the recipe walks down from "all": the better the quality, the higher its threshold
             crafting.craftScale[i].lvlBonus = 1;
             crafting.craftScale[i].monLvlBonus = 2;
         }
@@ -529,10 +537,6 @@ public static class Scenes
         merchant.editFontSize = 0.25f;
         merchant.fontSsizeHeader = 0.35f;
         merchant.colorHeader = Color.white;
-
-        GUI_stash stash = Inspector.Add<GUI_stash>(Inspector.Make("Stash", managers.transform));
-        stash.guiSkinIblis = Skin;
-        stash.texBagNumber = Inspector.Textures("texBagNumber", 3);
 
         GUI_Skilltree skills = Inspector.Add<GUI_Skilltree>(Inspector.Make("Skilltree", managers.transform));
         SkilltreeLayout(skills);

@@ -37,7 +37,7 @@ public class AddSocketToMagicItemRecipe : CraftingRecipe
 		r.item = ingredientToCraft.ItemA;
 		// Sockets added is the gem count capped at 4 minus current sockets; example: 3 gems on a
 		// 1-socket item adds 2.
-		r.addSockets = Mathf.Clamp(gemItems [7, 4].Count, 0, 4) - r.item.socketCount;
+		r.addSockets = Mathf.Clamp(gemItems [(int)eSocketGemType.Skull, (int)eSocketQuality.flawless].Count, 0, 4) - r.item.socketCount;
 
 		return r;
 	}

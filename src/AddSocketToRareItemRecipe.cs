@@ -7,7 +7,7 @@ public class AddSocketToRareItemRecipe : CraftingRecipe
 	//add socket to Rare Item
 	public override bool CheckRecipe (List<ItemClass> bagItems, List<ItemClass>[,] gemItems, List<ItemClass>[] runItems, IngredientToCraft ingredientToCraft)
 	{
-		// Needs two bag items and exactly three gems in slot [7, 4].
+		// Needs two bag items and exactly three gems that are flawless skulls.
 		if (bagItems.Count == 2 && ingredientToCraft.gemCount == 3 && gemItems[(int)eSocketGemType.Skull, (int)eSocketQuality.flawless].Count == 3) 
 		{
 

@@ -7,8 +7,8 @@ public class ClearSocketsFromItemRecipe : CraftingRecipe {
 	//clear sockets from sockeltable item
 	public override bool CheckRecipe (List<ItemClass> bagItems, List<ItemClass>[,] gemItems, List<ItemClass>[] runeItems, IngredientToCraft ingredientToCraft)
 	{
-		// Needs one bag item that has at least one inserted socket item, plus three gems in slot
-		// [7, 4].
+		// Needs one bag item that has at least one inserted socket item, plus three flawless
+		// skulls.
 		if (bagItems.Count == 1 && ingredientToCraft.gemCount == 3 && gemItems[(int)eSocketGemType.Skull, (int)eSocketQuality.flawless].Count == 3 && bagItems[0].insertedSocketItem.Count > 0) 
 		{
 			return true;

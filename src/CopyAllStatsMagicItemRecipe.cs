@@ -7,7 +7,7 @@ public class CopyAllStatsMagicItemRecipe : CraftingRecipe
 	//copy all stats from one magic Item to another
 	public override bool CheckRecipe (List<ItemClass> bagItems, List<ItemClass>[,] gemItems, List<ItemClass>[] runItems, IngredientToCraft ingredientToCraft)
 	{
-		// Needs three bag items, one gem in slot [7, 4] and one rune in slot 19.
+		// Needs three bag items, one flawless skull and one Tiwaz rune.
 		if (bagItems.Count == 3 && ingredientToCraft.runeCount == 1 && ingredientToCraft.gemCount == 1 && gemItems[(int)eSocketGemType.Skull, (int)eSocketQuality.flawless].Count == 1 && runItems[(int)eSocketRuneType.Tiwaz].Count == 1) 
 		{
 			bool itemA = CheckItem(bagItems, eItemQuality.magic, ref ingredientToCraft.ItemA, eCompare.from);

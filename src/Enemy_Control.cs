@@ -783,9 +783,10 @@ public class Enemy_Control : MonoBehaviour {
 	}
 	public void GetReadyToFight(bool ready = true) {
 		this.AI.readyToFight = ready;
-		// Rush and goAgressive run their own range checks, so only other states are sent to
-		// observe.
-		if (this.AI.state != eEnemyState.rush && this.AI.state != eEnemyState.goAgressive) {
+		// An enemy put to sleep goes back to observe, but rush and goAgressive run their own range
+		// checks. One made ready keeps its state: observe takes it out of the fight list, and the
+		// next frame would make it ready again.
+		if (!ready && this.AI.state != eEnemyState.rush) {
 			this.AI.state = eEnemyState.observe;
 			this.AI.doInit = true;
 		}

@@ -368,6 +368,7 @@ private void ManageLevelLoadingEvent()
             {
                 npc.Initialize();
             }
+        remote.questControl.UpdateDungeonLinkedQuests(dungeon);
 
         LevelLoadingEvent.stage  = eLoadLevelStage.init_sound;
         LevelLoadingEvent.progress = 0.99f;

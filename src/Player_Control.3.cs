@@ -18,8 +18,8 @@ public partial class Player_Control : MonoBehaviour  {
 
 
 
-		// check for Gui Store open
-		if (remote.gameControl.guiInfo[(int)eGuiMode.merchant].on && AI.targetNPC.npcFunction == eNPCFunction.merchant) {
+		// open the store or the crafter unless a store is open already
+		if (!remote.gameControl.guiInfo[(int)eGuiMode.merchant].on && AI.targetNPC.npcFunction == eNPCFunction.merchant) {
 			AI.targetNPC.animator.SetTrigger("idle");
 			AI.targetNPC.AI.state = eNPCState.talkWithPlayer;
 			AI.targetNPC.AI.idleStart = Time.time;
@@ -27,7 +27,7 @@ public partial class Player_Control : MonoBehaviour  {
 			remote.merchantControl.waitMouseUp = true;
 
 			remote.gameControl.setGUI(eGuiMode.merchant, true);
-		} else if (remote.gameControl.guiInfo[(int)eGuiMode.merchant].on && AI.targetNPC.npcFunction == eNPCFunction.crafter) {
+		} else if (!remote.gameControl.guiInfo[(int)eGuiMode.merchant].on && AI.targetNPC.npcFunction == eNPCFunction.crafter) {
 			remote.gameControl.setGUI(eGuiMode.crafting, true);
 			remote.gameControl.setGUI(eGuiMode.inventory, true);
 		}

@@ -752,6 +752,7 @@ namespace UnityEngine
             Input.Reset();
             GUI.Reset();
             Resources.Clear();
+            Random.Reset();
         }
     }
 

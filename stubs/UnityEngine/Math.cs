@@ -382,7 +382,10 @@ namespace UnityEngine
     // One generator for the whole run, started from a fixed seed, so a run repeats exactly.
     public static class Random
     {
-        static readonly System.Random generator = new System.Random(12345);
+        static System.Random generator = new System.Random(12345);
+
+        // Starts the sequence again, as a new run does.
+        internal static void Reset() { generator = new System.Random(12345); }
 
         // A number from 0 to 1, both ends included.
         public static float value { get { return (float)(generator.Next(0, 16777217) / 16777216.0); } }
