@@ -5,8 +5,11 @@
 //   click X Y          a click at (X, Y), screen pixels from the top left
 //   click NAME         a click on the control whose text or texture name is NAME
 //   hold NAME SECONDS  press on the control NAME, keep the button down SECONDS of game time, release
+//   down X Y           press at (X, Y) and keep the button down (wait and show run while it is down)
+//   up X Y             move to (X, Y) and release there (a drag: down at one point, up at another)
 //   key KEYCODE        a key press (a UnityEngine.KeyCode name: F9, Return, UpArrow, Alpha1, Space, ...)
-//   type TEXT          text typed into the focused text field
+//   type TEXT          text typed into the focused text field, one character a frame
+//   pause              the app loses focus and comes back (OnApplicationPause true, a frame, false)
 //   wait FRAMES        run FRAMES frames
 //   show               print the screen: each control drawn in the last frame, its rect and text
 //   quit               close the game (OnApplicationQuit) and stop
@@ -60,6 +63,13 @@ static class Program
                     else if (!StandIn.ClickNamed(rest)) Console.WriteLine("  (no control named '" + rest + "' on the screen)");
                     RunInput();
                     break;
+                case "down":
+                case "up":
+                    if (words.Length != 2 || !Number(words[0], out x) || !Number(words[1], out y)) { Bad(n, line); break; }
+                    if (cmd == "down") StandIn.MouseDown(x, y);
+                    else { StandIn.MouseMove(x, y); StandIn.MouseUp(x, y); }
+                    RunInput();
+                    break;
                 case "hold":
                     int cut = rest.LastIndexOf(' ');
                     if (cut < 0 || !Number(rest.Substring(cut + 1), out x)) { Bad(n, line); break; }
@@ -73,13 +83,18 @@ static class Program
                     RunInput();
                     break;
                 case "type":
-                    StandIn.Type(rest.Replace("\\b", "\b"));
+                    foreach (char c in rest.Replace("\\b", "\b")) StandIn.Type(c.ToString());
                     RunInput();
                     break;
                 case "wait":
                     int frames;
                     if (!int.TryParse(rest, out frames)) { Bad(n, line); break; }
                     for (int i = 0; i < frames; i++) Frame();
+                    break;
+                case "pause":
+                    StandIn.Pause(true);
+                    Frame();
+                    StandIn.Pause(false);
                     break;
                 case "show":
                     Show();
