@@ -708,10 +708,10 @@ public class startManager : MonoBehaviour {
     }
 
     void UpdateFreeGiftDate() {
-        // An array longer than 2 is replaced and both free-gift counters reset. Otherwise each
-        // counter resets once 12 hours have passed since its last ad time.
-        if (gameSettings.showAdLastTime.Length > 2) {
-            gameSettings.showAdLastTime = new DateTime[2];
+        // An array longer than one entry per eShowAdType is replaced and both free-gift counters reset.
+        // Otherwise each counter resets once 12 hours have passed since its last ad time.
+        if (gameSettings.showAdLastTime.Length > eShowAdTypeNames.Length) {
+            gameSettings.showAdLastTime = new DateTime[eShowAdTypeNames.Length];
             gameSettings.showAdLastTime[0] = DateTime.Now;
             gameSettings.showAdLastTime[1] = DateTime.Now;
             gameSettings.freeSoulpointsIndex = 0;

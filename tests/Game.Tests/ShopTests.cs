@@ -100,6 +100,25 @@ public class ShopTests
     }
 
     [Fact]
+    public void ATakenGiftStillWaitsWhenTheMenuLoadsTheSettingsAgain()
+    {
+        OpenShopFromStartMenu(0);
+        Play.Click("texFreeSP");
+        Play.Frames(75);
+        Play.Click("texBtClose");
+
+        // back to the start menu (as the options' Exit does): LoadLocalData → UpdateFreeGiftDate
+        StandIn.LoadScene("startGame");
+        Play.Frames(300);
+        Play.Click("texBtShop");
+        Play.Frames(30);
+
+        Assert.Equal(1, FileIO.LoadGameSettings().freeSoulpointsIndex);
+        Assert.False(StartMenuTests.HasButton("texFreeSP"), StandIn.ScreenText());
+        Assert.Empty(StandIn.errors);
+    }
+
+    [Fact]
     public void FreeTreasureFromTheVideoQueuesAnItemForTheNextHub()
     {
         GUI_shop shop = OpenShopFromReward();
