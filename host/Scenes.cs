@@ -592,6 +592,16 @@ public static class Scenes
         info.colorItemQuality[(int)eItemQuality.magic] = new Color(0.3f, 0.5f, 1f);
         info.colorDamageType = DamageColors();
         info.colorText = Color.white;
+        info.colorAttribute = Color.white;
+        info.colorRequirement = Color.red;   // a requirement the player does not meet
+        info.colorReactionProp = Color.cyan;
+        info.colorSet = info.colorItemQuality[(int)eItemQuality.set];
+        info.colorSetReaction = info.colorSet;
+        info.colorSetItemEquiped = info.colorSet;
+        info.colorSetItem = Color.gray;      // a piece of the set not worn
+        // the hint for an unidentified item, below its lines (x from the window's middle)
+        info.posUnidentifiedText = new Vector2(0f, 2.2f);
+        info.posUnidentified = R(-1f, 2.5f, 2f, 2f);
         info.fontSizeText = 0.2f;
         info.fontSizeHeader = 0.3f;
         info.heightHeader = 0.5f;
