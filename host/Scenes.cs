@@ -1079,7 +1079,7 @@ public static class Scenes
         tree.posResetButton = R(6.5f, 6.8f, 2f, 1f);
         tree.posResetText = new Vector2(7.5f, 6.6f);
         tree.posInfoIconText = R(1f, 0.3f, 0f, 0f);
-        tree.posHeaderLine = R(0f, 1.1f, 14f, 0.1f);
+        tree.posHeaderLine = R(14f, 1.1f, 14f, 0.1f);   // x from the right edge
         tree.posWinSecureCheck = R(3f, 2f, 6f, 4f);
         tree.posTextSecureCheck = new Vector2(0f, 1f);
         tree.posBtContinue = new Vector2(2.5f, -1f);
@@ -1089,6 +1089,30 @@ public static class Scenes
         tree.fontSizeText = 0.22f;
         tree.fontsizeTierNumbers = 0.25f;
         tree.fontSizeTextSecureCheck = 0.3f;
+        // the selected skill's cooldown and induction: icon and number in the row of its level
+        tree.posIconCooldown = R(5.5f, 3.5f, 0.5f, 0.5f);
+        tree.posFrameInitCooldown = R(5.5f, 3.5f, 0.5f, 0.5f);
+        tree.posCoolDown = R(4.7f, 3.75f, 0f, 0f);
+        tree.posIconInduction = R(1.5f, 3.5f, 0.5f, 0.5f);
+        tree.posInduction = R(0.7f, 3.75f, 0f, 0f);
+        tree.colorTierNumbers = Color.white;
+        tree.colorTierEnergy = Color.white;
+        tree.colorSelectedSkill = Color.white;
+        tree.colorSkillActive = Color.white;
+        tree.colorSkillPassive = Color.white;
+        tree.colorSkillLevel = Color.white;
+        tree.colorTreeName = Color.gray;
+        tree.colorTreeNameSelected = Color.white;
+        tree.colorSkillName = Color.white;
+        tree.colorText = Color.white;
+        tree.colorParamText = Color.white;
+        tree.colorParamValue = Color.white;
+        tree.colorParamNorm = Color.white;
+        tree.colorParamNext = new Color(0f, 1f, 0f);   // the value at the next level
+        tree.colorFrameInitCooldown = Color.white;
+        tree.colorCoolDown = Color.white;
+        tree.colorInduction = Color.white;
+        tree.colorTextSecureCheck = Color.white;
     }
 
     // The hero that Spawn_Control instantiates: Player_Control with its animator, the pivots and
