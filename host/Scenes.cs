@@ -951,7 +951,7 @@ public static class Scenes
         inv.colorDurabilityHardDamaged = Color.red;
         // the body slots, in box sides within the window (5 x 5 above the bag)
         inv.posRelic = R(0f, 0f, 1f, 1f);
-        inv.posAmulet = R(4f, 0f, 1f, 1f);
+        inv.posAmulet = R(3f, 0f, 1f, 1f);   // (4, 0) is the help box
         inv.posHelm = R(2f, 0f, 1f, 1f);
         inv.posPotion = R(0f, 4f, 1f, 1f);
         inv.posRanged = R(0f, 1f, 1f, 2f);
