@@ -537,6 +537,12 @@ public static class Scenes
         merchant.editFontSize = 0.25f;
         merchant.fontSsizeHeader = 0.35f;
         merchant.colorHeader = Color.white;
+        // the function and page buttons in the row above the store's slots (the info button is at 0, 0)
+        merchant.posFunctionLeft = R(0f, 1f, 1f, 1f);
+        merchant.posFunctionCenter = R(1f, 1f, 1f, 1f);
+        merchant.posFunctionRight = R(2f, 1f, 1f, 1f);
+        merchant.posBagSwitchLeft = R(3f, 1f, 1f, 1f);
+        merchant.posBagSwitchRight = R(4f, 1f, 1f, 1f);
 
         GUI_Skilltree skills = Inspector.Add<GUI_Skilltree>(Inspector.Make("Skilltree", managers.transform));
         SkilltreeLayout(skills);
