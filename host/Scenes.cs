@@ -290,10 +290,11 @@ public static class Scenes
         shop.heightWindowFull = 0f;
         shop.heightTitle = 0.4f;
         shop.xMinProductButton = 1f;
-        shop.distanceProductButton = 2.8f;
-        shop.sizeProductButton = new Vector2(2.4f, 2.4f);
+        // six products (the reward shop) fit the 14 boxes of a 16:9 screen, a gap between buttons
+        shop.distanceProductButton = 2.2f;
+        shop.sizeProductButton = new Vector2(2f, 2f);
         shop.heightProductButton = 3.2f;
-        shop.posPointerOffset = new Vector2(1.4f, -0.4f);
+        shop.posPointerOffset = new Vector2(0.6f, -0.4f);   // the free tag of the last product stays on the screen
         shop.heightProductPrice = 5.6f;
         shop.heightProductInfo = 6.2f;
         shop.heightSpBonus = 3.6f;
@@ -560,7 +561,31 @@ public static class Scenes
         reward.damStatMeleeWeight = 1f;
         reward.damStatRangedWeight = 1f;
         reward.rareLimit = 0.8f;
-        reward.statsLine = 0.4f;
+        reward.statsLine = 0.6f;   // the stats rows below the dungeon's name
+        // x from the middle of the screen: the player's lines on the left below the rating bar and
+        // the line, the reward item on the right
+        reward.posLine = 2.8f;
+        reward.posPlayername = new Vector2(4f, 3.1f);
+        reward.posPlayerLvl = new Vector2(4f, 3.55f);
+        reward.posPlayerGold = new Vector2(4f, 3.9f);
+        reward.posLevelCap = new Vector2(4f, 4.25f);
+        reward.posRewardIcon = new Vector2(2.5f, 3f);
+        reward.posRewardItem = new Vector2(2.3f, 3.5f);
+        reward.posRewardText = new Vector2(3f, 5.1f);
+        reward.fontSizeTierupDungeonName = 0.4f;
+        reward.fontSizeWinGold = 0.3f;
+        reward.fontSizeRating = 0.25f;
+        reward.fontSizeInfo = 0.25f;
+        reward.fontSizePlayer = 0.35f;
+        reward.fontSizePlayerInfo = 0.25f;
+        reward.fontSizeRewardText = 0.2f;
+        reward.colorTierupDungeonName = Color.white;
+        reward.colorWinGold = Color.yellow;
+        reward.colorRatingTitle = Color.gray;
+        reward.colorRatingResult = Color.white;
+        reward.colorInfo = Color.white;
+        reward.colorPlayerInfo = Color.white;
+        reward.colorLevelCap = Color.white;
         reward.colorMagic = new Color(0.3f, 0.5f, 1f);
         reward.colorRare = Color.yellow;
 
