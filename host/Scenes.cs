@@ -776,6 +776,12 @@ public static class Scenes
         // arena score per killed enemy quality and aura
         game.arenaScore_enemy = new int[Count<eEnemyQualityType>()];
         for (int i = 0; i < game.arenaScore_enemy.Length; i++) game.arenaScore_enemy[i] = 10 * (i + 1);
+        // a wave's goal time is its spawn time at the highest stress (the stress factor stretches the
+        // spawn interval up to 3 times); each second under it scores timeBonus; an action event at
+        // most every eventInterval seconds
+        game.arenaControl.spawnIntervalMulti = 3f;
+        game.arenaControl.timeBonus = 10;
+        game.arenaControl.eventInterval = 20f;
         game.arenaScore_aura = new int[Count<eAuraType>()];
         for (int i = 0; i < game.arenaScore_aura.Length; i++) game.arenaScore_aura[i] = 5 * i;
         game.particle_multiplier = Inspector.Add<ParticleSystem>(Inspector.Make("particle_multiplier", hud.transform));

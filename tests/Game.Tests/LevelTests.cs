@@ -415,6 +415,24 @@ public class LevelTests
         Assert.Empty(StandIn.errors);
     }
 
+    [Fact]
+    public void AWaveClearedInTimeGivesItsTimeBonus()
+    {
+        ToArena();
+        ArenaControl arena = InGame.Game.arenaControl;
+        for (int i = 0; i < 30 * 40 && arena.controlStage != eArenaControlStage.wavePlay; i++) Play.Frames(1);
+        foreach (Enemy_Control e in UnityEngine.Object.FindObjectsOfType<Enemy_Control>())
+            if (e.AI.isAlive) e.Kill();
+        int score = arena.score;
+        Play.Frames(2);
+
+        // the whole seconds left of the wave's goal time, timeBonus each
+        Assert.Equal(eArenaControlStage.waveDelay, arena.controlStage);
+        Assert.True(arena.wavePlayGoalTime - arena.currentPlayTime >= 1f);
+        Assert.Equal(score + (int)(arena.wavePlayGoalTime - arena.currentPlayTime) * arena.timeBonus, arena.score);
+        Assert.Empty(StandIn.errors);
+    }
+
     /// <summary>A character at stage 16 continued in arena mode from the start menu.</summary>
     internal static void ToArena()
     {
