@@ -397,9 +397,12 @@ public static class Scenes
         // the minimap, top right
         GameObject minimapGO = HudMesh("Minimap", rightHUD, 0.75f, 0.3f);
         MinimapControl minimap = Inspector.Add<MinimapControl>(minimapGO);
-        // the fog of war is cleared with this stamp: white where the player's sight reaches
-        minimap.FoWShape = Inspector.Texture("FoWShape");
-        minimap.FoWShape.SetPixels(new Color[] { Color.white });
+        // the fog of war is cleared with this stamp, centred on the player with FoWShape.width / 2
+        // (integer division: an even size is centred); 4 cells reach the cells around his own
+        minimap.FoWShape = Inspector.Texture("FoWShape", 4, 4);
+        Color[] sight = new Color[16];
+        for (int i = 0; i < sight.Length; i++) sight[i] = Color.white;
+        minimap.FoWShape.SetPixels(sight);
 
         GameObject lights = Inspector.Make("Lights");
         Light ambientLight = Inspector.Add<Light>(Inspector.Make("AmbientLight", lights.transform));

@@ -262,11 +262,21 @@ public class WorldTests
     public void WalkingClearsTheFogAroundThePlayer()
     {
         InGame.Start();
+        InGame.HintsOff();
         MinimapControl minimap = Play.Find<MinimapControl>();
-        Vector2Int cell = InGame.Player.movement.tile / minimap.scaleFoW;
+        Player_Control p = InGame.Player;
+        for (int i = 0; i < 2; i++)
+        {
+            InGame.Tap(Dungeon_Control.Tile2Pos(p.movement.tile + new Vector2Int(20, 12)));
+            Play.Frames(120);
+        }
+        Vector2Int cell = p.movement.tile / minimap.scaleFoW;
         Color[] fog = minimap.texFoW.GetPixels();
 
-        Assert.True(fog[cell.y * minimap.texFoW.width + cell.x].r > 0.5f);
+        // the player's cell and the eight around it
+        for (int y = cell.y - 1; y <= cell.y + 1; y++)
+            for (int x = cell.x - 1; x <= cell.x + 1; x++)
+                Assert.True(fog[y * minimap.texFoW.width + x].r > 0.5f, "fog cell " + x + ", " + y + " is dark, the player in " + cell);
         Same(Color.black, fog[fog.Length - 1]);   // the far corner stays dark
     }
 }
