@@ -646,6 +646,7 @@ public static class Scenes
         Quest_Manager quests = Inspector.Add<Quest_Manager>(Inspector.Make("QuestManager", managers.transform));
         quests.guiSkinIblis = Skin;
         quests.goButtonQuest = questButton;
+        quests.dragSpeed = 0.5f;   // a drag of half a box steps the journal by one quest
 
         EventControl events = Inspector.Add<EventControl>(Inspector.Make("EventControl", managers.transform));
         events.defaultDuration = 10f;
@@ -1039,6 +1040,7 @@ public static class Scenes
                 SetRect(o, "pos" + rows[r][k] + "Header", R(1f, y - 0.4f, 0f, 0f));
             }
         }
+        o.posChangeWarning = R(1f, 1f, 0f, 0f);   // above the graphics quality bar
         o.posGraphicsQualityName = new Rect[5];
         o.posGraphicsQualityNameSelected = new Rect[5];
         for (int i = 0; i < 5; i++)
