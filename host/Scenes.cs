@@ -290,10 +290,11 @@ public static class Scenes
         shop.heightWindowFull = 0f;
         shop.heightTitle = 0.4f;
         shop.xMinProductButton = 1f;
-        shop.distanceProductButton = 2.8f;
-        shop.sizeProductButton = new Vector2(2.4f, 2.4f);
+        // six products (the reward shop) fit the 14 boxes of a 16:9 screen, a gap between buttons
+        shop.distanceProductButton = 2.2f;
+        shop.sizeProductButton = new Vector2(2f, 2f);
         shop.heightProductButton = 3.2f;
-        shop.posPointerOffset = new Vector2(1.4f, -0.4f);
+        shop.posPointerOffset = new Vector2(0.6f, -0.4f);   // the free tag of the last product stays on the screen
         shop.heightProductPrice = 5.6f;
         shop.heightProductInfo = 6.2f;
         shop.heightSpBonus = 3.6f;
@@ -396,9 +397,12 @@ public static class Scenes
         // the minimap, top right
         GameObject minimapGO = HudMesh("Minimap", rightHUD, 0.75f, 0.3f);
         MinimapControl minimap = Inspector.Add<MinimapControl>(minimapGO);
-        // the fog of war is cleared with this stamp: white where the player's sight reaches
-        minimap.FoWShape = Inspector.Texture("FoWShape");
-        minimap.FoWShape.SetPixels(new Color[] { Color.white });
+        // the fog of war is cleared with this stamp, centred on the player with FoWShape.width / 2
+        // (integer division: an even size is centred); 4 cells reach the cells around his own
+        minimap.FoWShape = Inspector.Texture("FoWShape", 4, 4);
+        Color[] sight = new Color[16];
+        for (int i = 0; i < sight.Length; i++) sight[i] = Color.white;
+        minimap.FoWShape.SetPixels(sight);
 
         GameObject lights = Inspector.Make("Lights");
         Light ambientLight = Inspector.Add<Light>(Inspector.Make("AmbientLight", lights.transform));
@@ -537,6 +541,12 @@ public static class Scenes
         merchant.editFontSize = 0.25f;
         merchant.fontSsizeHeader = 0.35f;
         merchant.colorHeader = Color.white;
+        // the function and page buttons in the row above the store's slots (the info button is at 0, 0)
+        merchant.posFunctionLeft = R(0f, 1f, 1f, 1f);
+        merchant.posFunctionCenter = R(1f, 1f, 1f, 1f);
+        merchant.posFunctionRight = R(2f, 1f, 1f, 1f);
+        merchant.posBagSwitchLeft = R(3f, 1f, 1f, 1f);
+        merchant.posBagSwitchRight = R(4f, 1f, 1f, 1f);
 
         GUI_Skilltree skills = Inspector.Add<GUI_Skilltree>(Inspector.Make("Skilltree", managers.transform));
         SkilltreeLayout(skills);
@@ -554,7 +564,31 @@ public static class Scenes
         reward.damStatMeleeWeight = 1f;
         reward.damStatRangedWeight = 1f;
         reward.rareLimit = 0.8f;
-        reward.statsLine = 0.4f;
+        reward.statsLine = 0.6f;   // the stats rows below the dungeon's name
+        // x from the middle of the screen: the player's lines on the left below the rating bar and
+        // the line, the reward item on the right
+        reward.posLine = 2.8f;
+        reward.posPlayername = new Vector2(4f, 3.1f);
+        reward.posPlayerLvl = new Vector2(4f, 3.55f);
+        reward.posPlayerGold = new Vector2(4f, 3.9f);
+        reward.posLevelCap = new Vector2(4f, 4.25f);
+        reward.posRewardIcon = new Vector2(2.5f, 3f);
+        reward.posRewardItem = new Vector2(2.3f, 3.5f);
+        reward.posRewardText = new Vector2(3f, 5.1f);
+        reward.fontSizeTierupDungeonName = 0.4f;
+        reward.fontSizeWinGold = 0.3f;
+        reward.fontSizeRating = 0.25f;
+        reward.fontSizeInfo = 0.25f;
+        reward.fontSizePlayer = 0.35f;
+        reward.fontSizePlayerInfo = 0.25f;
+        reward.fontSizeRewardText = 0.2f;
+        reward.colorTierupDungeonName = Color.white;
+        reward.colorWinGold = Color.yellow;
+        reward.colorRatingTitle = Color.gray;
+        reward.colorRatingResult = Color.white;
+        reward.colorInfo = Color.white;
+        reward.colorPlayerInfo = Color.white;
+        reward.colorLevelCap = Color.white;
         reward.colorMagic = new Color(0.3f, 0.5f, 1f);
         reward.colorRare = Color.yellow;
 
@@ -592,6 +626,16 @@ public static class Scenes
         info.colorItemQuality[(int)eItemQuality.magic] = new Color(0.3f, 0.5f, 1f);
         info.colorDamageType = DamageColors();
         info.colorText = Color.white;
+        info.colorAttribute = Color.white;
+        info.colorRequirement = Color.red;   // a requirement the player does not meet
+        info.colorReactionProp = Color.cyan;
+        info.colorSet = info.colorItemQuality[(int)eItemQuality.set];
+        info.colorSetReaction = info.colorSet;
+        info.colorSetItemEquiped = info.colorSet;
+        info.colorSetItem = Color.gray;      // a piece of the set not worn
+        // the hint for an unidentified item, below its lines (x from the window's middle)
+        info.posUnidentifiedText = new Vector2(0f, 2.2f);
+        info.posUnidentified = R(-1f, 2.5f, 2f, 2f);
         info.fontSizeText = 0.2f;
         info.fontSizeHeader = 0.3f;
         info.heightHeader = 0.5f;
@@ -602,6 +646,7 @@ public static class Scenes
         Quest_Manager quests = Inspector.Add<Quest_Manager>(Inspector.Make("QuestManager", managers.transform));
         quests.guiSkinIblis = Skin;
         quests.goButtonQuest = questButton;
+        quests.dragSpeed = 0.5f;   // a drag of half a box steps the journal by one quest
 
         EventControl events = Inspector.Add<EventControl>(Inspector.Make("EventControl", managers.transform));
         events.defaultDuration = 10f;
@@ -735,6 +780,12 @@ public static class Scenes
         // arena score per killed enemy quality and aura
         game.arenaScore_enemy = new int[Count<eEnemyQualityType>()];
         for (int i = 0; i < game.arenaScore_enemy.Length; i++) game.arenaScore_enemy[i] = 10 * (i + 1);
+        // a wave's goal time is its spawn time at the highest stress (the stress factor stretches the
+        // spawn interval up to 3 times); each second under it scores timeBonus; an action event at
+        // most every eventInterval seconds
+        game.arenaControl.spawnIntervalMulti = 3f;
+        game.arenaControl.timeBonus = 10;
+        game.arenaControl.eventInterval = 20f;
         game.arenaScore_aura = new int[Count<eAuraType>()];
         for (int i = 0; i < game.arenaScore_aura.Length; i++) game.arenaScore_aura[i] = 5 * i;
         game.particle_multiplier = Inspector.Add<ParticleSystem>(Inspector.Make("particle_multiplier", hud.transform));
@@ -941,7 +992,7 @@ public static class Scenes
         inv.colorDurabilityHardDamaged = Color.red;
         // the body slots, in box sides within the window (5 x 5 above the bag)
         inv.posRelic = R(0f, 0f, 1f, 1f);
-        inv.posAmulet = R(4f, 0f, 1f, 1f);
+        inv.posAmulet = R(3f, 0f, 1f, 1f);   // (4, 0) is the help box
         inv.posHelm = R(2f, 0f, 1f, 1f);
         inv.posPotion = R(0f, 4f, 1f, 1f);
         inv.posRanged = R(0f, 1f, 1f, 2f);
@@ -989,6 +1040,7 @@ public static class Scenes
                 SetRect(o, "pos" + rows[r][k] + "Header", R(1f, y - 0.4f, 0f, 0f));
             }
         }
+        o.posChangeWarning = R(1f, 1f, 0f, 0f);   // above the graphics quality bar
         o.posGraphicsQualityName = new Rect[5];
         o.posGraphicsQualityNameSelected = new Rect[5];
         for (int i = 0; i < 5; i++)
@@ -1069,7 +1121,7 @@ public static class Scenes
         tree.posResetButton = R(6.5f, 6.8f, 2f, 1f);
         tree.posResetText = new Vector2(7.5f, 6.6f);
         tree.posInfoIconText = R(1f, 0.3f, 0f, 0f);
-        tree.posHeaderLine = R(0f, 1.1f, 14f, 0.1f);
+        tree.posHeaderLine = R(14f, 1.1f, 14f, 0.1f);   // x from the right edge
         tree.posWinSecureCheck = R(3f, 2f, 6f, 4f);
         tree.posTextSecureCheck = new Vector2(0f, 1f);
         tree.posBtContinue = new Vector2(2.5f, -1f);
@@ -1079,6 +1131,30 @@ public static class Scenes
         tree.fontSizeText = 0.22f;
         tree.fontsizeTierNumbers = 0.25f;
         tree.fontSizeTextSecureCheck = 0.3f;
+        // the selected skill's cooldown and induction: icon and number in the row of its level
+        tree.posIconCooldown = R(5.5f, 3.5f, 0.5f, 0.5f);
+        tree.posFrameInitCooldown = R(5.5f, 3.5f, 0.5f, 0.5f);
+        tree.posCoolDown = R(4.7f, 3.75f, 0f, 0f);
+        tree.posIconInduction = R(1.5f, 3.5f, 0.5f, 0.5f);
+        tree.posInduction = R(0.7f, 3.75f, 0f, 0f);
+        tree.colorTierNumbers = Color.white;
+        tree.colorTierEnergy = Color.white;
+        tree.colorSelectedSkill = Color.white;
+        tree.colorSkillActive = Color.white;
+        tree.colorSkillPassive = Color.white;
+        tree.colorSkillLevel = Color.white;
+        tree.colorTreeName = Color.gray;
+        tree.colorTreeNameSelected = Color.white;
+        tree.colorSkillName = Color.white;
+        tree.colorText = Color.white;
+        tree.colorParamText = Color.white;
+        tree.colorParamValue = Color.white;
+        tree.colorParamNorm = Color.white;
+        tree.colorParamNext = new Color(0f, 1f, 0f);   // the value at the next level
+        tree.colorFrameInitCooldown = Color.white;
+        tree.colorCoolDown = Color.white;
+        tree.colorInduction = Color.white;
+        tree.colorTextSecureCheck = Color.white;
     }
 
     // The hero that Spawn_Control instantiates: Player_Control with its animator, the pivots and
