@@ -11,7 +11,8 @@
 // where the loading code does not (Resources.Load(path) without a type; without "@type" such a file
 // is a prefab). In any asset, a field that holds an engine object (asset, prefab, texture, ...) is
 // given as "@Path/Of/Asset" and gets that asset (a component field gets that component of the
-// prefab). The same path gives the same instance every time. Art that has no JSON file
+// prefab); in a prefab, "@Path/Of/Prefab/child" is that child of it. The same path gives the same
+// instance every time. Art that has no JSON file
 // (Texture2D, AudioClip, Material, Shader, models, ...) is a blank placeholder named after its path;
 // for Resources.Load(path) without a type an empty file <path>.png (.jpg, .tga, .psd) or .wav (.ogg,
 // .mp3) or .mat marks a texture, a sound or a material, anything else is a blank GameObject. A data
@@ -52,7 +53,7 @@ namespace UnityEngine
             if (cache.TryGetValue(key, out o))
                 return systemTypeInstance.IsInstanceOfType(o) ? o : Placeholder(key, systemTypeInstance);
             string file = Find(key + ".json");
-            if (file == null) return Placeholder(key, systemTypeInstance);
+            if (file == null) return (systemTypeInstance == typeof(GameObject) ? InPrefab(key) : null) ?? Placeholder(key, systemTypeInstance);
 
             JObject json = JObject.Parse(File.ReadAllText(file));
             Type type = systemTypeInstance == typeof(Object) ? typeof(GameObject) : systemTypeInstance;
@@ -120,6 +121,20 @@ namespace UnityEngine
                 at = found;
             }
             return at;
+        }
+
+        // "<prefab path>/<child>/...": an object of a prefab that is loaded (or being loaded), as the
+        // prefab's own fields refer to it; a child is built before the children that follow it.
+        static GameObject InPrefab(string key)
+        {
+            Object o;
+            for (int cut = key.LastIndexOf('/'); cut > 0; cut = key.LastIndexOf('/', cut - 1))
+                if (cache.TryGetValue(key.Substring(0, cut), out o) && o is GameObject)
+                {
+                    Transform t = ((GameObject)o).transform.Find(key.Substring(cut + 1));
+                    return t == null ? null : t.gameObject;
+                }
+            return null;
         }
 
         static Object Placeholder(string key, Type type)
