@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
+using System.Text.RegularExpressions;
 using GooglePlayGames;
 using GooglePlayGames.BasicApi;
 using GooglePlayGames.BasicApi.SavedGame;
@@ -175,5 +176,35 @@ public class ServicesTests
         Assert.Equal("Hard", Localization.Translate("enum.difficulty.Hard", 3));
         Assert.Equal("plain", Localization.Translate("plain"));
         Assert.Equal("Invalid Key!", Localization.Translate(""));
+    }
+
+    /// <summary>Each key that the code fills with values (string.Format on its translation) is in
+    /// the language file with its placeholder: the fallback to the key's last part drops the value.</summary>
+    [Fact]
+    public void EveryKeyTheCodeFillsWithAValueIsInTheLanguageFile()
+    {
+        Play.Begin();
+        Play.Frames(2);
+        string[] files = Directory.GetFiles(Path.Combine(StandIn.root, "src"), "*.cs");
+        string all = string.Join("\n", Array.ConvertAll(files, File.ReadAllText));
+        int formats = 0;
+        foreach (string file in files)
+        {
+            string code = File.ReadAllText(file);
+            foreach (Match m in Regex.Matches(code, @"[Ss]tring\.Format\s*\(\s*(?:AddStringColor\s*\(\s*)?(?:keyword\.(\w+)|Localization\.Translate\s*\(\s*""([^""]+)""\s*\))"))
+            {
+                string key = m.Groups[2].Value;
+                if (key.Length == 0)
+                {
+                    // the keyword field's key, in the same file or in another part of the class
+                    string field = @"\b" + m.Groups[1].Value + @"\s*=\s*Localization\.Translate\s*\(\s*""([^""]+)""";
+                    Match def = Regex.Match(code, field);
+                    key = (def.Success ? def : Regex.Match(all, field)).Groups[1].Value;
+                }
+                Assert.True(Localization.Translate(key, 7, 7).Contains("7"), key + " in " + Path.GetFileName(file));
+                formats++;
+            }
+        }
+        Assert.True(formats > 40);
     }
 }
