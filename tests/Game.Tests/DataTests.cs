@@ -91,6 +91,14 @@ public class DataTests : IDisposable
                 }
         }
 
+        // the rune treasure class drops the high runes that RemoveRuneFromItem and CopyAllStats need
+        List<eSocketRuneType> runes = new List<eSocketRuneType>();
+        for (int n = 0; n < 200; n++)
+            foreach (ItemClass item in ic.ItemDrop(ic.treasureType[(int)eLootType.socketRune][0], 5))
+                if (item.type == eItemType.socket) runes.Add(item.runeType);
+        Assert.Contains(eSocketRuneType.Ehwaz, runes);
+        Assert.Contains(eSocketRuneType.Tiwaz, runes);
+
         // a normal sword with two sockets, Fehu then Ansuz: the rune word Steel
         ItemClass sword = null;
         while (sword == null || sword.socketCount != 2)
