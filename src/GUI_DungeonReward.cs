@@ -505,10 +505,9 @@ public class GUI_DungeonReward : MonoBehaviour
 
                 GUI.Label(rectPlayerName, string.Format("{0}", gameControl.playerName), "header_left");
                 GUI.Label(rectPlayerLvl, string.Format(keyword.playerLvlDiff, playerControl.lvl, keyword.enumDifficulty[(int)gameControl.arcade.difficulty]), "normal_left");
-                // Shows gold as if the reward were already paid. The real grant in
-                // CreateRewardItem happens only at the end of the count, and it is added again
-                // then, so this number keeps rising while the count runs.
-                GUI.Label(rectPlayerGold, string.Format(keyword.playerGold, (inventoryControl.gold + (winGoldMax * (tierUpRating / tierUpRatingMax)))), "normal_left");
+                // Shows gold as if the reward were already paid: the part counted so far until
+                // CreateRewardItem grants it at the end of the count.
+                GUI.Label(rectPlayerGold, string.Format(keyword.playerGold, (inventoryControl.gold + (itemRewardDone ? 0 : winGoldMax * (tierUpRating / tierUpRatingMax)))), "normal_left");
                 GUI.color = colorLevelCap;
                 if (shopControl.IsVip())
                 {

@@ -762,10 +762,10 @@ public class GUI_merchant : UnityEngine.MonoBehaviour
 			{
 				if (this.storeList[(int)this.merchantType].bag[this.bagNumber][i] != null)
 				{
-					// The grid price always applies barter, and the gambler price for every
-					// gambler item, so it can differ from what is charged on purchase.
+					// The grid price always applies barter, so for a resold item it can differ
+					// from what is charged on purchase.
 					int price = (int)((float)this.storeList[(int)this.merchantType].bag[this.bagNumber][i].priceBuy * this.playerControl.barter);
-					if (this.merchantType == eMerchantType.gambler)
+					if (this.merchantType == eMerchantType.gambler && !this.storeList[(int)this.merchantType].bag[this.bagNumber][i].identified)
 					{
 						price = (int)((float)this.storeList[(int)this.merchantType].bag[this.bagNumber][i].priceGambler * this.playerControl.barter);
 					}

@@ -575,10 +575,11 @@ public class item_info : MonoBehaviour {
 				{
 					int price = 0;
 
-					// Price order: a merchant shows the buy price, a gambler shows the gambling
-					// price for unidentified items, and otherwise the sell price or unidentified
-					// price is used. Items already resold skip the barter multiplier.
-					if(isMerchant)
+					// Price order: a merchant, and a gambler for identified items, shows the buy
+					// price, a gambler shows the gambling price for unidentified items, and
+					// otherwise the sell price or unidentified price is used. Items already
+					// resold skip the barter multiplier.
+					if(isMerchant || (isGambler && infoItem[i].identified))
 					{
 						price=infoItem[i].priceBuy;
 					}

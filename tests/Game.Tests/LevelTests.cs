@@ -258,6 +258,20 @@ public class LevelTests
     }
 
     [Fact]
+    public void TheRewardPanelShowsTheGoldTheHeroHasAfterTheCount()
+    {
+        InGame.Start();
+        InGame.Use(InGame.Trigger(eLogicObject.exit));
+        Play.Click("message.texBtContinue");
+        InGame.WaitFor("texBtContinue");
+        Play.Click("texBtContinue");
+        InGame.WaitFor("texBtClose");
+
+        string gold = Localization.Translate("reward.player.gold", (float)Play.Find<GUI_Inventory>().gold);
+        Assert.Contains(StandIn.controls, c => c.kind == "Label" && c.text == gold);
+    }
+
+    [Fact]
     public void TheHubExitEntersTheNextStage()
     {
         InGame.Start();

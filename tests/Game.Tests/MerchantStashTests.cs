@@ -164,6 +164,30 @@ public class MerchantStashTests
         Assert.Empty(StandIn.errors);
     }
 
+    /// <summary>An identified item at the gambler costs its buy price: the grid greys it and
+    /// the item info shows that price when the hero can't pay it.</summary>
+    [Fact]
+    public void GamblerShowsTheBuyPriceOfAnIdentifiedItem()
+    {
+        Game_Control game = Hero.NewGame();
+        Hero.ToHub(game);
+        GUI_Inventory inventory = Play.Find<GUI_Inventory>();
+        GUI_merchant gambler = Play.Find<GUI_merchant>();
+        OpenStore("Gambler");
+        ItemClass known = StoreItems().Find(item => item.identified && item.priceGambler < item.priceBuy);
+        Assert.NotNull(known);
+        int price = (int)(known.priceBuy * Play.Find<Player_Control>().barter);
+        inventory.gold = price - 1;
+        Vector2 slot = Hero.LeftSlot(Hero.StoreSlot(gambler, known));
+
+        Assert.Contains(StandIn.controls, c => (c.text == gambler.texDisabled.name || c.text == gambler.texDisabledBig.name) && c.rect.Contains(slot));
+        Assert.Contains(StandIn.controls, c => c.text.Contains(">" + price.ToString("n0") + "</color>"));
+        inventory.gold = price;
+        Hero.Drag(slot, Hero.BagSlot(2));
+        Assert.Equal(0, inventory.gold);
+        Assert.Contains(known, Hero.BagItems(inventory));
+    }
+
     [Fact]
     public void IdentifierIdentifiesAllForTheCostOfEach()
     {

@@ -181,20 +181,24 @@ public class WorldTests
         Assert.NotNull(hunt);
         InGame.Cheat("stats str 3000");
         InGame.Cheat("stats dex 3000");
-        List<Enemy_Control> before = new List<Enemy_Control>(UnityEngine.Object.FindObjectsOfType<Enemy_Control>());
-        InGame.Cheat("spawn skeleton 1");
-        Play.Frames(45);
-        Enemy_Control skeleton = Array.Find(UnityEngine.Object.FindObjectsOfType<Enemy_Control>(), e => !before.Contains(e));
         Player_Control p = InGame.Player;
-
-        for (int f = 0; f < 1800 && skeleton.AI.isAlive; f += 5)
+        // the quest counts normal skeletons: a rare one's kill leaves it where it was
+        foreach (string quality in new[] { "rare", "normal" })
         {
-            if (p.AI.state == ePlayerState.observe) InGame.Tap(skeleton.transform.position + new Vector3(0f, 0.5f, 0f));
-            Play.Frames(5);
-        }
+            List<Enemy_Control> before = new List<Enemy_Control>(UnityEngine.Object.FindObjectsOfType<Enemy_Control>());
+            InGame.Cheat("spawn skeleton 1 " + quality);
+            Play.Frames(45);
+            Enemy_Control skeleton = Array.Find(UnityEngine.Object.FindObjectsOfType<Enemy_Control>(), e => !before.Contains(e));
 
-        Assert.False(skeleton.AI.isAlive);
-        Assert.Equal(1, hunt.counter);
+            for (int f = 0; f < 1800 && skeleton.AI.isAlive; f += 5)
+            {
+                if (p.AI.state == ePlayerState.observe) InGame.Tap(skeleton.transform.position + new Vector3(0f, 0.5f, 0f));
+                Play.Frames(5);
+            }
+
+            Assert.False(skeleton.AI.isAlive);
+            Assert.Equal(quality == "rare" ? 0 : 1, hunt.counter);
+        }
         Assert.Contains(hunt, Play.Find<Quest_Manager>().questList[(int)eQuestList.open]);
         Assert.Empty(StandIn.errors);
     }
