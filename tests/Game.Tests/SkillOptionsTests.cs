@@ -12,6 +12,10 @@ public class SkillOptionsTests
 {
     const int Warrior = (int)eSkillTreeType.Warrior;
     const int Hunter = (int)eSkillTreeType.Hunter;
+    // the skills by their keyName: their NameID is the name from the language file
+    const string Impale = "Skills.00.02";
+    const string Bleed = "Skills.00.03";
+    const string Agility = "Skills.01.04";
 
     // ---------------- 32. skill tree ----------------
 
@@ -34,9 +38,9 @@ public class SkillOptionsTests
         Assert.Equal(tierPoints, tree.tier[Warrior].lvl);
 
         // Impale sits on tier 1, open now: learn it and drag it to the first quick slot
-        SelectSkill(tree, Warrior, "Impale");
+        SelectSkill(tree, Warrior, Impale);
         Play.Click("texButtonLvlUpOn");
-        SkillClass impale = Skill(tree, Warrior, "Impale");
+        SkillClass impale = Skill(tree, Warrior, Impale);
         Assert.Equal(1, impale.lvl);
         Assert.Equal(points - tierPoints - 1, player.skillPointsAvaliable);
         Assert.Equal(tierPoints + 1, player.skillPointsUsed);
@@ -61,19 +65,19 @@ public class SkillOptionsTests
         OpenTree(game);
         Play.Click("texTreeInactive");
 
-        SelectSkill(tree, Warrior, "Impale");
+        SelectSkill(tree, Warrior, Impale);
         Assert.DoesNotContain(StandIn.controls, c => c.text == "texButtonLvlUpOn");
         Play.Click("texTierUpOff");
         for (int i = 0; i < tree.tier[Warrior].skillPointsOnTier[0]; i++) Play.Click("texButtonLvlUpOn");
 
         // Bleed boosts Impale: locked until Impale is learned
-        SelectSkill(tree, Warrior, "Bleed");
+        SelectSkill(tree, Warrior, Bleed);
         Assert.DoesNotContain(StandIn.controls, c => c.text == "texButtonLvlUpOn");
-        SelectSkill(tree, Warrior, "Impale");
+        SelectSkill(tree, Warrior, Impale);
         Play.Click("texButtonLvlUpOn");
-        SelectSkill(tree, Warrior, "Bleed");
+        SelectSkill(tree, Warrior, Bleed);
         Play.Click("texButtonLvlUpOn");
-        Assert.Equal(1, Skill(tree, Warrior, "Bleed").lvl);
+        Assert.Equal(1, Skill(tree, Warrior, Bleed).lvl);
         Assert.Empty(StandIn.errors);
     }
 
@@ -83,14 +87,27 @@ public class SkillOptionsTests
         Game_Control game = Hero.NewGame();
         Player_Control player = Play.Find<Player_Control>();
         GUI_Skilltree tree = Play.Find<GUI_Skilltree>();
-        SkillClass agility = Skill(tree, Hunter, "Agility");
+        SkillClass agility = Skill(tree, Hunter, Agility);
         player.skillPointsAvaliable += 30;
         OpenTree(game);
         // the hunter's tier view is open first: raise the tier to Agility's row
         if (agility.tier > 0)
             for (int i = 0; i < tree.tier[Hunter].skillPointsOnTier[agility.tier - 1]; i++) Play.Click("texButtonLvlUpOn");
         int dex = player.dex;
-        SelectSkill(tree, Hunter, "Agility");
+        SelectSkill(tree, Hunter, Agility);
+        // its name, info and the label of its shown param come from the language file
+        // (<keyName>.description.lines: name║info1║info2║info3, .property.lines: [i]label║prefix║suffix)
+        string[] description = Localization.Translate(Agility + ".description.lines").Split('║');
+        Assert.Equal(4, description.Length);
+        string[] property = Localization.Translate(Agility + ".property.lines").Split('║');
+        Assert.Equal(3, property.Length);
+        Assert.StartsWith("[0]", property[0]);
+        Assert.Equal(description[0], agility.NameID);
+        Assert.Equal(property[0].Substring(3), agility.param[0].strParamText);
+        Assert.Equal(property[1], agility.param[0].strParamPrefix);
+        Assert.Contains(StandIn.controls, c => c.kind == "Label" && c.text == description[0]);
+        Assert.Contains(StandIn.controls, c => c.kind == "Label" && c.text == description[1]);
+        Assert.Contains(StandIn.controls, c => c.kind == "Label" && c.text == property[0].Substring(3));
         Play.Click("texButtonLvlUpOn");
         Assert.Equal(1, agility.lvl);
         // the stats follow when the tree is closed
@@ -121,9 +138,9 @@ public class SkillOptionsTests
         float defense = player.defense.rating;
         OpenTree(game);
         for (int i = 1; i < tierPoints; i++) Play.Click("texButtonLvlUpOn");
-        SelectSkill(tree, Warrior, "Impale");
+        SelectSkill(tree, Warrior, Impale);
         Play.Click("texButtonLvlUpOn");
-        Hero.Drag(Center(Skill(tree, Warrior, "Impale").rectButton), Slot(tree, 2));
+        Hero.Drag(Center(Skill(tree, Warrior, Impale).rectButton), Slot(tree, 2));
         Assert.True(tree.skillsEquip[2].y >= 0);
 
         Play.Click("texResetButton");
@@ -132,7 +149,7 @@ public class SkillOptionsTests
         Assert.Equal(0, player.skillPointsUsed);
         Assert.Equal(resets - 1, player.skillReset);
         Assert.Equal(0, tree.tier[Warrior].lvl);
-        Assert.Equal(0, Skill(tree, Warrior, "Impale").lvl);
+        Assert.Equal(0, Skill(tree, Warrior, Impale).lvl);
         Assert.True(tree.skillsEquip[2].y < 0);
 
         // closing in the hub saves the character
@@ -154,16 +171,16 @@ public class SkillOptionsTests
         Assert.True(Play.Find<GUI_Skilltree>().guiActive);
     }
 
-    static SkillClass Skill(GUI_Skilltree tree, int treeIndex, string name)
+    static SkillClass Skill(GUI_Skilltree tree, int treeIndex, string keyName)
     {
-        SkillClass skill = tree.skills[treeIndex].Find(s => s.NameID == name);
+        SkillClass skill = tree.skills[treeIndex].Find(s => s.keyNameID == keyName);
         Assert.NotNull(skill);
         return skill;
     }
 
-    static void SelectSkill(GUI_Skilltree tree, int treeIndex, string name)
+    static void SelectSkill(GUI_Skilltree tree, int treeIndex, string keyName)
     {
-        Vector2 at = Center(Skill(tree, treeIndex, name).rectButton);
+        Vector2 at = Center(Skill(tree, treeIndex, keyName).rectButton);
         StandIn.Click(at.x, at.y);
         Play.Input();
         Play.Frames(1);
