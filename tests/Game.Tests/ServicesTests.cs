@@ -178,19 +178,26 @@ public class ServicesTests
         Assert.Equal("Invalid Key!", Localization.Translate(""));
     }
 
-    /// <summary>Each key that the code fills with values (string.Format on its translation) is in
-    /// the language file with its placeholder: the fallback to the key's last part drops the value.</summary>
+    /// <summary>Each key written in the code (Translate("...")) is in the language file, so no screen
+    /// shows the fallback (the key's last part), and each key that the code fills with values
+    /// (string.Format on its translation) has its placeholder: the fallback drops the value.</summary>
     [Fact]
-    public void EveryKeyTheCodeFillsWithAValueIsInTheLanguageFile()
+    public void EveryKeyWrittenInTheCodeIsInTheLanguageFile()
     {
         Play.Begin();
         Play.Frames(2);
         string[] files = Directory.GetFiles(Path.Combine(StandIn.root, "src"), "*.cs");
         string all = string.Join("\n", Array.ConvertAll(files, File.ReadAllText));
-        int formats = 0;
+        int formats = 0, literals = 0;
         foreach (string file in files)
         {
             string code = File.ReadAllText(file);
+            foreach (Match m in Regex.Matches(code, @"Translate\s*\(\s*""([^""]+)""\s*\)"))
+            {
+                string key = m.Groups[1].Value;
+                Assert.True(Localization.Translate(key) != key.Substring(key.LastIndexOf('.') + 1), key + " in " + Path.GetFileName(file));
+                literals++;
+            }
             foreach (Match m in Regex.Matches(code, @"[Ss]tring\.Format\s*\(\s*(?:AddStringColor\s*\(\s*)?(?:keyword\.(\w+)|Localization\.Translate\s*\(\s*""([^""]+)""\s*\))"))
             {
                 string key = m.Groups[2].Value;
@@ -206,5 +213,6 @@ public class ServicesTests
             }
         }
         Assert.True(formats > 40);
+        Assert.True(literals > 200);
     }
 }
