@@ -59,6 +59,23 @@ public class DataTests : IDisposable
                     Assert.Equal(quality, item.quality);
             }
         }
+        // every name that the shipped data hands to the language file (base, unique, set and gold
+        // items, affixes, properties, rune words, sets) is in it: a missing key shows its last part
+        List<string> keys = new List<string>();
+        foreach (string f in new[] { "BaseItem", "BaseItemUnique", "SetItem", "Gold" })
+            keys.AddRange(Array.ConvertAll(Resources.LoadAll<BaseItemClass>("Data/" + f), b => b.keyName));
+        foreach (string f in new[] { "Prefix", "Suffix" })
+            keys.AddRange(Array.ConvertAll(Resources.LoadAll<AffixClass>("Data/Affix/" + f), a => a.keyName));
+        keys.AddRange(Array.ConvertAll(Resources.LoadAll<PropertyClass>("Data/PropertyClass"), p => p.keyName));
+        keys.AddRange(Array.ConvertAll(Resources.LoadAll<RuneWordClass>("Data/Runewords"), r => r.key_nameID));
+        foreach (SetItemClass s in Resources.LoadAll<SetItemClass>("Data/SetData"))
+        {
+            keys.Add(s.key_setName);
+            keys.AddRange(s.items.ConvertAll(i => i.key_itemName));
+        }
+        foreach (string key in keys)
+            Assert.NotEqual(key.Substring(key.LastIndexOf('.') + 1), Localization.Translate(key));
+
         // the unique sword and the set helm drop once each
         Assert.Contains("item.EmberBlade", ic.foundUniqueItems);
         Assert.Contains("item.HuntersCap", ic.foundSetItems);
@@ -106,7 +123,7 @@ public class DataTests : IDisposable
         float damMax = sword.damMax;
         ic.AddSocketItem(sword, Socket(ic, eSocketType.rune, eSocketGemType.Amber, eSocketRuneType.Fehu, eSocketQuality.cracked));
         ic.AddSocketItem(sword, Socket(ic, eSocketType.rune, eSocketGemType.Amber, eSocketRuneType.Ansuz, eSocketQuality.cracked));
-        Assert.Equal("Steel", ic.CheckRuneWord(sword).nameID);
+        Assert.Equal("runeword.Steel", ic.CheckRuneWord(sword).key_nameID);
         Assert.True(sword.damMax > damMax);
         Assert.Empty(StandIn.errors);
     }
