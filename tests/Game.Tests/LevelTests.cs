@@ -53,7 +53,7 @@ static class InGame
     {
         Key(KeyCode.Escape);
         Play.Frames(2);
-        Press(After("showTutorial", "Button"));
+        Press(After(Localization.Translate("options.game.showTutorial"), "Button"));
         Play.Click("texButtonCancel");
         Play.Frames(2);
         Assert.False(Game.gameSettings.showHints);
@@ -232,7 +232,7 @@ public class LevelTests
         // minimap of the map, HUD shown, the level's name on the screen
         Assert.NotNull(Play.Find<MinimapControl>().texMinimap);
         Assert.Equal(Vector3.zero, g.HUD.transform.localPosition);
-        Assert.True(InGame.OnScreen("tier.Crypt01 (Atrium)"), StandIn.ScreenText());
+        Assert.True(InGame.OnScreen("tier.Crypt01 (" + Localization.Translate("enum.difficulty.Atrium") + ")"), StandIn.ScreenText());
         Assert.Empty(StandIn.errors);
     }
 
@@ -634,8 +634,8 @@ public class LevelTests
         // options, video tab, the FPS checkbox, close
         InGame.Key(KeyCode.Escape);
         Play.Frames(2);
-        InGame.Press(InGame.After("Video", "Button"));
-        InGame.Press(InGame.After("showFPS", "Button"));
+        InGame.Press(InGame.After(Localization.Translate("enum.optionsMenuNames.Video"), "Button"));
+        InGame.Press(InGame.After(Localization.Translate("options.video.showFPS"), "Button"));
         Play.Click("texButtonCancel");
         Assert.True(g.gameSettings.showFps);
         Play.Frames(10);

@@ -52,7 +52,7 @@ public class ShopTests
     public void BuyingVipOrAnUpgradeAnswersUnpaidAndGrantsNothing()
     {
         GUI_shop shop = OpenShopFromStartMenu(0);
-        Assert.True(StartMenuTests.Shows("raiseLevelCap"), StandIn.ScreenText());
+        Assert.True(StartMenuTests.Shows(Localization.Translate("shop.header.raiseLevelCap")), StandIn.ScreenText());
 
         Play.Click("texProductItem[0]");
         Play.Click("texProductItem[1]");
@@ -87,7 +87,7 @@ public class ShopTests
         // the next one, once its delay has passed, through the rewarded video → AdCallBack
         shop.gameSettings.showAdLastTime[0] = DateTime.Now.AddMinutes(-2);
         Play.Frames(1);
-        Assert.True(StartMenuTests.Shows(" \nwatchAdd"), StandIn.ScreenText());
+        Assert.True(StartMenuTests.Shows(" \n" + Localization.Translate("shop.watchAdd")), StandIn.ScreenText());
         Play.Click("texFreeSP");
         Play.Frames(75);
 

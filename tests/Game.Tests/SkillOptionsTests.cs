@@ -314,7 +314,7 @@ public class SkillOptionsTests
         Assert.Equal(4, o.graphicsQuality);
         Press(Bar(o.posGraphicsQualityEnergy, 0f));
         Assert.Equal(0, o.graphicsQuality);
-        Assert.Equal(o.graphicsQuality != o.oldGraphicsQuality, StandIn.controls.Exists(c => c.kind == "Label" && c.text.Contains("restartToApply")));
+        Assert.Equal(o.graphicsQuality != o.oldGraphicsQuality, StandIn.controls.Exists(c => c.kind == "Label" && c.text == Localization.Translate("options.video.restartToApply")));
 
         Play.Click("texButtonCancel");
         Assert.Equal(0, game.gameSettings.graphicsQuality);

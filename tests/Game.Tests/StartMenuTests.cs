@@ -69,9 +69,9 @@ public class StartMenuTests
         Play.Frames(3);
 
         // LoadLanguage → Localization.ParseLocalization → SkipIntro: the statement replaces the
-        // intro at once, its header translated (the key is not in the file: its last part)
+        // intro at once, its header translated
         Assert.Equal("+5 力量", Localization.Translate("prop.Strength", 5));
-        Assert.True(Shows("<color=#33ccff>header</color>"), StandIn.ScreenText());
+        Assert.True(Shows("<color=#33ccff>" + Localization.Translate("startcontrol.earlyAccess.header") + "</color>"), StandIn.ScreenText());
         Assert.False(Shows("texBtSkipIntro"));
         Assert.NotNull(GameObject.Find("SHOP"));
         Assert.NotNull(GameObject.Find("GPG"));
@@ -152,7 +152,7 @@ public class StartMenuTests
         Play.Frames(30);
 
         Assert.Equal("startGame", StandIn.activeScene);
-        Assert.True(Shows("defaultNewPlayerName"), StandIn.ScreenText());
+        Assert.True(Shows(Localization.Translate("startcontrol.defaultNewPlayerName")), StandIn.ScreenText());
         Assert.Single(Directory.GetFiles(folder, "*.hgp"));
         Assert.Equal(7, FileIO.LoadArcadeGame("Hero").score);
     }
@@ -215,7 +215,7 @@ public class StartMenuTests
         // Early (stage 4, first row, selected): arena picked, no start; cancel
         ClickButton("", 2);
         Play.Click("texBtTrans256");
-        Assert.True(Shows("impossible"), StandIn.ScreenText());
+        Assert.True(Shows(Localization.Translate("startcontrol.mode.arcade_arena.impossible")), StandIn.ScreenText());
         Assert.False(HasButton("texBtStart"));
         Play.Click("texBtCancel");
 
@@ -247,7 +247,7 @@ public class StartMenuTests
         Assert.False(File.Exists(Path.Combine(folder, "Gone.hgp")));
         Assert.False(File.Exists(Path.Combine(folder, "Gone_pinup.png")));
         Assert.False(Shows("Gone"));
-        Assert.True(Shows("noSaveGames"));
+        Assert.True(Shows(Localization.Translate("startcontrol.noSaveGames")));
         Assert.Empty(StandIn.errors);
     }
 
