@@ -164,17 +164,23 @@ static class InGame
     /// <summary>The exit of the dungeon, the tier-up count, its reward, the shop and continue: the hub loads.</summary>
     public static void FinishStage()
     {
+        CountTheReward();
+        Play.Click("texBtClose");
+        WaitFor("texBtContinue");
+        Play.Click("texBtContinue");
+        UntilLoaded();
+        Assert.Equal(eLevelType.hub, Game.dungeon.type);
+    }
+
+    /// <summary>The exit, its message and the reward panel's count, up to the reward shown.</summary>
+    public static void CountTheReward()
+    {
         Use(Trigger(eLogicObject.exit));
         Assert.Equal(eMessageType.finishStage, Game.message.type);
         Play.Click("message.texBtContinue");
         WaitFor("texBtContinue");
         Play.Click("texBtContinue");
         WaitFor("texBtClose");
-        Play.Click("texBtClose");
-        WaitFor("texBtContinue");
-        Play.Click("texBtContinue");
-        UntilLoaded();
-        Assert.Equal(eLevelType.hub, Game.dungeon.type);
     }
 
     /// <summary>A two-button message's left button (continue / accept).</summary>
@@ -261,11 +267,7 @@ public class LevelTests
     public void TheRewardPanelShowsTheGoldTheHeroHasAfterTheCount()
     {
         InGame.Start();
-        InGame.Use(InGame.Trigger(eLogicObject.exit));
-        Play.Click("message.texBtContinue");
-        InGame.WaitFor("texBtContinue");
-        Play.Click("texBtContinue");
-        InGame.WaitFor("texBtClose");
+        InGame.CountTheReward();
 
         string gold = Localization.Translate("reward.player.gold", (float)Play.Find<GUI_Inventory>().gold);
         Assert.Contains(StandIn.controls, c => c.kind == "Label" && c.text == gold);
