@@ -238,7 +238,7 @@ public class LevelTests
         // minimap of the map, HUD shown, the level's name on the screen
         Assert.NotNull(Play.Find<MinimapControl>().texMinimap);
         Assert.Equal(Vector3.zero, g.HUD.transform.localPosition);
-        Assert.True(InGame.OnScreen("tier.Crypt01 (" + Localization.Translate("enum.difficulty.Atrium") + ")"), StandIn.ScreenText());
+        Assert.True(InGame.OnScreen("地穴 关卡 1 (" + Localization.Translate("enum.difficulty.Atrium") + ")"), StandIn.ScreenText());
         Assert.Empty(StandIn.errors);
     }
 
