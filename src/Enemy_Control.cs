@@ -1435,12 +1435,12 @@ public class Enemy_Control : MonoBehaviour {
 				// Arcade damage totals are clamped to remaining life, so overkill is not counted.
 				this.remote.gameControl.arcade.damTotalRanged += Mathf.Clamp(amount, 0f, this.life);
 				if (this.remote.gameControl.gameSettings.arcadeMode != eArcadeMode.arena) {
-					this.remote.gameControl.stats[this.remote.gameControl.arcade.stageIndex].damageOutRanged += this.remote.gameControl.arcade.damTotalRanged;
+					this.remote.gameControl.stats[this.remote.gameControl.arcade.stageIndex].damageOutRanged += Mathf.Clamp(amount, 0f, this.life);
 				}
 			} else {
 				this.remote.gameControl.arcade.damTotalMelee += Mathf.Clamp(amount, 0f, this.life);
 				if (this.remote.gameControl.gameSettings.arcadeMode != eArcadeMode.arena) {
-					this.remote.gameControl.stats[this.remote.gameControl.arcade.stageIndex].damageOutMelee += this.remote.gameControl.arcade.damTotalMelee;
+					this.remote.gameControl.stats[this.remote.gameControl.arcade.stageIndex].damageOutMelee += Mathf.Clamp(amount, 0f, this.life);
 				}
 			}
 			this.remote.gameControl.InitDamageMessage(base.transform.position, new DamageClass(damage.type, amount, 0f, 0f, 0f), crit, false, false);
@@ -1658,7 +1658,7 @@ public class Enemy_Control : MonoBehaviour {
 		// Block chance is capped at 75% for immortal-aura carriers and at 35% for everyone else.
 		if (this.auraType == eAuraType.immortal && this.defense.toBlock > 0.75f) {
 			this.defense.toBlock = 0.75f;
-		} else if (this.defense.toBlock > 0.35f) {
+		} else if (this.auraType != eAuraType.immortal && this.defense.toBlock > 0.35f) {
 			this.defense.toBlock = 0.35f;
 		}
 		this.movement.rushSpeed = this.init.rushSpeed * this.modifier[7];
