@@ -348,7 +348,7 @@ public class EventControl : MonoBehaviour
             case eActionEventType.doubleLife:
                 if (singleEnemy == null)
                 {
-                    playerControl.AddComponentOverTime(eCompType.lifeProc, 200.0f * activeEvent.scale, activeEvent.lifeTime);
+                    playerControl.AddComponentOverTime(eCompType.lifeProc, 100.0f * activeEvent.scale, activeEvent.lifeTime);
                     if (spawnControl.enemies[0].Count > 0)
                     {
                         foreach (Enemy_Control enemy in spawnControl.enemies[0])

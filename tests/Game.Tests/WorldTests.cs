@@ -211,6 +211,10 @@ public class WorldTests
         LevelTests.ToArena();
         EventControl events = Play.Find<EventControl>();
         Assert.True(events.isActive);
+        Player_Control player = Play.Find<Player_Control>();
+        float life = player.lifeMax;
+        events.StartEvent(eActionEventType.doubleLife);
+        Assert.Equal(2 * life, player.lifeMax, 3);
 
         events.StartEvent(eActionEventType.none);
         Assert.NotEqual(eActionEventType.none, events.activeEvent.type);
