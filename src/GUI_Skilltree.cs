@@ -1039,7 +1039,7 @@ public class GUI_Skilltree : MonoBehaviour
                     tooltipText = keyword.skillMaxedOut_text;
                     lvlUp = false;
                 }
-                else if (tier[(int)activeTree].lvl < tier[(int)activeTree].skillPointsOnTier[skills[(int)activeTree][selectedSkill[(int)activeTree]].tier - 1])
+                else if (skills[(int)activeTree][selectedSkill[(int)activeTree]].tier > 0 && tier[(int)activeTree].lvl < tier[(int)activeTree].skillPointsOnTier[skills[(int)activeTree][selectedSkill[(int)activeTree]].tier - 1])
                 {
                     tooltipText = string.Format(keyword.needTierLvl_text, tier[(int)activeTree].skillPointsOnTier[skills[(int)activeTree][selectedSkill[(int)activeTree]].tier - 1]);
                     lvlUp = false;
