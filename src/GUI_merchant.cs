@@ -259,9 +259,9 @@ public class GUI_merchant : UnityEngine.MonoBehaviour
 					}
 				}
 			}
-			// Clears the old stock before refilling; Drop2Bag makes a fresh first page when bag is
-			// null.
-			this.storeList[(int)this.merchantType].bag = null;
+			// Clears the old stock before refilling and starts with one empty first page.
+			this.storeList[(int)this.merchantType].bag = new System.Collections.Generic.List<ItemClass[]>();
+			this.storeList[(int)this.merchantType].bag.Add(new ItemClass[30]);
 			// Drop2Bag advances bagNumber as pages fill, so placement starts from page 0.
 			this.bagNumber = 0;
 			for (int k = 0; k < list.Count; k++)
