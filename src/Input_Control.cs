@@ -288,24 +288,29 @@ public class Input_Control : MonoBehaviour
                 if (gameControl.isTouchScreen)
                 {
                     bool released = false;
-                    if (Input.touchCount > 0)
+                    int touchIndex = GetIndexByFingerID(fingerIDfloorCol);
+                    if (touchIndex >= 0)
                     {
                         // The held touch is looked up again every frame by fingerId, because touch
                         // indices shift as other fingers land or lift. GetIndexByFingerID returns
-                        // -1 if that finger is no longer listed, and GetTouch is called with
-                        // whatever it returns.
-                        Touch newTouch = Input.GetTouch(GetIndexByFingerID(fingerIDfloorCol));
-                        if (newTouch.phase == TouchPhase.Ended)
+                        // -1 if that finger is no longer listed, which ends the drag.
+                        Touch newTouch = Input.GetTouch(touchIndex);
+                        if (newTouch.phase == TouchPhase.Ended || newTouch.phase == TouchPhase.Canceled)
                         {
                             FloorColRelease();
                             released = true;
                         }
                     }
+                    else
+                    {
+                        FloorColRelease();
+                        released = true;
+                    }
                     if (!released)
                     {
                         // While the finger stays on the floor, the walk target is re-aimed every
                         // frame at the tile under it, so dragging steers the hero.
-                        FloorColStay(gameCam.ScreenPointToRay(Input.GetTouch(GetIndexByFingerID(fingerIDfloorCol)).position));
+                        FloorColStay(gameCam.ScreenPointToRay(Input.GetTouch(touchIndex).position));
                     }
                 }
                 else
@@ -326,20 +331,26 @@ public class Input_Control : MonoBehaviour
                 if (gameControl.isTouchScreen)
                 {
                     bool released = false;
-                    if (Input.touchCount > 0)
+                    int touchIndex = GetIndexByFingerID(fingerIDjoystick);
+                    if (touchIndex >= 0)
                     {
                         // Joystick release is tracked per finger, so a second finger tapping
                         // elsewhere does not end the joystick hold.
-                        Touch newTouch = Input.GetTouch(GetIndexByFingerID(fingerIDjoystick));
-                        if (newTouch.phase == TouchPhase.Ended)
+                        Touch newTouch = Input.GetTouch(touchIndex);
+                        if (newTouch.phase == TouchPhase.Ended || newTouch.phase == TouchPhase.Canceled)
                         {
                             JoystickColRelease();
                             released = true;
                         }
                     }
+                    else
+                    {
+                        JoystickColRelease();
+                        released = true;
+                    }
                     if (!released)
                     {
-                        JoystickColStay(Input.GetTouch(GetIndexByFingerID(fingerIDjoystick)).position);
+                        JoystickColStay(Input.GetTouch(touchIndex).position);
                     }
                 }
                 else
@@ -364,13 +375,12 @@ public class Input_Control : MonoBehaviour
                 {
                     if (gameControl.isTouchScreen)
                     {
-                        if (Input.touchCount > 0)
+                        int touchIndex = GetIndexByFingerID(fingerIDskillButton[i]);
+                        if (touchIndex < 0 ||
+                            Input.GetTouch(touchIndex).phase == TouchPhase.Ended ||
+                            Input.GetTouch(touchIndex).phase == TouchPhase.Canceled)
                         {
-                            Touch newTouch = Input.GetTouch(GetIndexByFingerID(fingerIDskillButton[i]));
-                            if (newTouch.phase == TouchPhase.Ended)
-                            {
-                                skillButtonPressed[i] = false;
-                            }
+                            skillButtonPressed[i] = false;
                         }
                     }
                     else

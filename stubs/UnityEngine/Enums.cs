@@ -56,7 +56,8 @@ namespace UnityEngine
     public enum TouchPhase
     {
         Began,
-        Ended
+        Ended,
+        Canceled
     }
 
     public enum ScaleMode
