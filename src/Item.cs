@@ -473,6 +473,7 @@ public class ItemClass
 
         newItem.poisonDamage = item.poisonDamage;
         newItem.magicDamage = item.magicDamage;
+        newItem.bleedChance = item.bleedChance;
 
         newItem.attackRating = item.attackRating;
         newItem.baseAttackRating = item.baseAttackRating;
