@@ -158,6 +158,7 @@ public class LevelGenerator : MonoBehaviour
     /// <summary>
     /// Loads size, chances and one randomly chosen position per role from the blueprint. A role
     /// with no candidates gets (-1,-1), which matches no tile, so that function is never placed.
+    /// A missing goal instead uses the start position, because pathfinding grows from the goal.
     /// </summary>
     private void CreateMapConstants()
     {
@@ -185,7 +186,7 @@ public class LevelGenerator : MonoBehaviour
         else
         {
             Debug.Log("No Goal Position in Blueprint " + blueprint.name);
-            goalPos = new Vector2Int(-1, -1);
+            goalPos = startPos;
         }
         //create random position of different sectors depending on the given blueprint
         if (blueprint.special1 != null && blueprint.special1.Length > 0)
