@@ -328,7 +328,8 @@ public class NPC : MonoBehaviour {
         if (path == null || path.Count < 1)
         {
             path = new List<Vector2Int>();
-            path.Add(checkTile);
+            if (checkTile != movement.tile)
+                path.Add(checkTile);
         }
 
         return path;
