@@ -140,6 +140,23 @@ public class PlayGamesManager : MonoBehaviour
 
     
 
+    private static void WriteCloudDataThenDelete(string fileName, object objectData, string oldFileName)
+    {
+        if (!Social.localUser.authenticated) return;
+        ((PlayGamesPlatform)Social.Active).SavedGame.OpenWithAutomaticConflictResolution(fileName, DataSource.ReadCacheOrNetwork, ConflictResolutionStrategy.UseMostRecentlySaved, (status, game) =>
+        {
+            Debug.Log("GPG.OnCloudDataOpenedForWrite(" + fileName + ") .... " + status.ToString());
+            if (status != SavedGameRequestStatus.Success) return;
+            var rawData = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(objectData));
+            SavedGameMetadataUpdate update = new SavedGameMetadataUpdate.Builder().Build();
+            ((PlayGamesPlatform)Social.Active).SavedGame.CommitUpdate(game, update, rawData, (writeStatus, writtenGame) =>
+            {
+                Debug.Log("GPG.OnCloudDataWritten" + fileName + " .... " + writeStatus.ToString());
+                if (writeStatus == SavedGameRequestStatus.Success) DeleteCloudData(oldFileName);
+            });
+        });
+    }
+
     static void OnCloudDataWritten(SavedGameRequestStatus status, ISavedGameMetadata game)
     {
         Debug.Log("GPG.OnCloudDataWritten" + game.Filename + " .... " + status.ToString());
@@ -269,8 +286,7 @@ public class PlayGamesManager : MonoBehaviour
                         startControl.loadDataSettingsCompleted = true;
                         Debug.Log("GPG: loadDataSettingsCompleted set to " + startControl.loadDataSettingsCompleted);
                     }
-                    WriteCloudData("settingsData.hgd", cloudSettings);
-                    DeleteCloudData("settings.igd");
+                    WriteCloudDataThenDelete("settingsData.hgd", cloudSettings, "settings.igd");
                 }
                 catch (Exception e)
                 {
@@ -409,8 +425,7 @@ public class PlayGamesManager : MonoBehaviour
                         startControl.loadDataStashCompleted = true;
                         Debug.Log("GPG: loadDataStashCompleted set to " + startControl.loadDataStashCompleted);
                     }
-                    WriteCloudData("StashData.hgd", cloudStashData);
-                    DeleteCloudData("Stash.igd");
+                    WriteCloudDataThenDelete("StashData.hgd", cloudStashData, "Stash.igd");
                 }
                 catch (Exception e)
                 {
@@ -448,13 +463,23 @@ public class PlayGamesManager : MonoBehaviour
 
     static void OnPlayerDataOpenedForRead(SavedGameRequestStatus status, ISavedGameMetadata game)
     {
-        Debug.Log("GPG.OnPlayerDataOpenedForRead(" + game.Filename + ") .... " + status.ToString());
+        Debug.Log("GPG.OnPlayerDataOpenedForRead(" + (game != null ? game.Filename : "null") + ") .... " + status.ToString());
         switch (status)
         {
             case SavedGameRequestStatus.Success:
                 ((PlayGamesPlatform)Social.Active).SavedGame.ReadBinaryData(game, OnPlayerDataRead);
                 break;
             default:
+                if (game == null)
+                {
+                    startManager failedControl = InstanceFinder.Find<startManager>();
+                    if (failedControl != null)
+                    {
+                        failedControl.cloudPlayerDataCount--;
+                        Debug.Log("GPG.decrease cloudPlayerDataCount to " + failedControl.cloudPlayerDataCount);
+                    }
+                    break;
+                }
                 string playerName = game.Filename.Substring(0, game.Filename.Length - 4);
                 playerName += ".agd";
                 Debug.Log("GPG.OpenPlayerData(" + playerName + ") .... initiated");
@@ -509,7 +534,7 @@ public class PlayGamesManager : MonoBehaviour
 
     static void OnOldPlayerDataOpenedForRead(SavedGameRequestStatus status, ISavedGameMetadata game)
     {
-        Debug.Log("GPG.OnPlayerDataOpenedForRead(" + game.Filename + ") .... " + status.ToString());
+        Debug.Log("GPG.OnPlayerDataOpenedForRead(" + (game != null ? game.Filename : "null") + ") .... " + status.ToString());
         switch (status)
         {
             case SavedGameRequestStatus.Success:
@@ -557,8 +582,7 @@ public class PlayGamesManager : MonoBehaviour
                         startControl.cloudPlayerDataCount--;
                         Debug.Log("GPG.decrease cloudPlayerDataCount to " + startControl.cloudPlayerDataCount);
                     }
-                    WriteCloudData(cloudPlayerData.player_name + ".hgp", cloudPlayerData);
-                    DeleteCloudData(cloudPlayerData.player_name + ".agd");
+                    WriteCloudDataThenDelete(cloudPlayerData.player_name + ".hgp", cloudPlayerData, cloudPlayerData.player_name + ".agd");
                 }
                 catch (Exception e)
                 {
