@@ -423,7 +423,7 @@ public partial class Player_Control : MonoBehaviour  {
 					DoT.Add(newDot);
 
 					// ice damage slows down walking
-					if (d.type == eDamageType.ice && d.scale > 0 && resistIce < init.resistIceMax && forceShield.life > 0 && forceShield.absorbIce == 0) {
+					if (d.type == eDamageType.ice && d.scale > 0 && resistIce < init.resistIceMax && (forceShield.life <= 0 || forceShield.absorbIce == 0)) {
 						AddComponentOverTime(eCompType.walkSpeed, -20f, 3f);
 					}
 
@@ -754,9 +754,9 @@ public partial class Player_Control : MonoBehaviour  {
 					}
 
 					DoT.RemoveAt(i);
-					// Only one expired entry is removed per tick; the others are handled on the
-					// next interval.
-					break;
+					// An expired entry is removed and deals no damage; the remaining effects still
+					// apply on this interval.
+					continue;
 				}
 				
 				// poison DoT lasts longer
