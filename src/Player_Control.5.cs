@@ -308,7 +308,7 @@ public partial class Player_Control : MonoBehaviour
 
                 if (newUserAttack != null && newUserAttack.damageMagicFromPhys > 0f)
                 {
-                    damMag += cast.force * newUserAttack.damageMagicFromPhys;
+                    damMag += damPhys * newUserAttack.damageMagicFromPhys;
                 }
                 if (newUserAttack != null && newUserAttack.addMagicDam > 0f)
                 {
@@ -671,9 +671,9 @@ public partial class Player_Control : MonoBehaviour
                     {
                         if (remote.eventControl.activeEvent.type == eActionEventType.noLifeLeech)
                         {
-                            // This leaves the whole method. Remaining targets are not processed
-                            // and CheckReaction is not called.
-                            return;
+                            // The drain amount is zeroed for this hit. Remaining targets are still
+                            // processed and CheckReaction is still called.
+                            effectIndex.y = 0f;
                         }
                     }
                     if (newUserAttack != null)
