@@ -171,15 +171,15 @@ public class Quest_Manager : MonoBehaviour
                             selectedQuest[(int)journalMode]--;
                         }
                         // sounds
-                        if (selectedQuest[(int)journalMode] >= 0 && selectedQuest[(int)journalMode] < questList[(int)journalMode].Count)
+                        if (selectedQuest[(int)journalMode] >= 0 && selectedQuest[(int)journalMode] < guiQuestList[(int)journalMode].Count)
                             remote.gameControl.SfxPlay(eUIsoundType.listScroll, eUIspeakerType.ambient);
                         // out of bounds?
                         if (selectedQuest[(int)journalMode] < 0)
                             selectedQuest[(int)journalMode] = 0;
                         // The upper clamp runs after the lower one. With an empty list the index
                         // therefore ends at -1, not 0.
-                        if (selectedQuest[(int)journalMode] > questList[(int)journalMode].Count - 1)
-                            selectedQuest[(int)journalMode] = questList[(int)journalMode].Count - 1;
+                        if (selectedQuest[(int)journalMode] > guiQuestList[(int)journalMode].Count - 1)
+                            selectedQuest[(int)journalMode] = guiQuestList[(int)journalMode].Count - 1;
                         // continous drag
                         initMousePos = mousePosGUI();
                     }
@@ -273,7 +273,7 @@ public class Quest_Manager : MonoBehaviour
         else
         {
             popUpQuest = true;
-            if (newQuest.popUpLoad)
+            if (newQuest.popUpLoad && questList[(int)eQuestList.open].Contains(newQuest))
             {
                 journalMode = eQuestList.open;
             }
@@ -282,7 +282,7 @@ public class Quest_Manager : MonoBehaviour
                 journalMode = eQuestList.closed;
             }
             // IndexOf gives -1 when the quest is hidden or sits in the other list. popUpLoad
-            // decides the list, not where the quest actually is.
+            // picks the open list only while the quest is still in it.
             selectedQuest[(int)journalMode] = guiQuestList[(int)journalMode].IndexOf(newQuest);
         }
     } // enablegui
@@ -530,7 +530,8 @@ public class Quest_Manager : MonoBehaviour
         if (quest.link == eQuestLink.level && quest.levelAction == eQuestLevelAction.npc)
         {
             // turn off marker if present in NPC
-            quest.questEvent.npc.questMarker.SetActive(false);
+            if (quest.questEvent.npc.questMarker != null)
+                quest.questEvent.npc.questMarker.SetActive(false);
         }
 
         // noise for UI sound or sound fx
