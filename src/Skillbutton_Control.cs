@@ -241,6 +241,7 @@ public class Skillbutton_Control : MonoBehaviour {
 					}
 				}
 			}
+			int baseEnemyCompCount = enemyComponentsList.Count;
 			if (skill.boosterSkill != null && skill.boosterSkill.lvl > 0) {
 				for (int i = 0; i < skill.boosterSkill.param.Count; i++) {
 					if (skill.boosterSkill.param [i].paramType == eSkillParamType.EnemyComponent) {
@@ -266,7 +267,8 @@ public class Skillbutton_Control : MonoBehaviour {
 				if (Vector3.Distance (e.transform.position, playerPos) <= range) {
 					if (enemyComponentsList.Count > 0) {
 						foreach (eEnemyMod c in enemyComponentsList) {
-							e.AddModOverTime (c, GetSkillParameterValue (skill, eSkillParamType.EnemyComponent, eCompType.statStrength, c) / 100f, GetSkillParameterValue (skill, eSkillParamType.Duration), eAuraType.none);
+							SkillClass compSkill = enemyComponentsList.IndexOf (c) < baseEnemyCompCount ? skill : skill.boosterSkill;
+							e.AddModOverTime (c, GetSkillParameterValue (compSkill, eSkillParamType.EnemyComponent, eCompType.statStrength, c) / 100f, GetSkillParameterValue (skill, eSkillParamType.Duration), eAuraType.none);
 						}
 					}
 					if (forceStatesList.Count > 0) {
