@@ -12,7 +12,7 @@ public class UpgradeGemRecipe : CraftingRecipe
 	public override bool CheckRecipe(List<ItemClass> bagItems, List<ItemClass>[,] gemItems, List<ItemClass>[] runeItems, IngredientToCraft ingredientToCraft)
 	{
 		// Flawless is the top quality that can be upgraded from, so quality + 1 stays in range.
-		if (bagItems.Count == 0 && ingredientToCraft.gemCount == 3 && ingredientToCraft.highestQuality == ingredientToCraft.lowestQuality && ingredientToCraft.highestQuality < eSocketQuality.flawless)
+		if (bagItems.Count == 0 && ingredientToCraft.gemCount == 3 && ingredientToCraft.highestQuality == ingredientToCraft.lowestQuality && ingredientToCraft.highestQuality <= eSocketQuality.flawless)
 		{
 			for (int i = 0; i < gemItems.GetLength(0); i++)
 			{

@@ -56,6 +56,7 @@ public class CraftingTests
     /// appears and makes the result, which is all the grid holds afterwards.</summary>
     [Theory]
     [InlineData("UpgradeGem")]
+    [InlineData("UpgradeFlawlessGem")]
     [InlineData("UpgradeRandomGem3")]
     [InlineData("UpgradeRandomGem6")]
     [InlineData("UpgradeRandomItem")]
@@ -80,6 +81,9 @@ public class CraftingTests
         {
             case "UpgradeGem":
                 for (int i = 0; i < 3; i++) input.Add(Gem(eSocketGemType.Amber, eSocketQuality.cracked));
+                break;
+            case "UpgradeFlawlessGem":
+                for (int i = 0; i < 3; i++) input.Add(Gem(eSocketGemType.Amber, eSocketQuality.flawless));
                 break;
             case "UpgradeRandomGem3":
                 input.Add(Gem(eSocketGemType.Amber, eSocketQuality.cracked));
@@ -173,6 +177,9 @@ public class CraftingTests
             case "UpgradeGem":
                 AssertGem(result, eSocketQuality.scratched);
                 Assert.Equal(eSocketGemType.Amber, result.gemType);
+                break;
+            case "UpgradeFlawlessGem":
+                AssertGem(result, eSocketQuality.perfect);
                 break;
             case "UpgradeRandomGem3":
                 AssertGem(result, eSocketQuality.cracked);
