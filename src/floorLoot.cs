@@ -85,7 +85,7 @@ public class floorLoot : MonoBehaviour
                     this.lootDrop[i] = drop;
                     this.thisAudioFlippy.Play();
                 }
-                else if ((Time.time - drop.startTime) > drop.duration)
+                else if (drop.falling && ((Time.time - drop.startTime) > drop.duration))
                 {
                     int index = i;
                     // Drops at index 10 and above all share the last of the ten sources, so a

@@ -582,6 +582,7 @@ public class LevelTests
 
         int floor = Play.Find<floorLoot>().floorItems.Count;
         InGame.Cheat("loot chestUnique 10 3");
+        Play.Frames(40);   // each drop falls, then lands
         Assert.True(Play.Find<floorLoot>().floorItems.Count > floor);
         Assert.Empty(StandIn.errors);
     }
