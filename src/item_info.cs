@@ -929,12 +929,11 @@ public class item_info : MonoBehaviour {
 
 								for(int a = 0;a < infoItem[i].socketProperty.Length;a++)
 								{
-									// The header line and the property block are added once per
-									// property in group a. A group with n entries therefore
-									// repeats its whole block n times. keyword.socketItemType is
+									// The header line and the property block are added once for
+									// each non-empty group a. keyword.socketItemType is
 									// indexed by group position, so socketProperty must not have
 									// more groups than eSocketItemType has values.
-									foreach(PropertyClassNew npc in infoItem[i].socketProperty[a])
+									if(infoItem[i].socketProperty[a].Count > 0)
 									{
 										details[i].Add(keyword.socketItemType[a]+":");
 										CreatePropertyInfoText(i,infoItem[i].socketProperty[a]);
