@@ -112,6 +112,8 @@ public class missileControl : MonoBehaviour{
 		missilesPlayer.Clear();
 		missilesEnemy.Clear();
 		specialPlayer.Clear();
+		staticPlayer.Clear();
+		System.Array.Clear(missilesActive, 0, missilesActive.Length);
 		GameObject.DestroyImmediate(missilesGO);
 		missilesGO = new GameObject("Missiles");
 		missilesToLaunch.Clear();
@@ -236,7 +238,11 @@ public class missileControl : MonoBehaviour{
 							}
 						}
 						if(Random.value < splinterChance){
-							playerControl.SplinterDamage(missile.goalPosEnemy, missile.userAttack.splinterDamage, missile.userAttack.splinterCount);
+							if(missile.userAttack == null){
+								playerControl.SplinterDamage(missile.goalPosEnemy);
+							}else{
+								playerControl.SplinterDamage(missile.goalPosEnemy, missile.userAttack.splinterDamage, missile.userAttack.splinterCount);
+							}
 							ReturnFromMissilesPlayer(missile); break;
 						}
 						
@@ -533,7 +539,7 @@ public class missileControl : MonoBehaviour{
 						// A passed-in list continues an existing chain. Otherwise a new chain is
 						// built from spawnControl.enemies[1].
 						if(staticEnemyList!=null && staticEnemyList.Count>0){
-							missile.staticEnemies = staticEnemyList;
+							missile.staticEnemies.AddRange(staticEnemyList);
 							missile.staticTargets = Mathf.Min(staticTargets, missile.staticEnemies.Count);
 						}else if(staticTargets>0 && spawnControl.enemies[1].Count>1){
 							foreach(Enemy_Control e in spawnControl.enemies[1]){
