@@ -828,6 +828,7 @@ public class trade_control : MonoBehaviour
 		{
 			loot.bag.Add(currentBag);
 		}
+		loot.page = Mathf.Clamp(loot.page, 0, Mathf.Max(0, loot.bag.Count - 1));
 	}
 
 	void InitGUI()

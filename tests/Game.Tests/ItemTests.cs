@@ -218,6 +218,28 @@ public class ItemTests
     }
 
     [Fact]
+    public void AFilterThatShortensTheLootPagesShowsALastPageLeft()
+    {
+        Hero.NewGame();
+        floorLoot loot = Play.Find<floorLoot>();
+        item_control items = Play.Find<item_control>();
+        Player_Control player = Play.Find<Player_Control>();
+        loot.cleanFloor();
+        for (int i = 0; i < 31; i++)
+            loot.addToFloor(items.GetItem(eItemType.helm, eItemQuality.normalQ, 1), player.transform.position);
+        loot.addToFloor(items.GetItem(eItemType.boots, eItemQuality.magic, 1), player.transform.position);
+        Play.Frames(40);
+
+        // on the second page, hiding the white items leaves a single page
+        Play.Find<trade_control>().EnableGUI();
+        Play.Frames(2);
+        Play.Click("texNext");
+        Play.Click("texBtFilterWhiteOn");
+        Assert.Equal(new[] { "Icons/boots" }, Hero.LootIcons());
+        Assert.Empty(StandIn.errors);
+    }
+
+    [Fact]
     public void TreasureClassesCarryTheirQualityDownToTheItemClasses()
     {
         Hero.NewGame();
