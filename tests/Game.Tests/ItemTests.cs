@@ -10,7 +10,7 @@ using Xunit;
 /// </summary>
 public class ItemTests
 {
-    // ---------------- 26. item generation ----------------
+    // ---------------- item generation ----------------
 
     [Fact]
     public void UniqueDropsOnceThenFallsToSetAndRare()
@@ -127,7 +127,7 @@ public class ItemTests
         return (10 - value % 10) + value;
     }
 
-    // ---------------- 27. loot drop ----------------
+    // ---------------- loot drop ----------------
 
     [Fact]
     public void ChestDropReachesTheLootWindowAndLootAllTakesIt()
@@ -280,7 +280,7 @@ public class ItemTests
         }
     }
 
-    // ---------------- 28. inventory ----------------
+    // ---------------- inventory ----------------
 
     [Fact]
     public void EquipFromTheBagRaisesDefenseAndUnequipLowersIt()
@@ -473,7 +473,7 @@ public class ItemTests
         Assert.Same(ring, loot.floorItems[0].Item);
     }
 
-    // ---------------- 34. target panel ----------------
+    // ---------------- target panel ----------------
 
     [Fact]
     public void AttackedEnemyShowsNameLevelLifeDotAndResistanceInTheTargetPanel()

@@ -193,10 +193,10 @@ static class InGame
     }
 }
 
-/// <summary>Jobs 10-15: level loading, stage flow, arena, saving, the cheat console, messages.</summary>
+/// <summary>Level loading, stage flow, arena, saving, the cheat console, messages.</summary>
 public class LevelTests
 {
-    // ---------------- job 10: level loading ----------------
+    // ---------------- level loading ----------------
 
     [Fact]
     public void NewCharacterLoadsTheFirstDungeonWithEverythingInPlace()
@@ -242,7 +242,7 @@ public class LevelTests
         Assert.Empty(StandIn.errors);
     }
 
-    // ---------------- job 11: stage flow ----------------
+    // ---------------- stage flow ----------------
 
     [Fact]
     public void FinishingTheStageGivesTheTierUpRewardAndOpensTheHub()
@@ -418,7 +418,7 @@ public class LevelTests
         Assert.Empty(StandIn.errors);
     }
 
-    // ---------------- job 12: arena ----------------
+    // ---------------- arena ----------------
 
     [Fact]
     public void ArenaStartsItsFirstWave()
@@ -473,7 +473,7 @@ public class LevelTests
         InGame.UntilLoaded();
     }
 
-    // ---------------- job 13: saving and continuing ----------------
+    // ---------------- saving and continuing ----------------
 
     [Fact]
     public void PauseInTheHubSavesTheGameButInADungeonOnlyTheSettings()
@@ -524,7 +524,7 @@ public class LevelTests
         Assert.Empty(StandIn.errors);
     }
 
-    // ---------------- job 14: cheat console ----------------
+    // ---------------- cheat console ----------------
 
     [Fact]
     public void TheConsoleRunsACommandAndCloses()
@@ -587,7 +587,7 @@ public class LevelTests
         Assert.Empty(StandIn.errors);
     }
 
-    // ---------------- job 15: messages, hints, FPS ----------------
+    // ---------------- messages, hints, FPS ----------------
 
     [Fact]
     public void TheFirstHintIsShownAndItsOkLeadsToTheNextAfterItsDelay()

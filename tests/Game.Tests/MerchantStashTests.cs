@@ -10,7 +10,7 @@ using Xunit;
 /// </summary>
 public class MerchantStashTests
 {
-    // ---------------- 30. merchant ----------------
+    // ---------------- merchant ----------------
 
     [Fact]
     public void TalkingToTheSmithOpensHisStore()
@@ -277,7 +277,7 @@ public class MerchantStashTests
         Assert.Empty(StandIn.errors);
     }
 
-    // ---------------- 31. stash ----------------
+    // ---------------- stash ----------------
 
     [Fact]
     public void StashTakesItemsInAndOutAndIsSavedOnClose()

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 16-20: moving, fighting, skills, potions and death, the enemies' AI.</summary>
+/// <summary>Moving, fighting, skills, potions and death, the enemies' AI.</summary>
 public class PlayerTests
 {
     /// <summary>An enemy of `monster` spawned by the console next to the player (it appears after its 1 s timer).</summary>
@@ -29,7 +29,7 @@ public class PlayerTests
         }
     }
 
-    // ---------------- job 16: move ----------------
+    // ---------------- move ----------------
 
     [Fact]
     public void TappingTheFloorWalksThePlayerToThatTile()
@@ -89,7 +89,7 @@ public class PlayerTests
         }
     }
 
-    // ---------------- job 17: attack, kill, experience, level up ----------------
+    // ---------------- attack, kill, experience, level up ----------------
 
     [Fact]
     public void KillingAnEnemyGivesItsExperienceAndCountsTheKill()
@@ -150,7 +150,7 @@ public class PlayerTests
         Assert.Empty(StandIn.errors);
     }
 
-    // ---------------- job 18: skills ----------------
+    // ---------------- skills ----------------
 
     [Fact]
     public void ASkillKeyCastsItsSkillAndStartsTheCooldown()
@@ -181,7 +181,7 @@ public class PlayerTests
         return InGame.Field<SkillButton[]>(control, "skillButton")[index];
     }
 
-    // ---------------- job 19: potions, life, death ----------------
+    // ---------------- potions, life, death ----------------
 
     [Fact]
     public void SpaceDrinksOnePullOfThePotion()
@@ -241,7 +241,7 @@ public class PlayerTests
         Assert.Empty(StandIn.errors);
     }
 
-    // ---------------- job 20: enemy AI ----------------
+    // ---------------- enemy AI ----------------
 
     [Fact]
     public void AnEnemyHitByThePlayerStrikesBack()

@@ -19,7 +19,7 @@ using Xunit;
 /// </summary>
 public class ServicesTests
 {
-    // ---------------- job 37: Google Play ----------------
+    // ---------------- Google Play ----------------
 
     [Fact]
     public void NobodySignsInAndTheLocalFilesAreKept()
@@ -162,7 +162,7 @@ public class ServicesTests
         Assert.True(cloud.files.ContainsKey("Broken.agd"));
     }
 
-    // ---------------- job 38: Localization ----------------
+    // ---------------- Localization ----------------
 
     [Fact]
     public void TranslateFallsBackToTheLastPartOfAnUnknownKey()

@@ -46,7 +46,7 @@ public class ShopTests
         return Play.Find<GUI_shop>();
     }
 
-    // ---------------- job 7: buy ----------------
+    // ---------------- buy ----------------
 
     [Fact]
     public void BuyingVipOrAnUpgradeAnswersUnpaidAndGrantsNothing()
@@ -71,7 +71,7 @@ public class ShopTests
         Assert.Empty(StandIn.errors);
     }
 
-    // ---------------- job 8: free soulpoints and treasure ----------------
+    // ---------------- free soulpoints and treasure ----------------
 
     [Fact]
     public void FreeSoulpointsFromTheVideoCountUpRaiseTheCapAndAreSaved()
@@ -143,7 +143,7 @@ public class ShopTests
         Assert.Empty(StandIn.errors);
     }
 
-    // ---------------- job 9: reward count-up ----------------
+    // ---------------- reward count-up ----------------
 
     [Fact]
     public void DungeonRewardCountsUpItsSoulpointsAndTheShopCloses()

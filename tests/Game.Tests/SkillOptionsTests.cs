@@ -17,7 +17,7 @@ public class SkillOptionsTests
     const string Bleed = "Skills.00.03";
     const string Agility = "Skills.01.04";
 
-    // ---------------- 32. skill tree ----------------
+    // ---------------- skill tree ----------------
 
     [Fact]
     public void TierUpLevelUpEquipAndCloseUpdateStatsAndSkillButtons()
@@ -198,7 +198,7 @@ public class SkillOptionsTests
         return new Vector2(r.x + r.width / 2, r.y + r.height / 2);
     }
 
-    // ---------------- 33. dungeon reward ----------------
+    // ---------------- dungeon reward ----------------
 
     [Fact]
     public void FinishingAStageCountsTheRatingUpThenGivesGoldAndAnItemForTheHub()
@@ -240,7 +240,7 @@ public class SkillOptionsTests
         Assert.Empty(StandIn.errors);
     }
 
-    // ---------------- 35. options ----------------
+    // ---------------- options ----------------
 
     [Fact]
     public void GameTabTogglesAndSlidersChangeTheirSettings()

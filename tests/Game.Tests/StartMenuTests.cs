@@ -60,7 +60,7 @@ public class StartMenuTests
         Play.Input();
     }
 
-    // ---------------- job 1: intro ----------------
+    // ---------------- intro ----------------
 
     [Fact]
     public void IntroReadsTheLanguageFileAndTranslatesTheKeywords()
@@ -78,7 +78,7 @@ public class StartMenuTests
         Assert.Empty(StandIn.errors);
     }
 
-    // ---------------- job 2: statement and local data ----------------
+    // ---------------- statement and local data ----------------
 
     [Fact]
     public void AgreeingToTheStatementLoadsTheLocalData()
@@ -121,7 +121,7 @@ public class StartMenuTests
         Assert.Empty(StandIn.errors);
     }
 
-    // ---------------- job 3: new character ----------------
+    // ---------------- new character ----------------
 
     [Fact]
     public void NewCharacterIsSavedAndTheGameLoadsInRushMode()
@@ -177,7 +177,7 @@ public class StartMenuTests
         Assert.Empty(StandIn.errors);
     }
 
-    // ---------------- job 4: continue ----------------
+    // ---------------- continue ----------------
 
     [Fact]
     public void ContinueStartsTheGameWithThePickedCharacterInRushMode()
@@ -227,7 +227,7 @@ public class StartMenuTests
         Assert.Empty(StandIn.errors);
     }
 
-    // ---------------- job 5: delete ----------------
+    // ---------------- delete ----------------
 
     [Fact]
     public void HoldingDeleteTwoSecondsRemovesTheCharacterAndItsPinUp()
@@ -251,7 +251,7 @@ public class StartMenuTests
         Assert.Empty(StandIn.errors);
     }
 
-    // ---------------- job 6: mute and info ----------------
+    // ---------------- mute and info ----------------
 
     [Fact]
     public void MuteTogglesTheMenuMusic()
@@ -292,7 +292,7 @@ public class StartMenuTests
         Assert.Empty(StandIn.errors);
     }
 
-    // ---------------- job 36: options Exit ----------------
+    // ---------------- options Exit ----------------
 
     [Fact]
     public void ExitInTheOptionsSavesAndReturnsToTheStartMenu()

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 21-25: triggers, NPCs, quests, dungeon events, the minimap.</summary>
+/// <summary>Triggers, NPCs, quests, dungeon events, the minimap.</summary>
 public class WorldTests
 {
     /// <summary>The same colour as a texture stores it (8 bits a channel).</summary>
@@ -14,7 +14,7 @@ public class WorldTests
         Assert.Equal(expected.b, actual.b, 2);
     }
 
-    // ---------------- job 21: triggers ----------------
+    // ---------------- triggers ----------------
 
     [Fact]
     public void TappingAChestWalksThereAndOpensIt()
@@ -130,7 +130,7 @@ public class WorldTests
         Assert.Empty(StandIn.errors);
     }
 
-    // ---------------- job 22: NPCs ----------------
+    // ---------------- NPCs ----------------
 
     [Fact]
     public void TalkingToTheSmithOpensHisStore()
@@ -149,7 +149,7 @@ public class WorldTests
         Assert.Empty(StandIn.errors);
     }
 
-    // ---------------- job 23: quests ----------------
+    // ---------------- quests ----------------
 
     [Fact]
     public void TheLeverQuestPaysItsRewardAndOpensItsFollowUp()
@@ -203,7 +203,7 @@ public class WorldTests
         Assert.Empty(StandIn.errors);
     }
 
-    // ---------------- job 24: dungeon events ----------------
+    // ---------------- dungeon events ----------------
 
     [Fact]
     public void AnArenaEventStartsAppliesItsStatsAndStops()
@@ -225,7 +225,7 @@ public class WorldTests
         Assert.Empty(StandIn.errors);
     }
 
-    // ---------------- job 25: minimap and fog ----------------
+    // ---------------- minimap and fog ----------------
 
     [Fact]
     public void TheMinimapShowsTheFloorAndFollowsThePlayer()
