@@ -118,8 +118,7 @@ public partial class Game_Control : MonoBehaviour {
       {
         // If slot 6 is already at full volume, slot 9 is silenced. This stops the loading track
         // from playing alongside a new event track.
-        bool flag = (double)this.soundPlayer[6].speaker.volume == 1.0;
-        if (flag)
+        if ((double)this.soundPlayer[6].speaker.volume == 1.0)
         {
           this.soundPlayer[9].speaker.volume = 0f;
           this.soundPlayer[6].speaker.volume = 1f;
@@ -143,8 +142,7 @@ public partial class Game_Control : MonoBehaviour {
     }
     else
     {
-      bool flag2 = clip != null;
-      if (flag2)
+      if (clip != null)
       {
         num = (int)speaker;
         this.soundPlayer[num].speaker.clip = clip;
@@ -157,8 +155,7 @@ public partial class Game_Control : MonoBehaviour {
 
   public void SfxPause(eUIspeakerType speaker = eUIspeakerType.ambient, bool all = false)
   {
-    bool flag = all;
-    if (flag)
+    if (all)
     {
       // The loop bound is the number of speaker type names, so soundPlayer must have at least that
       // many entries.
@@ -196,20 +193,17 @@ public partial class Game_Control : MonoBehaviour {
 
   private void CleanLevel()
   {
-    bool flag = this.remote.playerControl != null;
-    if (flag)
+    if (this.remote.playerControl != null)
     {
       this.remote.playerControl.transform.parent = null;
       this.remote.playerControl.AI.sleep = true;
     }
     this.remote.lootControl.Reset();
-    bool flag2 = this.remote.dungeonControl.activeSectors != null;
-    if (flag2)
+    if (this.remote.dungeonControl.activeSectors != null)
     {
       for (int i = 0; i < this.remote.dungeonControl.activeSectors.Length; i++)
       {
-        bool flag3 = this.remote.dungeonControl.activeSectors[i] != null;
-        if (flag3)
+        if (this.remote.dungeonControl.activeSectors[i] != null)
         {
           UnityEngine.Object.Destroy(this.remote.dungeonControl.activeSectors[i].ROOT);
         }
@@ -258,8 +252,7 @@ public partial class Game_Control : MonoBehaviour {
     // Every spawned effect is tracked, so CleanParticleFX can destroy it even if it never finishes
     // on its own.
     this.activeParticleFX.Add(strParticleFX);
-    bool flag = strParticleFX.sfx != null;
-    if (flag)
+    if (strParticleFX.sfx != null)
     {
       this.SfxPlay(eUIsoundType.user, eUIspeakerType.effect, strParticleFX.sfx);
     }
@@ -284,8 +277,7 @@ public partial class Game_Control : MonoBehaviour {
     this.remote.spawnControl.SetEnemiesSleep();
     this.ambientLoopSpeaker.Stop();
     this.remote.tileEffectControl.CleanUp();
-    bool flag = this.remote.playerControl != null;
-    if (flag)
+    if (this.remote.playerControl != null)
     {
       this.remote.playerControl.DoT.Clear();
       this.remote.playerControl.AI.sleep = true;
@@ -321,8 +313,7 @@ public partial class Game_Control : MonoBehaviour {
         break;
       case eLevelType.hell:
         this.LevelLoadingEvent.levelToLoad = this.gameLevel[this.arcade.hellIndexOnDifficulty[(int)this.arcade.difficulty]];
-        bool flag2 = this.arcade.difficulty == eGameDifficulty.Inferno;
-        if (flag2)
+        if (this.arcade.difficulty == eGameDifficulty.Inferno)
         {
           // On Inferno, the hell level's spawn level is changed to match the player's level. This
           // writes to the shared LevelClass in gameLevel, so the value stays for later loads of
@@ -346,8 +337,7 @@ public partial class Game_Control : MonoBehaviour {
 
   public void ResetDungeonStats(int stageIndex, bool all = false)
   {
-    bool flag = all;
-    if (flag)
+    if (all)
     {
       for (int i = 0; i < this.stats.Length; i++)
       {
@@ -372,8 +362,7 @@ public partial class Game_Control : MonoBehaviour {
     {
       // A stageIndex past the end of the array is ignored silently. A negative index is not
       // checked and would throw.
-      bool flag2 = this.stats.Length >= stageIndex + 1;
-      if (flag2)
+      if (this.stats.Length >= stageIndex + 1)
       {
         this.stats[stageIndex].playtime = 0f;
         for (int k = 0; k < this.stats[stageIndex].killedEnemies.Length; k++)
@@ -401,66 +390,54 @@ public partial class Game_Control : MonoBehaviour {
   /// </summary>
   public void CheckDungeonStats(int stageIndex)
   {
-    bool flag = this.stats[stageIndex].playtime < 0f;
-    if (flag)
+    if (this.stats[stageIndex].playtime < 0f)
     {
       this.stats[stageIndex].playtime = 300f;
     }
     for (int i = 0; i < this.stats[stageIndex].killedEnemies.Length; i++)
     {
-      bool flag2 = this.stats[stageIndex].killedEnemies[i] < 0;
-      if (flag2)
+      if (this.stats[stageIndex].killedEnemies[i] < 0)
       {
         this.stats[stageIndex].killedEnemies[i] = 0;
       }
-      bool flag3 = this.stats[stageIndex].totalEnemies[i] < 0;
-      if (flag3)
+      if (this.stats[stageIndex].totalEnemies[i] < 0)
       {
         this.stats[stageIndex].totalEnemies[i] = 10;
       }
     }
-    bool flag4 = this.stats[stageIndex].damageOutMelee < 0f;
-    if (flag4)
+    if (this.stats[stageIndex].damageOutMelee < 0f)
     {
       this.stats[stageIndex].damageOutMelee = 0f;
     }
-    bool flag5 = this.stats[stageIndex].damageOutRanged < 0f;
-    if (flag5)
+    if (this.stats[stageIndex].damageOutRanged < 0f)
     {
       this.stats[stageIndex].damageOutRanged = 0f;
     }
-    bool flag6 = this.stats[stageIndex].gotDamage < 0f;
-    if (flag6)
+    if (this.stats[stageIndex].gotDamage < 0f)
     {
       this.stats[stageIndex].gotDamage = 0f;
     }
-    bool flag7 = this.stats[stageIndex].attackMelee < 0;
-    if (flag7)
+    if (this.stats[stageIndex].attackMelee < 0)
     {
       this.stats[stageIndex].attackMelee = 0;
     }
-    bool flag8 = this.stats[stageIndex].attackRanged < 0;
-    if (flag8)
+    if (this.stats[stageIndex].attackRanged < 0)
     {
       this.stats[stageIndex].attackRanged = 0;
     }
-    bool flag9 = this.stats[stageIndex].averagePlayTime < 0;
-    if (flag9)
+    if (this.stats[stageIndex].averagePlayTime < 0)
     {
       this.stats[stageIndex].averagePlayTime = 0;
     }
-    bool flag10 = this.stats[stageIndex].gotHitMelee < 0;
-    if (flag10)
+    if (this.stats[stageIndex].gotHitMelee < 0)
     {
       this.stats[stageIndex].gotHitMelee = 0;
     }
-    bool flag11 = this.stats[stageIndex].gotHitRanged < 0;
-    if (flag11)
+    if (this.stats[stageIndex].gotHitRanged < 0)
     {
       this.stats[stageIndex].gotHitRanged = 0;
     }
-    bool flag12 = this.stats[stageIndex].gotHitTileEffect < 0;
-    if (flag12)
+    if (this.stats[stageIndex].gotHitTileEffect < 0)
     {
       this.stats[stageIndex].gotHitTileEffect = 0;
     }
@@ -474,8 +451,7 @@ public partial class Game_Control : MonoBehaviour {
   {
     this.skillBoost.value += this.skillBoost.killPush[(int)enemyType];
     this.skillBoost.drain = 0f;
-    bool flag = this.skillBoost.value > 1f;
-    if (flag)
+    if (this.skillBoost.value > 1f)
     {
       this.skillBoost.value = 1f;
     }
@@ -492,16 +468,14 @@ public partial class Game_Control : MonoBehaviour {
     // The drain rate depends on which stage was changed last, so switching stages on or off
     // changes how fast the meter falls.
     this.skillBoost.drainMod = this.skillBoost.drainBase * this.skillBoost.drainModStage[stage];
-    bool flag = !add;
-    if (flag)
+    if (!add)
     {
       // Turning a stage off applies its bonuses with the sign flipped. This undoes exactly what
       // turning it on added, as long as the bonus table did not change while the stage was active.
       num *= -1;
       num2 *= -1;
       num3 *= -1;
-      bool flag2 = stage > 0;
-      if (flag2)
+      if (stage > 0)
       {
         // Only the highest active stage keeps its glow. Turning a stage off passes the glow down
         // to the stage below, and turning one on takes it from that stage.
@@ -513,8 +487,7 @@ public partial class Game_Control : MonoBehaviour {
       this.InitTutorialHint(4);
       this.skillBoost.particle.Play();
       this.SfxPlay(eUIsoundType.user, eUIspeakerType.skillBoost, this.skillBoost.clip[stage]);
-      bool flag3 = stage > 0;
-      if (flag3)
+      if (stage > 0)
       {
         this.skillBoost.goGlow[stage - 1].SetActive(false);
       }
@@ -533,8 +506,7 @@ public partial class Game_Control : MonoBehaviour {
     // frame. Each one that turns on resets stayDelay to 5 seconds.
     for (int i = 3; i >= 0; i--)
     {
-      bool flag = this.skillBoost.value > this.skillBoost.triggerValue[i] && !this.skillBoost.isActive[i];
-      if (flag)
+      if (this.skillBoost.value > this.skillBoost.triggerValue[i] && !this.skillBoost.isActive[i])
       {
         this.skillBoost.stayDelay = 5f;
         this.AdjustSkillBoost(i, true);
@@ -542,8 +514,7 @@ public partial class Game_Control : MonoBehaviour {
     }
     for (int j = 0; j < 4; j++)
     {
-      bool flag2 = this.skillBoost.value < this.skillBoost.triggerValue[j] && this.skillBoost.isActive[j];
-      if (flag2)
+      if (this.skillBoost.value < this.skillBoost.triggerValue[j] && this.skillBoost.isActive[j])
       {
         this.AdjustSkillBoost(j, false);
       }
@@ -551,19 +522,16 @@ public partial class Game_Control : MonoBehaviour {
     // The drain speeds up over time and is capped at drainMax. For example, with drainMod 0.1 the
     // drain reaches 0.05 after half a second.
     this.skillBoost.drain += this.skillBoost.drainMod * Time.deltaTime;
-    bool flag3 = this.skillBoost.drain > this.skillBoost.drainMax;
-    if (flag3)
+    if (this.skillBoost.drain > this.skillBoost.drainMax)
     {
       this.skillBoost.drain = this.skillBoost.drainMax;
     }
     // The meter only drains once the 5-second stayDelay has run out. When it reaches 0, the drain
     // is reset so the next fill starts slowly.
-    bool flag4 = this.skillBoost.stayDelay < 0f;
-    if (flag4)
+    if (this.skillBoost.stayDelay < 0f)
     {
       this.skillBoost.value -= this.skillBoost.drain * Time.deltaTime;
-      bool flag5 = this.skillBoost.value < 0f;
-      if (flag5)
+      if (this.skillBoost.value < 0f)
       {
         this.skillBoost.value = 0f;
         this.skillBoost.drain = 0f;
@@ -588,8 +556,7 @@ public partial class Game_Control : MonoBehaviour {
   {
     for (int i = 0; i < this.remote.dungeonControl.activeSectors.Length; i++)
     {
-      bool flag = this.remote.dungeonControl.activeSectors[i] != null;
-      if (flag)
+      if (this.remote.dungeonControl.activeSectors[i] != null)
       {
         bool flag2 = false;
         // A sector stays active only if its index is in the PVS list of the player's current
@@ -597,15 +564,13 @@ public partial class Game_Control : MonoBehaviour {
         // list.
         foreach (int num in this.remote.dungeonControl.activeSectors[this.remote.playerControl.movement.sectorNow].PVS)
         {
-          bool flag3 = i == num;
-          if (flag3)
+          if (i == num)
           {
             flag2 = true;
             break;
           }
         }
-        bool flag4 = flag2;
-        if (flag4)
+        if (flag2)
         {
           this.remote.dungeonControl.activeSectors[i].ROOT.SetActive(true);
         }
@@ -626,8 +591,7 @@ public partial class Game_Control : MonoBehaviour {
     // Opening any window turns off slot 0, the HUD state. Closing a window turns the HUD back on
     // only when none of the window slots from 1 to 10 is still open.
     this.guiInfo[(int)mode].on = state;
-    bool flag = state;
-    if (flag)
+    if (state)
     {
       this.controlsHUD.SetActive(false);
       this.SfxPlay(eUIsoundType.windowOpen, eUIspeakerType.ambient, null);
@@ -636,8 +600,7 @@ public partial class Game_Control : MonoBehaviour {
     else
     {
       this.SfxPlay(eUIsoundType.windowClose, eUIspeakerType.ambient, null);
-      bool flag2 = !this.guiInfo[1].on && !this.guiInfo[2].on && !this.guiInfo[4].on && !this.guiInfo[5].on && !this.guiInfo[6].on && !this.guiInfo[3].on && !this.guiInfo[8].on && !this.guiInfo[9].on && !this.guiInfo[10].on && !this.guiInfo[7].on;
-      if (flag2)
+      if (!this.guiInfo[1].on && !this.guiInfo[2].on && !this.guiInfo[4].on && !this.guiInfo[5].on && !this.guiInfo[6].on && !this.guiInfo[3].on && !this.guiInfo[8].on && !this.guiInfo[9].on && !this.guiInfo[10].on && !this.guiInfo[7].on)
       {
         this.guiInfo[0].on = true;
         // waitMouseUp is set so that the click which closed the window is not also read as
@@ -648,8 +611,7 @@ public partial class Game_Control : MonoBehaviour {
     }
     // If the mouse button is already held when a window opens or closes, that window waits for the
     // button to be released before it accepts input.
-    bool mouseButton = Input.GetMouseButton(0);
-    bool waitMouseUp = mouseButton;
+    bool waitMouseUp = Input.GetMouseButton(0);
     switch (mode)
     {
       case eGuiMode.inventory:
@@ -685,8 +647,7 @@ public partial class Game_Control : MonoBehaviour {
         break;
       case eGuiMode.skills:
         {
-          bool flag3 = state;
-          if (flag3)
+          if (state)
           {
             this.remote.targetInfoControl.InitEnemyInfo(null);
             this.remote.skillControl.remote.playerControl = InstanceFinder.Find<Player_Control>();
@@ -706,8 +667,7 @@ public partial class Game_Control : MonoBehaviour {
         break;
       case eGuiMode.options:
         {
-          bool flag4 = state;
-          if (flag4)
+          if (state)
           {
             this.remote.gameSettingsControl.oldGraphicsQuality = this.gameSettings.graphicsQuality;
             this.remote.targetInfoControl.InitEnemyInfo(null);
@@ -762,8 +722,7 @@ public partial class Game_Control : MonoBehaviour {
 
   public void InitDamageMessage(Vector3 pos, DamageClass damage, bool crit = false, bool missed = false, bool blocked = false)
   {
-    bool showDamageNumbers = this.gameSettings.showDamageNumbers;
-    if (showDamageNumbers)
+    if (this.gameSettings.showDamageNumbers)
     {
       strDamageMessage strDamageMessage = default(strDamageMessage);
       strDamageMessage.pos = this.gameCamera.WorldToScreenPoint(pos);
@@ -776,16 +735,14 @@ public partial class Game_Control : MonoBehaviour {
       strDamageMessage.pos.x = strDamageMessage.pos.x + UnityEngine.Random.Range(-0.2f, 0f) * this.boxSide;
       strDamageMessage.pos.y = strDamageMessage.pos.y + UnityEngine.Random.Range(-1.2f, 0.8f) * this.boxSide;
       strDamageMessage.scale = 1f;
-      bool flag = missed;
-      if (flag)
+      if (missed)
       {
         strDamageMessage.damage = "闪避";
         strDamageMessage.color = this.colorMiss;
       }
       else
       {
-        bool flag2 = blocked;
-        if (flag2)
+        if (blocked)
         {
           strDamageMessage.damage = "格挡";
           strDamageMessage.color = this.colorBlock;
@@ -796,8 +753,7 @@ public partial class Game_Control : MonoBehaviour {
           // 12.
           strDamageMessage.damage = ((int)damage.scale).ToString();
           strDamageMessage.scale = 0.8f;
-          bool flag3 = crit;
-          if (flag3)
+          if (crit)
           {
             strDamageMessage.scale = 1.6f;
           }
