@@ -118,7 +118,7 @@ public partial class Game_Control : MonoBehaviour {
       {
         // If slot 6 is already at full volume, slot 9 is silenced. This stops the loading track
         // from playing alongside a new event track.
-        if ((double)this.soundPlayer[6].speaker.volume == 1.0)
+        if (this.soundPlayer[6].speaker.volume == 1f)
         {
           this.soundPlayer[9].speaker.volume = 0f;
           this.soundPlayer[6].speaker.volume = 1f;
@@ -728,7 +728,7 @@ public partial class Game_Control : MonoBehaviour {
       strDamageMessage.pos = this.gameCamera.WorldToScreenPoint(pos);
       // WorldToScreenPoint puts y = 0 at the bottom of the screen, and this flips it so y = 0 is
       // at the top. For example, on a 1080-pixel-high screen a point at y = 1000 becomes y = 80.
-      strDamageMessage.pos.y = (float)Screen.height - strDamageMessage.pos.y;
+      strDamageMessage.pos.y = Screen.height - strDamageMessage.pos.y;
       // The jitter is scaled by boxSide. Horizontal jitter only moves the number left, by up to
       // 0.2 boxes. Vertical jitter ranges from 1.2 boxes up to 0.8 boxes down, so numbers from
       // repeated hits do not sit exactly on top of each other.
@@ -764,7 +764,7 @@ public partial class Game_Control : MonoBehaviour {
       // The box width grows with the character count, so a 3-digit number gets three times the
       // width of a 1-digit one; the next line then shifts the box left by half that width to
       // centre it on the hit point.
-      strDamageMessage.width = (float)strDamageMessage.damage.Length * this.boxSide;
+      strDamageMessage.width = strDamageMessage.damage.Length * this.boxSide;
       strDamageMessage.pos.x = strDamageMessage.pos.x - strDamageMessage.width / 2f;
       // The scale is set to 0.8 here for every message type, after the branches above have chosen
       // their own scale.
@@ -776,7 +776,7 @@ public partial class Game_Control : MonoBehaviour {
   public void AddArenaMultiplierPos(Vector3 pos)
   {
     Vector2 vector = this.gameCamera.WorldToScreenPoint(pos);
-    vector.y = (float)Screen.height - vector.y - 0.5f * this.boxSide;
+    vector.y = Screen.height - vector.y - 0.5f * this.boxSide;
     this.arenaMultiplierPos.Add(vector);
   }
 
