@@ -10,93 +10,93 @@ public partial class Game_Control : MonoBehaviour {
 
     private void InitializeLevels_rush()
     {
-        List<LevelEditor> list = new List<LevelEditor>();
-        list.AddRange(Resources.LoadAll<LevelEditor>("Game/Levels Rush"));
+        List<LevelEditor> levelEditors = new List<LevelEditor>();
+        levelEditors.AddRange(Resources.LoadAll<LevelEditor>("Game/Levels Rush"));
         // Any LevelClass built by an earlier call is discarded and rebuilt from the assets.
-        gameLevel = new LevelClass[list.Count];
-        for (int i = 0; i < list.Count; i++)
+        gameLevel = new LevelClass[levelEditors.Count];
+        for (int i = 0; i < levelEditors.Count; i++)
         {
             gameLevel[i] = new LevelClass();
-            gameLevel[i].sectorDir = list[i].sectorDir;
-            gameLevel[i].setType = list[i].setType;
+            gameLevel[i].sectorDir = levelEditors[i].sectorDir;
+            gameLevel[i].setType = levelEditors[i].setType;
 
-            gameLevel[i].loadingScreen = list[i].loadingScreen;
-            gameLevel[i].nameID = list[i].dungeonName;
-            gameLevel[i].spawnLvl = list[i].spawnLvl;
-            gameLevel[i].type = list[i].type;
-            gameLevel[i].pathToHub = list[i].pathToSector;
+            gameLevel[i].loadingScreen = levelEditors[i].loadingScreen;
+            gameLevel[i].nameID = levelEditors[i].dungeonName;
+            gameLevel[i].spawnLvl = levelEditors[i].spawnLvl;
+            gameLevel[i].type = levelEditors[i].type;
+            gameLevel[i].pathToHub = levelEditors[i].pathToSector;
             gameLevel[i].stageIndex = 0;
-            if (list[i].tier != null)
-                gameLevel[i].tier = list[i].tier;
+            if (levelEditors[i].tier != null)
+                gameLevel[i].tier = levelEditors[i].tier;
             // dungeonIndex is the position in the order Resources.LoadAll returned. The hub,
             // dungeon and hell index tables used by InitLoadDungeon refer to these positions.
             gameLevel[i].dungeonIndex = i;
-            gameLevel[i].blueprints = list[i].blueprints;
+            gameLevel[i].blueprints = levelEditors[i].blueprints;
 
-            gameLevel[i].hasCheckpoint = list[i].hasCheckpoint;
+            gameLevel[i].hasCheckpoint = levelEditors[i].hasCheckpoint;
 
             gameLevel[i].entities = new List<LevelClass.strEntities>();
-            if (list[i].entities.Count > 0) gameLevel[i].entities = ImportEntities(list[i].entities);
+            if (levelEditors[i].entities.Count > 0) gameLevel[i].entities = ImportEntities(levelEditors[i].entities);
 
-            gameLevel[i].maxEnemyCount = list[i].maxEnemyCount;
-            gameLevel[i].enemyGroup = list[i].enemyGroup.ToArray();
-            gameLevel[i].championChance = list[i].championChance;
-            gameLevel[i].championMax = list[i].championMax;
-            gameLevel[i].championMaxSector = list[i].championMaxSector;
-            gameLevel[i].rareChance = list[i].rareChance;
-            gameLevel[i].rareMax = list[i].rareMax;
-            gameLevel[i].rareMaxSector = list[i].rareMaxSector;
+            gameLevel[i].maxEnemyCount = levelEditors[i].maxEnemyCount;
+            gameLevel[i].enemyGroup = levelEditors[i].enemyGroup.ToArray();
+            gameLevel[i].championChance = levelEditors[i].championChance;
+            gameLevel[i].championMax = levelEditors[i].championMax;
+            gameLevel[i].championMaxSector = levelEditors[i].championMaxSector;
+            gameLevel[i].rareChance = levelEditors[i].rareChance;
+            gameLevel[i].rareMax = levelEditors[i].rareMax;
+            gameLevel[i].rareMaxSector = levelEditors[i].rareMaxSector;
 
-            gameLevel[i].maxBreakableCount = list[i].maxBreakableCount;
+            gameLevel[i].maxBreakableCount = levelEditors[i].maxBreakableCount;
 
-            gameLevel[i].maxChestCount = list[i].maxChestCount;
-            gameLevel[i].randomChest = list[i].randomChest.ToArray();
-            gameLevel[i].treasureChance = list[i].treasureChance;
-            gameLevel[i].treasure = list[i].treasure;
+            gameLevel[i].maxChestCount = levelEditors[i].maxChestCount;
+            gameLevel[i].randomChest = levelEditors[i].randomChest.ToArray();
+            gameLevel[i].treasureChance = levelEditors[i].treasureChance;
+            gameLevel[i].treasure = levelEditors[i].treasure;
 
-            gameLevel[i].hellgateChance = list[i].hellgateChance;
+            gameLevel[i].hellgateChance = levelEditors[i].hellgateChance;
             // This placeholder exists only so the field is not null between the two passes. The
             // loop below replaces it with the linked level's real LevelClass, except on hell-type
             // levels, which keep the empty placeholder.
-            if (list[i].hellgateLevel != null) gameLevel[i].hellgateLevel = new LevelClass();
+            if (levelEditors[i].hellgateLevel != null) gameLevel[i].hellgateLevel = new LevelClass();
 
-            gameLevel[i].shrineChance = list[i].shrineChance;
+            gameLevel[i].shrineChance = levelEditors[i].shrineChance;
             gameLevel[i].shrineList = new List<LevelEditor.strShrine>();
-            foreach (LevelEditor.strShrine shrine in list[i].shrineList)
+            foreach (LevelEditor.strShrine shrine in levelEditors[i].shrineList)
             {
                 gameLevel[i].shrineList.Add(shrine);
             }
 
-            gameLevel[i].experienceScale = list[i].experienceScale;
-            gameLevel[i].gold = list[i].gold;
+            gameLevel[i].experienceScale = levelEditors[i].experienceScale;
+            gameLevel[i].gold = levelEditors[i].gold;
 
-            gameLevel[i].startMessage = list[i].startMessage;
-            gameLevel[i].endMessage = list[i].endMessage;
+            gameLevel[i].startMessage = levelEditors[i].startMessage;
+            gameLevel[i].endMessage = levelEditors[i].endMessage;
 
-            gameLevel[i].sfxOnLoaded = list[i].sfxOnLoaded;
-            gameLevel[i].sfxAmbientMusic = list[i].sfxAmbientMusic;
-            gameLevel[i].ambientLoop = list[i].ambientLoop;
-            gameLevel[i].ambientClips = list[i].ambientClips;
-            gameLevel[i].ambientDelay = list[i].ambientDelay;
+            gameLevel[i].sfxOnLoaded = levelEditors[i].sfxOnLoaded;
+            gameLevel[i].sfxAmbientMusic = levelEditors[i].sfxAmbientMusic;
+            gameLevel[i].ambientLoop = levelEditors[i].ambientLoop;
+            gameLevel[i].ambientClips = levelEditors[i].ambientClips;
+            gameLevel[i].ambientDelay = levelEditors[i].ambientDelay;
 
-            gameLevel[i].ambientLightIntensity = list[i].ambientLightIntensity;
-            gameLevel[i].torchLightIntensity = list[i].torchLightIntensity;
-            gameLevel[i].torchLightRange = list[i].torchLightRange;
-            gameLevel[i].torchLightHeight = list[i].torchLightHeight;
+            gameLevel[i].ambientLightIntensity = levelEditors[i].ambientLightIntensity;
+            gameLevel[i].torchLightIntensity = levelEditors[i].torchLightIntensity;
+            gameLevel[i].torchLightRange = levelEditors[i].torchLightRange;
+            gameLevel[i].torchLightHeight = levelEditors[i].torchLightHeight;
 
             // This writes back onto the loaded LevelEditor asset so the second pass can turn a
             // hellgate editor reference into its LevelClass.
-            list[i].thisLevelClass = gameLevel[i];
+            levelEditors[i].thisLevelClass = gameLevel[i];
         }
 
         // This second pass runs only after every LevelClass exists. A hellgate link can then point
         // at any level, even one with a higher index, and receive its finished LevelClass through
         // thisLevelClass. Hell levels never get a link, so a gate cannot lead from hell into hell.
-        for (int i = 0; i < list.Count; i++)
+        for (int i = 0; i < levelEditors.Count; i++)
         {
             if (gameLevel[i].type != eLevelType.hell)
             {
-                if (list[i].hellgateLevel != null) gameLevel[i].hellgateLevel = list[i].hellgateLevel.thisLevelClass;
+                if (levelEditors[i].hellgateLevel != null) gameLevel[i].hellgateLevel = levelEditors[i].hellgateLevel.thisLevelClass;
             }
         }
     }
@@ -109,7 +109,7 @@ public partial class Game_Control : MonoBehaviour {
 
   public void SfxPlay(eUIsoundType soundType, eUIspeakerType speaker = eUIspeakerType.ambient, AudioClip clip = null)
   {
-    int num = 0;
+    int speakerIndex = 0;
     if (soundType != eUIsoundType.user)
     {
       // Event music switches between two speakers: slot 9 plays the loading track and slot 6 plays
@@ -134,23 +134,23 @@ public partial class Game_Control : MonoBehaviour {
           this.stopEventMusic = false;
         }
       }
-      num = (int)this.soundClip[(int)soundType].speakerType;
+      speakerIndex = (int)this.soundClip[(int)soundType].speakerType;
       // One clip is picked at random from the clips for this sound type. Random.Range with int
       // arguments excludes the upper bound, so every index is valid. An empty clip array would
       // throw here.
-      this.soundPlayer[num].speaker.clip = this.soundClip[(int)soundType].clip[UnityEngine.Random.Range(0, this.soundClip[(int)soundType].clip.Length)];
+      this.soundPlayer[speakerIndex].speaker.clip = this.soundClip[(int)soundType].clip[UnityEngine.Random.Range(0, this.soundClip[(int)soundType].clip.Length)];
     }
     else
     {
       if (clip != null)
       {
-        num = (int)speaker;
-        this.soundPlayer[num].speaker.clip = clip;
+        speakerIndex = (int)speaker;
+        this.soundPlayer[speakerIndex].speaker.clip = clip;
       }
     }
     // Play restarts the speaker from the start of its clip, so a sound still playing on the same
     // speaker is cut off.
-    this.soundPlayer[num].speaker.Play();
+    this.soundPlayer[speakerIndex].speaker.Play();
   }
 
   public void SfxPause(eUIspeakerType speaker = eUIspeakerType.ambient, bool all = false)
@@ -213,19 +213,19 @@ public partial class Game_Control : MonoBehaviour {
 
   private void SetUpDefaultPlayer()
   {
-    ItemClass itemClass = new ItemClass();
-    itemClass = this.remote.itemControl.GetItem(eItemType.ranged, eItemQuality.lowQ, 1, eWeaponType.bow, true, 1, false, eSocketType.gem, eSocketGemType.Amber, eSocketRuneType.Fehu, eSocketQuality.cracked);
-    itemClass.priceSell = 1;
-    this.remote.inventoryControl.body[4] = itemClass;
-    this.remote.playerControl.AddItem(itemClass, true);
-    itemClass = this.remote.itemControl.GetItem(eItemType.melee, eItemQuality.lowQ, 1, eWeaponType.scepter, false, 1, false, eSocketType.gem, eSocketGemType.Amber, eSocketRuneType.Fehu, eSocketQuality.cracked);
-    itemClass.priceSell = 1;
-    this.remote.inventoryControl.body[5] = itemClass;
-    this.remote.playerControl.AddItem(itemClass, true);
-    itemClass = this.remote.itemControl.GetItem(eItemType.potion, eItemQuality.lowQ, 1, eWeaponType.all, false, 1, false, eSocketType.gem, eSocketGemType.Amber, eSocketRuneType.Fehu, eSocketQuality.cracked);
-    itemClass.priceSell = 1;
-    this.remote.inventoryControl.body[3] = itemClass;
-    this.remote.playerControl.AddItem(itemClass, true);
+    ItemClass starterItem = new ItemClass();
+    starterItem = this.remote.itemControl.GetItem(eItemType.ranged, eItemQuality.lowQ, 1, eWeaponType.bow, true, 1, false, eSocketType.gem, eSocketGemType.Amber, eSocketRuneType.Fehu, eSocketQuality.cracked);
+    starterItem.priceSell = 1;
+    this.remote.inventoryControl.body[4] = starterItem;
+    this.remote.playerControl.AddItem(starterItem, true);
+    starterItem = this.remote.itemControl.GetItem(eItemType.melee, eItemQuality.lowQ, 1, eWeaponType.scepter, false, 1, false, eSocketType.gem, eSocketGemType.Amber, eSocketRuneType.Fehu, eSocketQuality.cracked);
+    starterItem.priceSell = 1;
+    this.remote.inventoryControl.body[5] = starterItem;
+    this.remote.playerControl.AddItem(starterItem, true);
+    starterItem = this.remote.itemControl.GetItem(eItemType.potion, eItemQuality.lowQ, 1, eWeaponType.all, false, 1, false, eSocketType.gem, eSocketGemType.Amber, eSocketRuneType.Fehu, eSocketQuality.cracked);
+    starterItem.priceSell = 1;
+    this.remote.inventoryControl.body[3] = starterItem;
+    this.remote.playerControl.AddItem(starterItem, true);
     this.remote.playerControl.potion.life = this.remote.playerControl.potion.lifeMax;
     this.remote.playerControl.updatePotionBar();
     this.remote.playerControl.UpdateStats();
@@ -238,31 +238,31 @@ public partial class Game_Control : MonoBehaviour {
 
   public void StartParticleFX(Vector3 pos, eParticleFX pType, float duration = 0f)
   {
-    strParticleFX strParticleFX = default(strParticleFX);
-    strParticleFX.go = UnityEngine.Object.Instantiate(this.particleFX[(int)pType].go);
-    strParticleFX.go.transform.position = pos;
+    strParticleFX newParticleFX = default(strParticleFX);
+    newParticleFX.go = UnityEngine.Object.Instantiate(this.particleFX[(int)pType].go);
+    newParticleFX.go.transform.position = pos;
     // The effect is parented under the VIS object of the sector that contains pos. It is therefore
     // shown and hidden along with that sector. Pos2Sector must return the index of a sector that
     // is loaded, or this line throws.
-    strParticleFX.go.transform.parent = this.remote.dungeonControl.activeSectors[this.remote.dungeonControl.Pos2Sector(pos)].VIS.transform;
-    strParticleFX.particleSystem = strParticleFX.go.transform.GetComponentInChildren<ParticleSystem>();
-    strParticleFX.startTime = Time.time;
-    strParticleFX.duration = duration;
-    strParticleFX.sfx = this.particleFX[(int)pType].sfx;
+    newParticleFX.go.transform.parent = this.remote.dungeonControl.activeSectors[this.remote.dungeonControl.Pos2Sector(pos)].VIS.transform;
+    newParticleFX.particleSystem = newParticleFX.go.transform.GetComponentInChildren<ParticleSystem>();
+    newParticleFX.startTime = Time.time;
+    newParticleFX.duration = duration;
+    newParticleFX.sfx = this.particleFX[(int)pType].sfx;
     // Every spawned effect is tracked, so CleanParticleFX can destroy it even if it never finishes
     // on its own.
-    this.activeParticleFX.Add(strParticleFX);
-    if (strParticleFX.sfx != null)
+    this.activeParticleFX.Add(newParticleFX);
+    if (newParticleFX.sfx != null)
     {
-      this.SfxPlay(eUIsoundType.user, eUIspeakerType.effect, strParticleFX.sfx);
+      this.SfxPlay(eUIsoundType.user, eUIspeakerType.effect, newParticleFX.sfx);
     }
   }
 
   private void CleanParticleFX()
   {
-    foreach (strParticleFX strParticleFX in this.activeParticleFX)
+    foreach (strParticleFX activeFX in this.activeParticleFX)
     {
-      UnityEngine.Object.Destroy(strParticleFX.go);
+      UnityEngine.Object.Destroy(activeFX.go);
     }
     // The list is cleared only after every entry has been destroyed. Clearing it inside the
     // foreach would throw, because the collection would change while it is being iterated.
@@ -461,9 +461,9 @@ public partial class Game_Control : MonoBehaviour {
   {
     this.skillBoost.isActive[stage] = add;
     this.skillBoost.goGlow[stage].SetActive(add);
-    int num = this.skillBoost.attackSpeed[stage];
-    int num2 = this.skillBoost.critChance[stage];
-    int num3 = this.skillBoost.attackRating[stage];
+    int attackSpeed = this.skillBoost.attackSpeed[stage];
+    int critChance = this.skillBoost.critChance[stage];
+    int attackRating = this.skillBoost.attackRating[stage];
     this.skillBoost.drain = 0f;
     // The drain rate depends on which stage was changed last, so switching stages on or off
     // changes how fast the meter falls.
@@ -472,9 +472,9 @@ public partial class Game_Control : MonoBehaviour {
     {
       // Turning a stage off applies its bonuses with the sign flipped. This undoes exactly what
       // turning it on added, as long as the bonus table did not change while the stage was active.
-      num *= -1;
-      num2 *= -1;
-      num3 *= -1;
+      attackSpeed *= -1;
+      critChance *= -1;
+      attackRating *= -1;
       if (stage > 0)
       {
         // Only the highest active stage keeps its glow. Turning a stage off passes the glow down
@@ -493,10 +493,10 @@ public partial class Game_Control : MonoBehaviour {
       }
     }
     // Attack speed and cast speed share the same attackSpeed bonus.
-    this.remote.playerControl.setComp(this.remote.playerControl.component, eCompType.aSpeedTotal, (int)this.remote.playerControl.getComp(this.remote.playerControl.component, eCompType.aSpeedTotal).x + num, 0);
-    this.remote.playerControl.setComp(this.remote.playerControl.component, eCompType.castSpeedMod, (int)this.remote.playerControl.getComp(this.remote.playerControl.component, eCompType.castSpeedMod).x + num, 0);
-    this.remote.playerControl.setComp(this.remote.playerControl.component, eCompType.critChTotal, (int)this.remote.playerControl.getComp(this.remote.playerControl.component, eCompType.critChTotal).x + num2, 0);
-    this.remote.playerControl.setComp(this.remote.playerControl.component, eCompType.attackTotal, (int)this.remote.playerControl.getComp(this.remote.playerControl.component, eCompType.attackTotal).x + num3, 0);
+    this.remote.playerControl.setComp(this.remote.playerControl.component, eCompType.aSpeedTotal, (int)this.remote.playerControl.getComp(this.remote.playerControl.component, eCompType.aSpeedTotal).x + attackSpeed, 0);
+    this.remote.playerControl.setComp(this.remote.playerControl.component, eCompType.castSpeedMod, (int)this.remote.playerControl.getComp(this.remote.playerControl.component, eCompType.castSpeedMod).x + attackSpeed, 0);
+    this.remote.playerControl.setComp(this.remote.playerControl.component, eCompType.critChTotal, (int)this.remote.playerControl.getComp(this.remote.playerControl.component, eCompType.critChTotal).x + critChance, 0);
+    this.remote.playerControl.setComp(this.remote.playerControl.component, eCompType.attackTotal, (int)this.remote.playerControl.getComp(this.remote.playerControl.component, eCompType.attackTotal).x + attackRating, 0);
     this.remote.playerControl.UpdateStats();
   }
 
@@ -558,28 +558,28 @@ public partial class Game_Control : MonoBehaviour {
     {
       if (this.remote.dungeonControl.activeSectors[i] != null)
       {
-        bool flag2 = false;
+        bool inPVS = false;
         // A sector stays active only if its index is in the PVS list of the player's current
         // sector. Every other sector is hidden, and its enemies are taken off the active enemy
         // list.
-        foreach (int num in this.remote.dungeonControl.activeSectors[this.remote.playerControl.movement.sectorNow].PVS)
+        foreach (int pvsSector in this.remote.dungeonControl.activeSectors[this.remote.playerControl.movement.sectorNow].PVS)
         {
-          if (i == num)
+          if (i == pvsSector)
           {
-            flag2 = true;
+            inPVS = true;
             break;
           }
         }
-        if (flag2)
+        if (inPVS)
         {
           this.remote.dungeonControl.activeSectors[i].ROOT.SetActive(true);
         }
         else
         {
           this.remote.dungeonControl.activeSectors[i].ROOT.SetActive(false);
-          foreach (Enemy_Control enemy_Control in this.remote.dungeonControl.activeSectors[i].enemy)
+          foreach (Enemy_Control enemy in this.remote.dungeonControl.activeSectors[i].enemy)
           {
-            this.remote.spawnControl.RemoveFromEnemyList(eEnemyList.active, enemy_Control);
+            this.remote.spawnControl.RemoveFromEnemyList(eEnemyList.active, enemy);
           }
         }
       }
@@ -724,60 +724,60 @@ public partial class Game_Control : MonoBehaviour {
   {
     if (this.gameSettings.showDamageNumbers)
     {
-      strDamageMessage strDamageMessage = default(strDamageMessage);
-      strDamageMessage.pos = this.gameCamera.WorldToScreenPoint(pos);
+      strDamageMessage damageMessage = default(strDamageMessage);
+      damageMessage.pos = this.gameCamera.WorldToScreenPoint(pos);
       // WorldToScreenPoint puts y = 0 at the bottom of the screen, and this flips it so y = 0 is
       // at the top. For example, on a 1080-pixel-high screen a point at y = 1000 becomes y = 80.
-      strDamageMessage.pos.y = Screen.height - strDamageMessage.pos.y;
+      damageMessage.pos.y = Screen.height - damageMessage.pos.y;
       // The jitter is scaled by boxSide. Horizontal jitter only moves the number left, by up to
       // 0.2 boxes. Vertical jitter ranges from 1.2 boxes up to 0.8 boxes down, so numbers from
       // repeated hits do not sit exactly on top of each other.
-      strDamageMessage.pos.x = strDamageMessage.pos.x + UnityEngine.Random.Range(-0.2f, 0f) * this.boxSide;
-      strDamageMessage.pos.y = strDamageMessage.pos.y + UnityEngine.Random.Range(-1.2f, 0.8f) * this.boxSide;
-      strDamageMessage.scale = 1f;
+      damageMessage.pos.x = damageMessage.pos.x + UnityEngine.Random.Range(-0.2f, 0f) * this.boxSide;
+      damageMessage.pos.y = damageMessage.pos.y + UnityEngine.Random.Range(-1.2f, 0.8f) * this.boxSide;
+      damageMessage.scale = 1f;
       if (missed)
       {
-        strDamageMessage.damage = "闪避";
-        strDamageMessage.color = this.colorMiss;
+        damageMessage.damage = "闪避";
+        damageMessage.color = this.colorMiss;
       }
       else
       {
         if (blocked)
         {
-          strDamageMessage.damage = "格挡";
-          strDamageMessage.color = this.colorBlock;
+          damageMessage.damage = "格挡";
+          damageMessage.color = this.colorBlock;
         }
         else
         {
           // The damage value is truncated toward zero before it is shown, so 12.9 is displayed as
           // 12.
-          strDamageMessage.damage = ((int)damage.scale).ToString();
-          strDamageMessage.scale = 0.8f;
+          damageMessage.damage = ((int)damage.scale).ToString();
+          damageMessage.scale = 0.8f;
           if (crit)
           {
-            strDamageMessage.scale = 1.6f;
+            damageMessage.scale = 1.6f;
           }
-          strDamageMessage.color = this.colorDamageType[(int)damage.type];
+          damageMessage.color = this.colorDamageType[(int)damage.type];
         }
       }
-      strDamageMessage.progress = 0f;
+      damageMessage.progress = 0f;
       // The box width grows with the character count, so a 3-digit number gets three times the
       // width of a 1-digit one; the next line then shifts the box left by half that width to
       // centre it on the hit point.
-      strDamageMessage.width = strDamageMessage.damage.Length * this.boxSide;
-      strDamageMessage.pos.x = strDamageMessage.pos.x - strDamageMessage.width / 2f;
+      damageMessage.width = damageMessage.damage.Length * this.boxSide;
+      damageMessage.pos.x = damageMessage.pos.x - damageMessage.width / 2f;
       // The scale is set to 0.8 here for every message type, after the branches above have chosen
       // their own scale.
-      strDamageMessage.scale = 0.8f;
-      this.damageList.Add(strDamageMessage);
+      damageMessage.scale = 0.8f;
+      this.damageList.Add(damageMessage);
     }
   }
 
   public void AddArenaMultiplierPos(Vector3 pos)
   {
-    Vector2 vector = this.gameCamera.WorldToScreenPoint(pos);
-    vector.y = Screen.height - vector.y - 0.5f * this.boxSide;
-    this.arenaMultiplierPos.Add(vector);
+    Vector2 screenPos = this.gameCamera.WorldToScreenPoint(pos);
+    screenPos.y = Screen.height - screenPos.y - 0.5f * this.boxSide;
+    this.arenaMultiplierPos.Add(screenPos);
   }
 
   private void AdjustDynamicLight()
