@@ -16,12 +16,12 @@ public partial class Game_Control : MonoBehaviour {
 		//-----Skin------------
         GUI.skin = guiSkinIblis;
 
-		GUI.depth = (int)0;
+		GUI.depth = 0;
 
 		//-------- player data broken ---------
 		if (playerDataBroken) {
 			GUI.color = Color.white;
-			GUI.DrawTexture (new Rect (0,0,(float)Screen.width,(float)Screen.height), loadingScreen, ScaleMode.StretchToFill);
+			GUI.DrawTexture (new Rect (0,0,Screen.width,Screen.height), loadingScreen, ScaleMode.StretchToFill);
 			GUI.color = Color.red;
 			// Each font size is set on the customStyles index that pairs with the style name
 			// passed to the draw call: 7 with "bold_center", 6 with "bold_left", 8 with
@@ -29,7 +29,7 @@ public partial class Game_Control : MonoBehaviour {
 			// and 1 with "header_center". Changing a style name without changing the index leaves
 			// the size unset.
 			GUI.skin.customStyles [7].fontSize = (int)(0.4f * boxSide);
-			GUI.Label (new Rect ((float)(Screen.width / 2), (float)(Screen.height / 2), 0,0), "ERROR READING PLAYERDATA\n\nLoading Start Menue", "bold_center");
+			GUI.Label (new Rect (Screen.width / 2, Screen.height / 2, 0,0), "ERROR READING PLAYERDATA\n\nLoading Start Menue", "bold_center");
 			// Returning here keeps every other layer, including the command console, from drawing
 			// over the error screen.
 			return;
@@ -41,7 +41,7 @@ public partial class Game_Control : MonoBehaviour {
 		//--------level loading ------------
 		if (showLoadingScreen) {
 			GUI.color = Color.white;
-			GUI.DrawTexture (new Rect (0,0,(float)Screen.width,(float)Screen.height), loadingScreen, ScaleMode.StretchToFill);
+			GUI.DrawTexture (new Rect (0,0,Screen.width,Screen.height), loadingScreen, ScaleMode.StretchToFill);
 
 			GUI.color = Color.white;
 			GUI.DrawTexture (rectLoadingBar, texLoadingBarBG,ScaleMode.StretchToFill,true);
@@ -260,7 +260,7 @@ public partial class Game_Control : MonoBehaviour {
 									message.state = eMessageState.stay;
 									message.alphaCol = new Color(1,1,1,1f);
 								}else{
-									message.alphaCol = new Color(1,1,1,((float)message.deltaTime / (float)message.fadeInDuration));
+									message.alphaCol = new Color(1,1,1,(message.deltaTime / message.fadeInDuration));
 								}
 								break;
 							case eMessageState.stay:
@@ -275,7 +275,7 @@ public partial class Game_Control : MonoBehaviour {
 								if(message.deltaTime > message.fadeOutDuration){
 									message.showGUI = false;
 								}else{
-									message.alphaCol = new Color(1,1,1,1 - ((float)message.deltaTime / (float)message.fadeOutDuration));
+									message.alphaCol = new Color(1,1,1,1 - (message.deltaTime / message.fadeOutDuration));
 								}
 								break;
 							}
