@@ -247,13 +247,13 @@ public class floorLoot : MonoBehaviour
         TreasureClass[] tcArray = this.itemControl.treasureType[(int) TCType];
         // The treasure class is picked by level over a fixed range of 40. Level 20 with 8 classes
         // gives index 4; level 40 and above clamps to the last class.
-        int index = Mathf.Clamp(Mathf.FloorToInt((float)(lvl / 40f * tcArray.Length)), 0, tcArray.Length - 1);
+        int index = Mathf.Clamp(Mathf.FloorToInt(lvl / 40f * tcArray.Length), 0, tcArray.Length - 1);
         List<ItemClass> list = this.itemControl.ItemDrop(tcArray[index], lvl, false, false);
         if (list.Count > 0)
         {
             for (int i = 0; i < list.Count; i++)
             {
-                bool flag = false;
+                bool placeOnFloor = false;
                 // In arena mode only rare, set and unique items and socket items reach the floor,
                 // already identified. Gold goes straight to the player and is not placed.
                 if (this.gameControl.gameSettings.arcadeMode == eArcadeMode.arena)
@@ -263,29 +263,29 @@ public class floorLoot : MonoBehaviour
                         case eItemQuality.rare:
                         case eItemQuality.set:
                         case eItemQuality.unique:
-                            flag = true;
+                            placeOnFloor = true;
                             break;
                     }
                     switch (list[i].type)
                     {
                         case eItemType.socket:
-                            flag = true;
+                            placeOnFloor = true;
                             break;
 
                         case eItemType.gold:
                             this.gameControl.AddGoldToPlayer(list[i].priceSell);
                             break;
                     }
-                    if (flag)
+                    if (placeOnFloor)
                     {
                         this.itemControl.IdentifyItem(list[i], false);
                     }
                 }
                 else
                 {
-                    flag = true;
+                    placeOnFloor = true;
                 }
-                if (flag)
+                if (placeOnFloor)
                 {
                     // Scatters each item 0.25 to 1 unit to +x and 0.25 to 1 unit to -z of pos, on
                     // the ground plane.
@@ -304,25 +304,25 @@ public class floorLoot : MonoBehaviour
 
     public void LootNow(Vector3 dropPos, eLootType lootType, int monLvl = 1, int lootCount = 1, bool analize = true)
     {
-        int[] numArray = new int[eItemTypeNames.Length];
-        int[] numArray2 = new int[eSocketTypeNames.Length];
-        int[] numArray3 = new int[eGemTypeNames.Length];
-        int[] numArray4 = new int[eRuneTypeNames.Length];
-        int[] numArray5 = new int[eWeaponTypeNames.Length];
-        int[] numArray6 = new int[eItemQualityNames.Length];
-        int num = 0;
-        float num2 = 0f;
-        int num3 = 0;
+        int[] itemTypeCounts = new int[eItemTypeNames.Length];
+        int[] socketTypeCounts = new int[eSocketTypeNames.Length];
+        int[] gemTypeCounts = new int[eGemTypeNames.Length];
+        int[] runeTypeCounts = new int[eRuneTypeNames.Length];
+        int[] weaponTypeCounts = new int[eWeaponTypeNames.Length];
+        int[] qualityCounts = new int[eItemQualityNames.Length];
+        int otherItemCount = 0;
+        float goldTotal = 0f;
+        int totalPicks = 0;
         TreasureClass[] tcArray = this.itemControl.treasureType[(int) lootType];
         // The level of the last treasure class is the top of the scale. A monster at that level or
         // above maps to the last class.
         int lvl = tcArray[tcArray.Length - 1].lvl;
         for (int i = 0; i < lootCount; i++)
         {
-            int index = Mathf.Clamp(Mathf.FloorToInt((float)((((float) monLvl) / ((float) lvl)) * tcArray.Length)), 0, tcArray.Length - 1);
+            int index = Mathf.Clamp(Mathf.FloorToInt((((float) monLvl) / ((float) lvl)) * tcArray.Length), 0, tcArray.Length - 1);
             // Sums the picks of every roll; all rates below are taken against this total, not
             // against the number of items.
-            num3 += tcArray[index].picks;
+            totalPicks += tcArray[index].picks;
             List<ItemClass> list = new List<ItemClass>();
             // With analize set, items are only counted and never placed on the floor.
             list = this.itemControl.ItemDrop(tcArray[index], monLvl, false, analize);
@@ -350,36 +350,36 @@ public class floorLoot : MonoBehaviour
                         }
                         else
                         {
-                            numArray6[(int) list[j].quality]++;
-                            numArray[(int) list[j].type]++;
+                            qualityCounts[(int) list[j].quality]++;
+                            itemTypeCounts[(int) list[j].type]++;
                             if (((list[j].type == eItemType.melee) || (list[j].type == eItemType.ranged)))
                             {
-                                numArray5[(int) list[j].wType]++;
+                                weaponTypeCounts[(int) list[j].wType]++;
                             }
                             else if (list[j].type == eItemType.socket)
                             {
-                                numArray2[(int) list[j].socketType]++;
+                                socketTypeCounts[(int) list[j].socketType]++;
                                 if (list[j].socketType == eSocketType.gem)
                                 {
-                                    numArray3[(int) list[j].gemType]++;
+                                    gemTypeCounts[(int) list[j].gemType]++;
                                 }
                                 else if (list[j].socketType == eSocketType.rune)
                                 {
-                                    numArray4[(int) list[j].runeType]++;
+                                    runeTypeCounts[(int) list[j].runeType]++;
                                 }
                                 else
                                 {
-                                    numArray4[(int) list[j].runeType]++;
+                                    runeTypeCounts[(int) list[j].runeType]++;
                                 }
                             }
                             else if (list[j].type == eItemType.gold)
                             {
-                                num2 += list[j].priceSell;
+                                goldTotal += list[j].priceSell;
                             }
                             else
                             {
                                 // Counts every item that is not a weapon, a socket item or gold.
-                                num++;
+                                otherItemCount++;
                             }
                         }
                     }
@@ -390,41 +390,41 @@ public class floorLoot : MonoBehaviour
         {
             // Rates are float divisions, so a count of zero prints as infinite drops per item
             // rather than throwing.
-            object[] args = new object[] { num3, monLvl, num, ((float) (((float) num) / ((float) num3))) * 100f, ((float) num3) / ((float) num), num2 };
+            object[] args = new object[] { totalPicks, monLvl, otherItemCount, (((float) otherItemCount) / ((float) totalPicks)) * 100f, ((float) totalPicks) / ((float) otherItemCount), goldTotal };
             Debug.Log(string.Format("Loot from {0:0} Drops lvl{1:0}: {2:0} Items({3}% = every {4:0}) and {5:0} Gold\n", args));
-            for (int k = 0; k < numArray6.Length; k++)
+            for (int k = 0; k < qualityCounts.Length; k++)
             {
-                Debug.Log(string.Format("{0}: {1:0} Chance:{2:0.00}%\n", ((eItemQuality) k), numArray6[k], ((float) (((float) numArray6[k]) / ((float) num3))) * 100f));
+                Debug.Log(string.Format("{0}: {1:0} Chance:{2:0.00}%\n", ((eItemQuality) k), qualityCounts[k], (((float) qualityCounts[k]) / ((float) totalPicks)) * 100f));
             }
-            for (int m = 0; m < numArray.Length; m++)
+            for (int m = 0; m < itemTypeCounts.Length; m++)
             {
                 eItemType type = (eItemType) m;
-                object[] objArray2 = new object[] { numArray[m], type, ((float) (((float) numArray[m]) / ((float) num3))) * 100f, ((float) num3) / ((float) numArray[m]) };
-                Debug.Log(string.Format("{0,6} x {1,-10} = {2:0.000}%, it needs {3:0} drops for 1 Item\n", objArray2));
+                object[] lineArgs = new object[] { itemTypeCounts[m], type, (((float) itemTypeCounts[m]) / ((float) totalPicks)) * 100f, ((float) totalPicks) / ((float) itemTypeCounts[m]) };
+                Debug.Log(string.Format("{0,6} x {1,-10} = {2:0.000}%, it needs {3:0} drops for 1 Item\n", lineArgs));
             }
-            for (int n = 0; n < numArray5.Length; n++)
+            for (int n = 0; n < weaponTypeCounts.Length; n++)
             {
                 eWeaponType wtType = (eWeaponType) n;
-                object[] objArray3 = new object[] { numArray5[n], wtType, ((float) (((float) numArray5[n]) / ((float) num3))) * 100f, ((float) num3) / ((float) numArray5[n]) };
-                Debug.Log(string.Format("{0,6} x {1,-10} = {2:0.000}%, it needs {3:0} drops for 1 Item\n", objArray3));
+                object[] lineArgs = new object[] { weaponTypeCounts[n], wtType, (((float) weaponTypeCounts[n]) / ((float) totalPicks)) * 100f, ((float) totalPicks) / ((float) weaponTypeCounts[n]) };
+                Debug.Log(string.Format("{0,6} x {1,-10} = {2:0.000}%, it needs {3:0} drops for 1 Item\n", lineArgs));
             }
-            for (int num8 = 0; num8 < numArray2.Length; num8++)
+            for (int socketIndex = 0; socketIndex < socketTypeCounts.Length; socketIndex++)
             {
-                eSocketType type3 = (eSocketType) num8;
-                object[] objArray4 = new object[] { numArray2[num8], type3, ((float) (((float) numArray2[num8]) / ((float) num3))) * 100f, ((float) num3) / ((float) numArray2[num8]) };
-                Debug.Log(string.Format("{0,6} x {1,-10} = {2:0.000}%, it needs {3:0} drops for 1 Item\n", objArray4));
+                eSocketType socketType = (eSocketType) socketIndex;
+                object[] lineArgs = new object[] { socketTypeCounts[socketIndex], socketType, (((float) socketTypeCounts[socketIndex]) / ((float) totalPicks)) * 100f, ((float) totalPicks) / ((float) socketTypeCounts[socketIndex]) };
+                Debug.Log(string.Format("{0,6} x {1,-10} = {2:0.000}%, it needs {3:0} drops for 1 Item\n", lineArgs));
             }
-            for (int num9 = 0; num9 < numArray3.Length; num9++)
+            for (int gemIndex = 0; gemIndex < gemTypeCounts.Length; gemIndex++)
             {
-                eSocketGemType type4 = (eSocketGemType) num9;
-                object[] objArray5 = new object[] { numArray3[num9], type4, ((float) (((float) numArray3[num9]) / ((float) num3))) * 100f, ((float) num3) / ((float) numArray3[num9]) };
-                Debug.Log(string.Format("{0,6} x {1,-10} = {2:0.000}%, it needs {3:0} drops for 1 Item\n", objArray5));
+                eSocketGemType gemType = (eSocketGemType) gemIndex;
+                object[] lineArgs = new object[] { gemTypeCounts[gemIndex], gemType, (((float) gemTypeCounts[gemIndex]) / ((float) totalPicks)) * 100f, ((float) totalPicks) / ((float) gemTypeCounts[gemIndex]) };
+                Debug.Log(string.Format("{0,6} x {1,-10} = {2:0.000}%, it needs {3:0} drops for 1 Item\n", lineArgs));
             }
-            for (int num10 = 0; num10 < numArray4.Length; num10++)
+            for (int runeIndex = 0; runeIndex < runeTypeCounts.Length; runeIndex++)
             {
-                eSocketRuneType type5 = (eSocketRuneType) num10;
-                object[] objArray6 = new object[] { numArray4[num10], type5, ((float) (((float) numArray4[num10]) / ((float) num3))) * 100f, ((float) num3) / ((float) numArray4[num10]) };
-                Debug.Log(string.Format("{0,6} x {1,-10} = {2:0.000}%, it needs {3:0} drops for 1 Item\n", objArray6));
+                eSocketRuneType runeType = (eSocketRuneType) runeIndex;
+                object[] lineArgs = new object[] { runeTypeCounts[runeIndex], runeType, (((float) runeTypeCounts[runeIndex]) / ((float) totalPicks)) * 100f, ((float) totalPicks) / ((float) runeTypeCounts[runeIndex]) };
+                Debug.Log(string.Format("{0,6} x {1,-10} = {2:0.000}%, it needs {3:0} drops for 1 Item\n", lineArgs));
             }
         }
     }
