@@ -588,24 +588,19 @@ public class GUI_Inventory : MonoBehaviour {
 
 		string tempComp = "components: ";
 		int i;
-		string assignTemp;
 		for (i = 0; i < item.component.Count; i++) {
-			assignTemp = tempComp;
-			tempComp = assignTemp + ", " + item.component [i].type + ": " + item.component [i].value + ", " + item.component [i].value2;
+			tempComp = tempComp + ", " + item.component [i].type + ": " + item.component [i].value + ", " + item.component [i].value2;
 		}
 		Debug.Log (tempComp);
 
 		string tempProps = "props: ";
 		for (int i2 = 0; i2 < item.property.Count; i2++) {
 			if (item.property [i2].chanceOnHit + item.property [i2].chanceOnStrike > 0) {
-				assignTemp = tempProps;
-				tempProps = assignTemp + ", " + item.property [i2].powerUpEffect + ": " + item.property [i2].value + ", " + item.property [i2].value2;
+				tempProps = tempProps + ", " + item.property [i2].powerUpEffect + ": " + item.property [i2].value + ", " + item.property [i2].value2;
 			} else if (item.property [i2].itemComponent.Count > 0) {
-				assignTemp = tempProps;
-				tempProps = assignTemp + ", " + item.property [i2].itemComponent [0] + ": " + item.property [i2].value + ", " + item.property [i2].value2;
+				tempProps = tempProps + ", " + item.property [i2].itemComponent [0] + ": " + item.property [i2].value + ", " + item.property [i2].value2;
 			} else if (item.property [i2].totalComponent.Count > 0) {
-				assignTemp = tempProps;
-				tempProps = assignTemp + ", " + item.property [i2].totalComponent [0] + ": " + item.property [i2].value + ", " + item.property [i2].value2;
+				tempProps = tempProps + ", " + item.property [i2].totalComponent [0] + ": " + item.property [i2].value + ", " + item.property [i2].value2;
 			}
 		}
 		Debug.Log (tempProps);
