@@ -240,22 +240,22 @@ public class GUI_GameSettings : MonoBehaviour
     public void Initialize()
     {
         keyword = new Key();
-        int num = Enum.GetNames(typeof(eOptionsMenu)).Length;
-        keyword.optionsMenuNames = new string[num];
-        for (int i = 0; i < num; i++)
+        int nameCount = Enum.GetNames(typeof(eOptionsMenu)).Length;
+        keyword.optionsMenuNames = new string[nameCount];
+        for (int i = 0; i < nameCount; i++)
         {
             keyword.optionsMenuNames[i] = Localization.Translate("enum.optionsMenuNames." + ((eOptionsMenu)i).ToString());
         }
-        num = Enum.GetNames(typeof(eAudioMixerType)).Length;
-        keyword.audioMixerType = new string[num];
-        for (int i = 0; i < num; i++)
+        nameCount = Enum.GetNames(typeof(eAudioMixerType)).Length;
+        keyword.audioMixerType = new string[nameCount];
+        for (int i = 0; i < nameCount; i++)
         {
             keyword.audioMixerType[i] = Localization.Translate("enum.audioMixerType." + ((eAudioMixerType)i).ToString());
         }
         // Five quality names, matching the 0..4 range the quality slider produces.
-        num = 5;
-        keyword.graphicsQualityName = new string[num];
-        for (int i = 0; i < num; i++)
+        nameCount = 5;
+        keyword.graphicsQualityName = new string[nameCount];
+        for (int i = 0; i < nameCount; i++)
         {
             keyword.graphicsQualityName[i] = Localization.Translate("options.video.graphicsQualityName." + i.ToString());
         }
@@ -770,13 +770,13 @@ public class GUI_GameSettings : MonoBehaviour
         rectMenuText = new Rect[eOptionsMenuNames.Length];
         // Three equal tabs between margins one box wide. At 1920 wide with boxSide 135, each tab
         // is (1920 − 270) / 3 = 550, and the first label is centred at 135 + 550 − 275 = 410.
-        float num = (Screen.width - 2f * boxSide) / 3f;
+        float tabWidth = (Screen.width - 2f * boxSide) / 3f;
         // Only three tabs get rectangles, while the arrays and the OnGUI loop use the enum's
         // length. The enum must have exactly three values.
         for (int i = 0; i < 3; i++)
         {
-            rectMenuMarker[i] = new Rect(boxSide + i * num, posMenuMarkerHeight * boxSide, num, boxSide);
-            rectMenuText[i] = new Rect(boxSide + (i + 1) * num - num / 2f, posMenuTextHeight * boxSide, 0f, 0f);
+            rectMenuMarker[i] = new Rect(boxSide + i * tabWidth, posMenuMarkerHeight * boxSide, tabWidth, boxSide);
+            rectMenuText[i] = new Rect(boxSide + (i + 1) * tabWidth - tabWidth / 2f, posMenuTextHeight * boxSide, 0f, 0f);
         }
     }
 
@@ -1759,12 +1759,12 @@ public class GUI_GameSettings : MonoBehaviour
                 // Body items get the save's version, while bag items use the default 0. A body
                 // item without a serial is therefore dropped once the version is above 10767, but
                 // the same item in a bag gets a new serial.
-                ItemClass itemClass2 = CreateItemFromData(item, intVersion);
-                if (itemClass2 != null)
+                ItemClass equippedItem = CreateItemFromData(item, intVersion);
+                if (equippedItem != null)
                 {
-                    UpdateItemLocalization(itemClass2);
-                    inventoryControl.body[item.itemIndex] = itemClass2;
-                    playerControl.AddItem(itemClass2, false);
+                    UpdateItemLocalization(equippedItem);
+                    inventoryControl.body[item.itemIndex] = equippedItem;
+                    playerControl.AddItem(equippedItem, false);
                 }
             }
             
@@ -1788,17 +1788,17 @@ public class GUI_GameSettings : MonoBehaviour
             {
                 for (int j = 0; j < arcadeData.inventoryItem[i].Count; j++)
                 {
-                    ItemClass itemClass3 = CreateItemFromData(arcadeData.inventoryItem[i][j]);
-                    if (itemClass3 != null)
+                    ItemClass bagItem = CreateItemFromData(arcadeData.inventoryItem[i][j]);
+                    if (bagItem != null)
                     {
-                        UpdateItemLocalization(itemClass3);
-                        inventoryControl.bag[i][arcadeData.inventoryItem[i][j].itemIndex] = itemClass3;
-                        if (itemClass3.invBig)
+                        UpdateItemLocalization(bagItem);
+                        inventoryControl.bag[i][arcadeData.inventoryItem[i][j].itemIndex] = bagItem;
+                        if (bagItem.invBig)
                         {
                             // A big item fills its index and the slot 5 below it, the same layout
                             // that SaveArcadeGame reads. Its saved index therefore has to be below
                             // 10.
-                            inventoryControl.bag[i][arcadeData.inventoryItem[i][j].itemIndex + 5] = itemClass3;
+                            inventoryControl.bag[i][arcadeData.inventoryItem[i][j].itemIndex + 5] = bagItem;
                         }
                     }
                 }
@@ -2176,24 +2176,24 @@ public class GUI_GameSettings : MonoBehaviour
         // later stat code finds them.
         if (newItem.type == eItemType.melee || newItem.type == eItemType.ranged || newItem.type == eItemType.relic)
         {
-            bool flag = false;
-            bool flag2 = false;
+            bool hasAttackRatingAdd = false;
+            bool hasAttackRatingProc = false;
             for (int i = 0; i < newItem.component.Count; i++)
             {
                 if (newItem.component[i].type == eItemCompType.Item_attackRatingAdd)
                 {
-                    flag = true;
+                    hasAttackRatingAdd = true;
                 }
                 if (newItem.component[i].type == eItemCompType.Item_attackRatingProc)
                 {
-                    flag2 = true;
+                    hasAttackRatingProc = true;
                 }
             }
-            if (!flag)
+            if (!hasAttackRatingAdd)
             {
                 newItem.component.Add(new ItemComponent(eItemCompType.Item_attackRatingAdd, 0, 0));
             }
-            if (!flag2)
+            if (!hasAttackRatingProc)
             {
                 newItem.component.Add(new ItemComponent(eItemCompType.Item_attackRatingProc, 0, 0));
             }
@@ -2282,14 +2282,14 @@ public class GUI_GameSettings : MonoBehaviour
         {
             // The durability ratio is taken before sockets are re-added, because AddSocketItem may
             // change maxDurability. For example, 30 of 60 is 0.5, so a new maximum of 80 gives 40.
-            float num = newItem.durability / newItem.maxDurability;
+            float durabilityRatio = newItem.durability / newItem.maxDurability;
             // The list is copied and cleared first, so each socket item is applied exactly once
             // through AddSocketItem instead of being doubled.
             List<InsertedSocketItem> list = new List<InsertedSocketItem>(newItem.insertedSocketItem);
             newItem.insertedSocketItem.Clear();
-            foreach (InsertedSocketItem item2 in list)
+            foreach (InsertedSocketItem insertedItem in list)
             {
-                itemControl.AddSocketItem(newItem, item2);
+                itemControl.AddSocketItem(newItem, insertedItem);
             }
             // The saved ratio is preferred. The ratio computed here is used only when the save has
             // none (0 or less).
@@ -2299,7 +2299,7 @@ public class GUI_GameSettings : MonoBehaviour
             }
             else
             {
-                newItem.durability = Mathf.Min(newItem.maxDurability * num, newItem.maxDurability);
+                newItem.durability = Mathf.Min(newItem.maxDurability * durabilityRatio, newItem.maxDurability);
             }
         }
         
@@ -2410,25 +2410,25 @@ public class GUI_GameSettings : MonoBehaviour
     {
         // Maximum sockets by quality: unique and set 0, rare 1, magic 4, normal-type qualities 6.
         // Any other quality stays at 0.
-        int num = 0;
+        int maxSockets = 0;
         switch (newItem.quality)
         {
             case eItemQuality.unique:
-                num = 0;
+                maxSockets = 0;
                 break;
             case eItemQuality.set:
-                num = 0;
+                maxSockets = 0;
                 break;
             case eItemQuality.rare:
-                num = 1;
+                maxSockets = 1;
                 break;
             case eItemQuality.magic:
-                num = 4;
+                maxSockets = 4;
                 break;
             case eItemQuality.highQ:
             case eItemQuality.normalQ:
             case eItemQuality.lowQ:
-                num = 6;
+                maxSockets = 6;
                 break;
         }
         switch (newItem.type)
@@ -2437,17 +2437,17 @@ public class GUI_GameSettings : MonoBehaviour
             case eItemType.ranged:
             case eItemType.armor:
             case eItemType.shield:
-                num = Mathf.Min(num, 6);
+                maxSockets = Mathf.Min(maxSockets, 6);
                 // Weapons, armor and shields can have up to 6 sockets only when they are big.
                 // Small ones are capped at 4.
-                if (!newItem.invBig && num > 4)
+                if (!newItem.invBig && maxSockets > 4)
                 {
-                    num = 4;
+                    maxSockets = 4;
                 }
                 break;
             case eItemType.helm:
             case eItemType.relic:
-                num = Mathf.Min(num, 4);
+                maxSockets = Mathf.Min(maxSockets, 4);
                 break;
             case eItemType.gloves:
             case eItemType.boots:
@@ -2457,12 +2457,12 @@ public class GUI_GameSettings : MonoBehaviour
             case eItemType.socket:
             case eItemType.gold:
             case eItemType.quest:
-                num = 0;
+                maxSockets = 0;
                 break;
         }
         // Too many sockets wipes all of them, along with inserted items and socket properties. The
         // count is not trimmed to the limit.
-        if (newItem.socketCount > num)
+        if (newItem.socketCount > maxSockets)
         {
             newItem.socketCount = 0;
             newItem.propertyFromSocket.Clear();
