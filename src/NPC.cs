@@ -424,9 +424,9 @@ public class NPC : MonoBehaviour {
     //get direction vector
     public Vector2 GetStep(Vector3 a, Vector3 b)
     {
-        Vector2 a2 = new Vector2(a.x, a.z);
-        Vector2 b2 = new Vector2(b.x, b.z);
-        return (b2 - a2).normalized;
+        Vector2 flatA = new Vector2(a.x, a.z);
+        Vector2 flatB = new Vector2(b.x, b.z);
+        return (flatB - flatA).normalized;
     }
 
     /// <summary>
