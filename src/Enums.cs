@@ -2,7 +2,7 @@
 // on the number of names, a short comment cites the line.
 
 // Random picks run to GetNames(...).Length - 1 and so never pick the last member: none is last
-// (EventControl.cs:155, Game_Control.2.cs:415).
+// (EventControl.cs:155, Game_Control.ArenaAndMessages.cs:415).
 public enum eActionEventType
 {
     damFire,
@@ -44,7 +44,7 @@ public enum eArenaControlStage
     stageDelay
 }
 
-// Filler spawns take Random.Range(0, 5), one of the five doors (Game_Control.2.cs:134, 243-256).
+// Filler spawns take Random.Range(0, 5), one of the five doors (Game_Control.ArenaAndMessages.cs:134, 243-256).
 public enum eArenaSpawnPos
 {
     door1,
@@ -63,8 +63,8 @@ public enum eAttackEffectPosType
     onPlayerPos
 }
 
-// attack[] / attEquip[] hold 3 entries: fist 0, melee 1, ranged 2 (Player_Control.8.cs:159-165,
-// attEquip[1] melee at Enemy_Control.cs:987, attack[2] ranged at Player_Control.4.cs:21).
+// attack[] / attEquip[] hold 3 entries: fist 0, melee 1, ranged 2 (Player_Control.InitAndTypes.cs:159-165,
+// attEquip[1] melee at Enemy_Control.cs:987, attack[2] ranged at Player_Control.RangedAttacks.cs:21).
 public enum eAttackMode
 {
     fist,
@@ -75,7 +75,7 @@ public enum eAttackMode
 }
 
 // Exactly five names in the order of mixerName and thisAudio (GUI_GameSettings.cs:284-292);
-// the last is the game mixer (Game_Control.4.cs:506).
+// the last is the game mixer (Game_Control.SettingsAndSetup.cs:506).
 public enum eAudioMixerType
 {
     Master,
@@ -369,13 +369,13 @@ public enum eEnemyBuffFX
     explodeOnDeath
 }
 
-// enemies[(int)hostile] is the list at index 0 (Player_Control.3.cs:582).
+// enemies[(int)hostile] is the list at index 0 (Player_Control.StatesAndDamage.cs:582).
 public enum eEnemyFactionType
 {
     hostile
 }
 
-// List index: active 0, targetable 1, inFight 2 (debug labels at Game_Control.3.cs:230-243).
+// List index: active 0, targetable 1, inFight 2 (debug labels at Game_Control.OnGUI.cs:230-243).
 // visible is Spawn_Control's name for the targetable list.
 public enum eEnemyList
 {
@@ -530,7 +530,7 @@ public enum eExecMode
     constant
 }
 
-// 0:Atrium, 1:Purgatory, 2:Inferno (Game_Control.7.cs:532); values run from 0 (Game_Control.cs:290).
+// 0:Atrium, 1:Purgatory, 2:Inferno (Game_Control.CheatsAndTypes.cs:532); values run from 0 (Game_Control.cs:290).
 public enum eGameDifficulty
 {
     Atrium,
@@ -543,7 +543,7 @@ public enum eGUIDepth
     startMenuPanel
 }
 
-// Index of guiInfo[]: slot 0 is the HUD state, windows are 1 to 10 (Game_Control.5.cs:626-639);
+// Index of guiInfo[]: slot 0 is the HUD state, windows are 1 to 10 (Game_Control.DungeonAndSaving.cs:626-639);
 // inventory 1, skills 4, options 6, stash 7, merchant 8, crafting 10 (GUI_stash.cs:422,
 // GUI_target.cs:103, Game_Control.cs:584, GUI_Inventory.cs:919-958).
 public enum eGuiMode
@@ -669,7 +669,7 @@ public enum eItemSlot
 }
 
 // melee, ranged, gold and quest are 0, 1, 12, 13, the types "dropall" skips
-// (Game_Control.7.cs:400; melee and ranged are added on their own at 412-418).
+// (Game_Control.CheatsAndTypes.cs:400; melee and ranged are added on their own at 412-418).
 public enum eItemType
 {
     melee,
@@ -699,7 +699,7 @@ public enum eLevelType
 }
 
 // save_dungeon is 0: the first load never sets the stage, and save_dungeon is written for that
-// case (Game_Control.6.cs:21-24).
+// case (Game_Control.LevelLoadingAndHUD.cs:21-24).
 public enum eLoadLevelStage
 {
     save_dungeon,
@@ -1019,8 +1019,8 @@ public enum eProductType
     ShowAd
 }
 
-// The unequip code says modifier where the equip code says add (Player_Control.7.cs:290,
-// Player_Control.6.cs:447).
+// The unequip code says modifier where the equip code says add (Player_Control.Unequip.cs:290,
+// Player_Control.ExperienceAndEquip.cs:447).
 public enum ePropModType
 {
     add,
@@ -1292,8 +1292,8 @@ public enum eSpawnDistance2Goal
     far2Goal
 }
 
-// playerSpawn is 0: the first load never sets spawnTypeToLoad (Game_Control.6.cs:188).
-// enemy and playerSpawn also index the enemy lists (Grenade_Control.cs:101, Player_Control.2.cs:452).
+// playerSpawn is 0: the first load never sets spawnTypeToLoad (Game_Control.LevelLoadingAndHUD.cs:188).
+// enemy and playerSpawn also index the enemy lists (Grenade_Control.cs:101, Player_Control.UpdateAndMovement.cs:452).
 public enum eSpawnType
 {
     playerSpawn,
@@ -1436,7 +1436,7 @@ public enum eUIsoundType
     windowOpen
 }
 
-// music is speaker 6 and musicEvent speaker 9 (Game_Control.cs:614-641, Game_Control.5.cs:117-130).
+// music is speaker 6 and musicEvent speaker 9 (Game_Control.cs:614-641, Game_Control.DungeonAndSaving.cs:117-130).
 public enum eUIspeakerType
 {
     window,

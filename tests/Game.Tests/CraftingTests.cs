@@ -30,7 +30,7 @@ public class CraftingTests
         GUI_Inventory inventory = Play.Find<GUI_Inventory>();
         ItemClass gem = Gem(eSocketGemType.Amber, eSocketQuality.cracked);
         inventory.Drop2Bag(gem);
-        // as the talk to the crafter does (Player_Control.3.cs:31)
+        // as the talk to the crafter does (Player_Control.StatesAndDamage.cs:31)
         game.setGUI(eGuiMode.crafting, true);
         game.setGUI(eGuiMode.inventory, true);
         Play.Frames(2);

@@ -536,7 +536,7 @@ static class Hero
         return Play.Find<Game_Control>();
     }
 
-    /// <summary>Leaves the dungeon for the hub as the player's portal does (Player_Control.2.cs:139).</summary>
+    /// <summary>Leaves the dungeon for the hub as the player's portal does (Player_Control.UpdateAndMovement.cs:139).</summary>
     public static void ToHub(Game_Control game)
     {
         game.ResetOnDeathOrLeave();

@@ -376,7 +376,7 @@ public class MerchantStashTests
 
     // ---------------- helpers ----------------
 
-    /// <summary>Opens a hub merchant's store as the talk to him does (Player_Control.3.cs:23-29).</summary>
+    /// <summary>Opens a hub merchant's store as the talk to him does (Player_Control.StatesAndDamage.cs:23-29).</summary>
     static void OpenStore(string npcName)
     {
         NPC npc = null;

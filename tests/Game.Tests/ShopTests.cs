@@ -33,7 +33,7 @@ public class ShopTests
     }
 
     /// <summary>A new character in its first dungeon, the stage finished (the game's
-    /// GUI_DungeonReward.InitTierup, Game_Control.3.cs:376), the reward counted up and continued:
+    /// GUI_DungeonReward.InitTierup, Game_Control.OnGUI.cs:376), the reward counted up and continued:
     /// the shop opens from the reward and counts its soulpoints up.</summary>
     static GUI_shop OpenShopFromReward()
     {
