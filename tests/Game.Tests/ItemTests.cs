@@ -10,7 +10,7 @@ using Xunit;
 /// </summary>
 public class ItemTests
 {
-    // ---------------- 26. item generation ----------------
+    // ---------------- item generation ----------------
 
     [Fact]
     public void UniqueDropsOnceThenFallsToSetAndRare()
@@ -127,7 +127,7 @@ public class ItemTests
         return (10 - value % 10) + value;
     }
 
-    // ---------------- 27. loot drop ----------------
+    // ---------------- loot drop ----------------
 
     [Fact]
     public void ChestDropReachesTheLootWindowAndLootAllTakesIt()
@@ -218,6 +218,28 @@ public class ItemTests
     }
 
     [Fact]
+    public void AFilterThatShortensTheLootPagesShowsALastPageLeft()
+    {
+        Hero.NewGame();
+        floorLoot loot = Play.Find<floorLoot>();
+        item_control items = Play.Find<item_control>();
+        Player_Control player = Play.Find<Player_Control>();
+        loot.cleanFloor();
+        for (int i = 0; i < 31; i++)
+            loot.addToFloor(items.GetItem(eItemType.helm, eItemQuality.normalQ, 1), player.transform.position);
+        loot.addToFloor(items.GetItem(eItemType.boots, eItemQuality.magic, 1), player.transform.position);
+        Play.Frames(40);
+
+        // on the second page, hiding the white items leaves a single page
+        Play.Find<trade_control>().EnableGUI();
+        Play.Frames(2);
+        Play.Click("texNext");
+        Play.Click("texBtFilterWhiteOn");
+        Assert.Equal(new[] { "Icons/boots" }, Hero.LootIcons());
+        Assert.Empty(StandIn.errors);
+    }
+
+    [Fact]
     public void TreasureClassesCarryTheirQualityDownToTheItemClasses()
     {
         Hero.NewGame();
@@ -258,7 +280,7 @@ public class ItemTests
         }
     }
 
-    // ---------------- 28. inventory ----------------
+    // ---------------- inventory ----------------
 
     [Fact]
     public void EquipFromTheBagRaisesDefenseAndUnequipLowersIt()
@@ -451,7 +473,7 @@ public class ItemTests
         Assert.Same(ring, loot.floorItems[0].Item);
     }
 
-    // ---------------- 34. target panel ----------------
+    // ---------------- target panel ----------------
 
     [Fact]
     public void AttackedEnemyShowsNameLevelLifeDotAndResistanceInTheTargetPanel()
@@ -514,7 +536,7 @@ static class Hero
         return Play.Find<Game_Control>();
     }
 
-    /// <summary>Leaves the dungeon for the hub as the player's portal does (Player_Control.2.cs:139).</summary>
+    /// <summary>Leaves the dungeon for the hub as the player's portal does (Player_Control.UpdateAndMovement.cs:139).</summary>
     public static void ToHub(Game_Control game)
     {
         game.ResetOnDeathOrLeave();

@@ -10,7 +10,7 @@ using Xunit;
 /// </summary>
 public class MerchantStashTests
 {
-    // ---------------- 30. merchant ----------------
+    // ---------------- merchant ----------------
 
     [Fact]
     public void TalkingToTheSmithOpensHisStore()
@@ -277,7 +277,7 @@ public class MerchantStashTests
         Assert.Empty(StandIn.errors);
     }
 
-    // ---------------- 31. stash ----------------
+    // ---------------- stash ----------------
 
     [Fact]
     public void StashTakesItemsInAndOutAndIsSavedOnClose()
@@ -376,7 +376,7 @@ public class MerchantStashTests
 
     // ---------------- helpers ----------------
 
-    /// <summary>Opens a hub merchant's store as the talk to him does (Player_Control.3.cs:23-29).</summary>
+    /// <summary>Opens a hub merchant's store as the talk to him does (Player_Control.StatesAndDamage.cs:23-29).</summary>
     static void OpenStore(string npcName)
     {
         NPC npc = null;

@@ -10,93 +10,93 @@ public partial class Game_Control : MonoBehaviour {
 
     private void InitializeLevels_rush()
     {
-        List<LevelEditor> list = new List<LevelEditor>();
-        list.AddRange(Resources.LoadAll<LevelEditor>("Game/Levels Rush"));
+        List<LevelEditor> levelEditors = new List<LevelEditor>();
+        levelEditors.AddRange(Resources.LoadAll<LevelEditor>("Game/Levels Rush"));
         // Any LevelClass built by an earlier call is discarded and rebuilt from the assets.
-        gameLevel = new LevelClass[list.Count];
-        for (int i = 0; i < list.Count; i++)
+        gameLevel = new LevelClass[levelEditors.Count];
+        for (int i = 0; i < levelEditors.Count; i++)
         {
             gameLevel[i] = new LevelClass();
-            gameLevel[i].sectorDir = list[i].sectorDir;
-            gameLevel[i].setType = list[i].setType;
+            gameLevel[i].sectorDir = levelEditors[i].sectorDir;
+            gameLevel[i].setType = levelEditors[i].setType;
 
-            gameLevel[i].loadingScreen = list[i].loadingScreen;
-            gameLevel[i].nameID = list[i].dungeonName;
-            gameLevel[i].spawnLvl = list[i].spawnLvl;
-            gameLevel[i].type = list[i].type;
-            gameLevel[i].pathToHub = list[i].pathToSector;
+            gameLevel[i].loadingScreen = levelEditors[i].loadingScreen;
+            gameLevel[i].nameID = levelEditors[i].dungeonName;
+            gameLevel[i].spawnLvl = levelEditors[i].spawnLvl;
+            gameLevel[i].type = levelEditors[i].type;
+            gameLevel[i].pathToHub = levelEditors[i].pathToSector;
             gameLevel[i].stageIndex = 0;
-            if (list[i].tier != null)
-                gameLevel[i].tier = list[i].tier;
+            if (levelEditors[i].tier != null)
+                gameLevel[i].tier = levelEditors[i].tier;
             // dungeonIndex is the position in the order Resources.LoadAll returned. The hub,
             // dungeon and hell index tables used by InitLoadDungeon refer to these positions.
             gameLevel[i].dungeonIndex = i;
-            gameLevel[i].blueprints = list[i].blueprints;
+            gameLevel[i].blueprints = levelEditors[i].blueprints;
 
-            gameLevel[i].hasCheckpoint = list[i].hasCheckpoint;
+            gameLevel[i].hasCheckpoint = levelEditors[i].hasCheckpoint;
 
             gameLevel[i].entities = new List<LevelClass.strEntities>();
-            if (list[i].entities.Count > 0) gameLevel[i].entities = ImportEntities(list[i].entities);
+            if (levelEditors[i].entities.Count > 0) gameLevel[i].entities = ImportEntities(levelEditors[i].entities);
 
-            gameLevel[i].maxEnemyCount = list[i].maxEnemyCount;
-            gameLevel[i].enemyGroup = list[i].enemyGroup.ToArray();
-            gameLevel[i].championChance = list[i].championChance;
-            gameLevel[i].championMax = list[i].championMax;
-            gameLevel[i].championMaxSector = list[i].championMaxSector;
-            gameLevel[i].rareChance = list[i].rareChance;
-            gameLevel[i].rareMax = list[i].rareMax;
-            gameLevel[i].rareMaxSector = list[i].rareMaxSector;
+            gameLevel[i].maxEnemyCount = levelEditors[i].maxEnemyCount;
+            gameLevel[i].enemyGroup = levelEditors[i].enemyGroup.ToArray();
+            gameLevel[i].championChance = levelEditors[i].championChance;
+            gameLevel[i].championMax = levelEditors[i].championMax;
+            gameLevel[i].championMaxSector = levelEditors[i].championMaxSector;
+            gameLevel[i].rareChance = levelEditors[i].rareChance;
+            gameLevel[i].rareMax = levelEditors[i].rareMax;
+            gameLevel[i].rareMaxSector = levelEditors[i].rareMaxSector;
 
-            gameLevel[i].maxBreakableCount = list[i].maxBreakableCount;
+            gameLevel[i].maxBreakableCount = levelEditors[i].maxBreakableCount;
 
-            gameLevel[i].maxChestCount = list[i].maxChestCount;
-            gameLevel[i].randomChest = list[i].randomChest.ToArray();
-            gameLevel[i].treasureChance = list[i].treasureChance;
-            gameLevel[i].treasure = list[i].treasure;
+            gameLevel[i].maxChestCount = levelEditors[i].maxChestCount;
+            gameLevel[i].randomChest = levelEditors[i].randomChest.ToArray();
+            gameLevel[i].treasureChance = levelEditors[i].treasureChance;
+            gameLevel[i].treasure = levelEditors[i].treasure;
 
-            gameLevel[i].hellgateChance = list[i].hellgateChance;
+            gameLevel[i].hellgateChance = levelEditors[i].hellgateChance;
             // This placeholder exists only so the field is not null between the two passes. The
             // loop below replaces it with the linked level's real LevelClass, except on hell-type
             // levels, which keep the empty placeholder.
-            if (list[i].hellgateLevel != null) gameLevel[i].hellgateLevel = new LevelClass();
+            if (levelEditors[i].hellgateLevel != null) gameLevel[i].hellgateLevel = new LevelClass();
 
-            gameLevel[i].shrineChance = list[i].shrineChance;
+            gameLevel[i].shrineChance = levelEditors[i].shrineChance;
             gameLevel[i].shrineList = new List<LevelEditor.strShrine>();
-            foreach (LevelEditor.strShrine shrine in list[i].shrineList)
+            foreach (LevelEditor.strShrine shrine in levelEditors[i].shrineList)
             {
                 gameLevel[i].shrineList.Add(shrine);
             }
 
-            gameLevel[i].experienceScale = list[i].experienceScale;
-            gameLevel[i].gold = list[i].gold;
+            gameLevel[i].experienceScale = levelEditors[i].experienceScale;
+            gameLevel[i].gold = levelEditors[i].gold;
 
-            gameLevel[i].startMessage = list[i].startMessage;
-            gameLevel[i].endMessage = list[i].endMessage;
+            gameLevel[i].startMessage = levelEditors[i].startMessage;
+            gameLevel[i].endMessage = levelEditors[i].endMessage;
 
-            gameLevel[i].sfxOnLoaded = list[i].sfxOnLoaded;
-            gameLevel[i].sfxAmbientMusic = list[i].sfxAmbientMusic;
-            gameLevel[i].ambientLoop = list[i].ambientLoop;
-            gameLevel[i].ambientClips = list[i].ambientClips;
-            gameLevel[i].ambientDelay = list[i].ambientDelay;
+            gameLevel[i].sfxOnLoaded = levelEditors[i].sfxOnLoaded;
+            gameLevel[i].sfxAmbientMusic = levelEditors[i].sfxAmbientMusic;
+            gameLevel[i].ambientLoop = levelEditors[i].ambientLoop;
+            gameLevel[i].ambientClips = levelEditors[i].ambientClips;
+            gameLevel[i].ambientDelay = levelEditors[i].ambientDelay;
 
-            gameLevel[i].ambientLightIntensity = list[i].ambientLightIntensity;
-            gameLevel[i].torchLightIntensity = list[i].torchLightIntensity;
-            gameLevel[i].torchLightRange = list[i].torchLightRange;
-            gameLevel[i].torchLightHeight = list[i].torchLightHeight;
+            gameLevel[i].ambientLightIntensity = levelEditors[i].ambientLightIntensity;
+            gameLevel[i].torchLightIntensity = levelEditors[i].torchLightIntensity;
+            gameLevel[i].torchLightRange = levelEditors[i].torchLightRange;
+            gameLevel[i].torchLightHeight = levelEditors[i].torchLightHeight;
 
             // This writes back onto the loaded LevelEditor asset so the second pass can turn a
             // hellgate editor reference into its LevelClass.
-            list[i].thisLevelClass = gameLevel[i];
+            levelEditors[i].thisLevelClass = gameLevel[i];
         }
 
         // This second pass runs only after every LevelClass exists. A hellgate link can then point
         // at any level, even one with a higher index, and receive its finished LevelClass through
         // thisLevelClass. Hell levels never get a link, so a gate cannot lead from hell into hell.
-        for (int i = 0; i < list.Count; i++)
+        for (int i = 0; i < levelEditors.Count; i++)
         {
             if (gameLevel[i].type != eLevelType.hell)
             {
-                if (list[i].hellgateLevel != null) gameLevel[i].hellgateLevel = list[i].hellgateLevel.thisLevelClass;
+                if (levelEditors[i].hellgateLevel != null) gameLevel[i].hellgateLevel = levelEditors[i].hellgateLevel.thisLevelClass;
             }
         }
     }
@@ -109,7 +109,7 @@ public partial class Game_Control : MonoBehaviour {
 
   public void SfxPlay(eUIsoundType soundType, eUIspeakerType speaker = eUIspeakerType.ambient, AudioClip clip = null)
   {
-    int num = 0;
+    int speakerIndex = 0;
     if (soundType != eUIsoundType.user)
     {
       // Event music switches between two speakers: slot 9 plays the loading track and slot 6 plays
@@ -118,8 +118,7 @@ public partial class Game_Control : MonoBehaviour {
       {
         // If slot 6 is already at full volume, slot 9 is silenced. This stops the loading track
         // from playing alongside a new event track.
-        bool flag = (double)this.soundPlayer[6].speaker.volume == 1.0;
-        if (flag)
+        if (this.soundPlayer[6].speaker.volume == 1f)
         {
           this.soundPlayer[9].speaker.volume = 0f;
           this.soundPlayer[6].speaker.volume = 1f;
@@ -135,30 +134,28 @@ public partial class Game_Control : MonoBehaviour {
           this.stopEventMusic = false;
         }
       }
-      num = (int)this.soundClip[(int)soundType].speakerType;
+      speakerIndex = (int)this.soundClip[(int)soundType].speakerType;
       // One clip is picked at random from the clips for this sound type. Random.Range with int
       // arguments excludes the upper bound, so every index is valid. An empty clip array would
       // throw here.
-      this.soundPlayer[num].speaker.clip = this.soundClip[(int)soundType].clip[UnityEngine.Random.Range(0, this.soundClip[(int)soundType].clip.Length)];
+      this.soundPlayer[speakerIndex].speaker.clip = this.soundClip[(int)soundType].clip[UnityEngine.Random.Range(0, this.soundClip[(int)soundType].clip.Length)];
     }
     else
     {
-      bool flag2 = clip != null;
-      if (flag2)
+      if (clip != null)
       {
-        num = (int)speaker;
-        this.soundPlayer[num].speaker.clip = clip;
+        speakerIndex = (int)speaker;
+        this.soundPlayer[speakerIndex].speaker.clip = clip;
       }
     }
     // Play restarts the speaker from the start of its clip, so a sound still playing on the same
     // speaker is cut off.
-    this.soundPlayer[num].speaker.Play();
+    this.soundPlayer[speakerIndex].speaker.Play();
   }
 
   public void SfxPause(eUIspeakerType speaker = eUIspeakerType.ambient, bool all = false)
   {
-    bool flag = all;
-    if (flag)
+    if (all)
     {
       // The loop bound is the number of speaker type names, so soundPlayer must have at least that
       // many entries.
@@ -196,20 +193,17 @@ public partial class Game_Control : MonoBehaviour {
 
   private void CleanLevel()
   {
-    bool flag = this.remote.playerControl != null;
-    if (flag)
+    if (this.remote.playerControl != null)
     {
       this.remote.playerControl.transform.parent = null;
       this.remote.playerControl.AI.sleep = true;
     }
     this.remote.lootControl.Reset();
-    bool flag2 = this.remote.dungeonControl.activeSectors != null;
-    if (flag2)
+    if (this.remote.dungeonControl.activeSectors != null)
     {
       for (int i = 0; i < this.remote.dungeonControl.activeSectors.Length; i++)
       {
-        bool flag3 = this.remote.dungeonControl.activeSectors[i] != null;
-        if (flag3)
+        if (this.remote.dungeonControl.activeSectors[i] != null)
         {
           UnityEngine.Object.Destroy(this.remote.dungeonControl.activeSectors[i].ROOT);
         }
@@ -219,19 +213,19 @@ public partial class Game_Control : MonoBehaviour {
 
   private void SetUpDefaultPlayer()
   {
-    ItemClass itemClass = new ItemClass();
-    itemClass = this.remote.itemControl.GetItem(eItemType.ranged, eItemQuality.lowQ, 1, eWeaponType.bow, true, 1, false, eSocketType.gem, eSocketGemType.Amber, eSocketRuneType.Fehu, eSocketQuality.cracked);
-    itemClass.priceSell = 1;
-    this.remote.inventoryControl.body[4] = itemClass;
-    this.remote.playerControl.AddItem(itemClass, true);
-    itemClass = this.remote.itemControl.GetItem(eItemType.melee, eItemQuality.lowQ, 1, eWeaponType.scepter, false, 1, false, eSocketType.gem, eSocketGemType.Amber, eSocketRuneType.Fehu, eSocketQuality.cracked);
-    itemClass.priceSell = 1;
-    this.remote.inventoryControl.body[5] = itemClass;
-    this.remote.playerControl.AddItem(itemClass, true);
-    itemClass = this.remote.itemControl.GetItem(eItemType.potion, eItemQuality.lowQ, 1, eWeaponType.all, false, 1, false, eSocketType.gem, eSocketGemType.Amber, eSocketRuneType.Fehu, eSocketQuality.cracked);
-    itemClass.priceSell = 1;
-    this.remote.inventoryControl.body[3] = itemClass;
-    this.remote.playerControl.AddItem(itemClass, true);
+    ItemClass starterItem = new ItemClass();
+    starterItem = this.remote.itemControl.GetItem(eItemType.ranged, eItemQuality.lowQ, 1, eWeaponType.bow, true, 1, false, eSocketType.gem, eSocketGemType.Amber, eSocketRuneType.Fehu, eSocketQuality.cracked);
+    starterItem.priceSell = 1;
+    this.remote.inventoryControl.body[4] = starterItem;
+    this.remote.playerControl.AddItem(starterItem, true);
+    starterItem = this.remote.itemControl.GetItem(eItemType.melee, eItemQuality.lowQ, 1, eWeaponType.scepter, false, 1, false, eSocketType.gem, eSocketGemType.Amber, eSocketRuneType.Fehu, eSocketQuality.cracked);
+    starterItem.priceSell = 1;
+    this.remote.inventoryControl.body[5] = starterItem;
+    this.remote.playerControl.AddItem(starterItem, true);
+    starterItem = this.remote.itemControl.GetItem(eItemType.potion, eItemQuality.lowQ, 1, eWeaponType.all, false, 1, false, eSocketType.gem, eSocketGemType.Amber, eSocketRuneType.Fehu, eSocketQuality.cracked);
+    starterItem.priceSell = 1;
+    this.remote.inventoryControl.body[3] = starterItem;
+    this.remote.playerControl.AddItem(starterItem, true);
     this.remote.playerControl.potion.life = this.remote.playerControl.potion.lifeMax;
     this.remote.playerControl.updatePotionBar();
     this.remote.playerControl.UpdateStats();
@@ -244,32 +238,31 @@ public partial class Game_Control : MonoBehaviour {
 
   public void StartParticleFX(Vector3 pos, eParticleFX pType, float duration = 0f)
   {
-    strParticleFX strParticleFX = default(strParticleFX);
-    strParticleFX.go = UnityEngine.Object.Instantiate(this.particleFX[(int)pType].go);
-    strParticleFX.go.transform.position = pos;
+    strParticleFX newParticleFX = default(strParticleFX);
+    newParticleFX.go = UnityEngine.Object.Instantiate(this.particleFX[(int)pType].go);
+    newParticleFX.go.transform.position = pos;
     // The effect is parented under the VIS object of the sector that contains pos. It is therefore
     // shown and hidden along with that sector. Pos2Sector must return the index of a sector that
     // is loaded, or this line throws.
-    strParticleFX.go.transform.parent = this.remote.dungeonControl.activeSectors[this.remote.dungeonControl.Pos2Sector(pos)].VIS.transform;
-    strParticleFX.particleSystem = strParticleFX.go.transform.GetComponentInChildren<ParticleSystem>();
-    strParticleFX.startTime = Time.time;
-    strParticleFX.duration = duration;
-    strParticleFX.sfx = this.particleFX[(int)pType].sfx;
+    newParticleFX.go.transform.parent = this.remote.dungeonControl.activeSectors[this.remote.dungeonControl.Pos2Sector(pos)].VIS.transform;
+    newParticleFX.particleSystem = newParticleFX.go.transform.GetComponentInChildren<ParticleSystem>();
+    newParticleFX.startTime = Time.time;
+    newParticleFX.duration = duration;
+    newParticleFX.sfx = this.particleFX[(int)pType].sfx;
     // Every spawned effect is tracked, so CleanParticleFX can destroy it even if it never finishes
     // on its own.
-    this.activeParticleFX.Add(strParticleFX);
-    bool flag = strParticleFX.sfx != null;
-    if (flag)
+    this.activeParticleFX.Add(newParticleFX);
+    if (newParticleFX.sfx != null)
     {
-      this.SfxPlay(eUIsoundType.user, eUIspeakerType.effect, strParticleFX.sfx);
+      this.SfxPlay(eUIsoundType.user, eUIspeakerType.effect, newParticleFX.sfx);
     }
   }
 
   private void CleanParticleFX()
   {
-    foreach (strParticleFX strParticleFX in this.activeParticleFX)
+    foreach (strParticleFX activeFX in this.activeParticleFX)
     {
-      UnityEngine.Object.Destroy(strParticleFX.go);
+      UnityEngine.Object.Destroy(activeFX.go);
     }
     // The list is cleared only after every entry has been destroyed. Clearing it inside the
     // foreach would throw, because the collection would change while it is being iterated.
@@ -284,8 +277,7 @@ public partial class Game_Control : MonoBehaviour {
     this.remote.spawnControl.SetEnemiesSleep();
     this.ambientLoopSpeaker.Stop();
     this.remote.tileEffectControl.CleanUp();
-    bool flag = this.remote.playerControl != null;
-    if (flag)
+    if (this.remote.playerControl != null)
     {
       this.remote.playerControl.DoT.Clear();
       this.remote.playerControl.AI.sleep = true;
@@ -321,8 +313,7 @@ public partial class Game_Control : MonoBehaviour {
         break;
       case eLevelType.hell:
         this.LevelLoadingEvent.levelToLoad = this.gameLevel[this.arcade.hellIndexOnDifficulty[(int)this.arcade.difficulty]];
-        bool flag2 = this.arcade.difficulty == eGameDifficulty.Inferno;
-        if (flag2)
+        if (this.arcade.difficulty == eGameDifficulty.Inferno)
         {
           // On Inferno, the hell level's spawn level is changed to match the player's level. This
           // writes to the shared LevelClass in gameLevel, so the value stays for later loads of
@@ -346,8 +337,7 @@ public partial class Game_Control : MonoBehaviour {
 
   public void ResetDungeonStats(int stageIndex, bool all = false)
   {
-    bool flag = all;
-    if (flag)
+    if (all)
     {
       for (int i = 0; i < this.stats.Length; i++)
       {
@@ -372,8 +362,7 @@ public partial class Game_Control : MonoBehaviour {
     {
       // A stageIndex past the end of the array is ignored silently. A negative index is not
       // checked and would throw.
-      bool flag2 = this.stats.Length >= stageIndex + 1;
-      if (flag2)
+      if (this.stats.Length >= stageIndex + 1)
       {
         this.stats[stageIndex].playtime = 0f;
         for (int k = 0; k < this.stats[stageIndex].killedEnemies.Length; k++)
@@ -401,66 +390,54 @@ public partial class Game_Control : MonoBehaviour {
   /// </summary>
   public void CheckDungeonStats(int stageIndex)
   {
-    bool flag = this.stats[stageIndex].playtime < 0f;
-    if (flag)
+    if (this.stats[stageIndex].playtime < 0f)
     {
       this.stats[stageIndex].playtime = 300f;
     }
     for (int i = 0; i < this.stats[stageIndex].killedEnemies.Length; i++)
     {
-      bool flag2 = this.stats[stageIndex].killedEnemies[i] < 0;
-      if (flag2)
+      if (this.stats[stageIndex].killedEnemies[i] < 0)
       {
         this.stats[stageIndex].killedEnemies[i] = 0;
       }
-      bool flag3 = this.stats[stageIndex].totalEnemies[i] < 0;
-      if (flag3)
+      if (this.stats[stageIndex].totalEnemies[i] < 0)
       {
         this.stats[stageIndex].totalEnemies[i] = 10;
       }
     }
-    bool flag4 = this.stats[stageIndex].damageOutMelee < 0f;
-    if (flag4)
+    if (this.stats[stageIndex].damageOutMelee < 0f)
     {
       this.stats[stageIndex].damageOutMelee = 0f;
     }
-    bool flag5 = this.stats[stageIndex].damageOutRanged < 0f;
-    if (flag5)
+    if (this.stats[stageIndex].damageOutRanged < 0f)
     {
       this.stats[stageIndex].damageOutRanged = 0f;
     }
-    bool flag6 = this.stats[stageIndex].gotDamage < 0f;
-    if (flag6)
+    if (this.stats[stageIndex].gotDamage < 0f)
     {
       this.stats[stageIndex].gotDamage = 0f;
     }
-    bool flag7 = this.stats[stageIndex].attackMelee < 0;
-    if (flag7)
+    if (this.stats[stageIndex].attackMelee < 0)
     {
       this.stats[stageIndex].attackMelee = 0;
     }
-    bool flag8 = this.stats[stageIndex].attackRanged < 0;
-    if (flag8)
+    if (this.stats[stageIndex].attackRanged < 0)
     {
       this.stats[stageIndex].attackRanged = 0;
     }
-    bool flag9 = this.stats[stageIndex].averagePlayTime < 0;
-    if (flag9)
+    if (this.stats[stageIndex].averagePlayTime < 0)
     {
       this.stats[stageIndex].averagePlayTime = 0;
     }
-    bool flag10 = this.stats[stageIndex].gotHitMelee < 0;
-    if (flag10)
+    if (this.stats[stageIndex].gotHitMelee < 0)
     {
       this.stats[stageIndex].gotHitMelee = 0;
     }
-    bool flag11 = this.stats[stageIndex].gotHitRanged < 0;
-    if (flag11)
+    if (this.stats[stageIndex].gotHitRanged < 0)
     {
       this.stats[stageIndex].gotHitRanged = 0;
     }
-    bool flag12 = this.stats[stageIndex].gotHitTileEffect < 0;
-    if (flag12)
+    if (this.stats[stageIndex].gotHitTileEffect < 0)
     {
       this.stats[stageIndex].gotHitTileEffect = 0;
     }
@@ -474,8 +451,7 @@ public partial class Game_Control : MonoBehaviour {
   {
     this.skillBoost.value += this.skillBoost.killPush[(int)enemyType];
     this.skillBoost.drain = 0f;
-    bool flag = this.skillBoost.value > 1f;
-    if (flag)
+    if (this.skillBoost.value > 1f)
     {
       this.skillBoost.value = 1f;
     }
@@ -485,23 +461,21 @@ public partial class Game_Control : MonoBehaviour {
   {
     this.skillBoost.isActive[stage] = add;
     this.skillBoost.goGlow[stage].SetActive(add);
-    int num = this.skillBoost.attackSpeed[stage];
-    int num2 = this.skillBoost.critChance[stage];
-    int num3 = this.skillBoost.attackRating[stage];
+    int attackSpeed = this.skillBoost.attackSpeed[stage];
+    int critChance = this.skillBoost.critChance[stage];
+    int attackRating = this.skillBoost.attackRating[stage];
     this.skillBoost.drain = 0f;
     // The drain rate depends on which stage was changed last, so switching stages on or off
     // changes how fast the meter falls.
     this.skillBoost.drainMod = this.skillBoost.drainBase * this.skillBoost.drainModStage[stage];
-    bool flag = !add;
-    if (flag)
+    if (!add)
     {
       // Turning a stage off applies its bonuses with the sign flipped. This undoes exactly what
       // turning it on added, as long as the bonus table did not change while the stage was active.
-      num *= -1;
-      num2 *= -1;
-      num3 *= -1;
-      bool flag2 = stage > 0;
-      if (flag2)
+      attackSpeed *= -1;
+      critChance *= -1;
+      attackRating *= -1;
+      if (stage > 0)
       {
         // Only the highest active stage keeps its glow. Turning a stage off passes the glow down
         // to the stage below, and turning one on takes it from that stage.
@@ -513,17 +487,16 @@ public partial class Game_Control : MonoBehaviour {
       this.InitTutorialHint(4);
       this.skillBoost.particle.Play();
       this.SfxPlay(eUIsoundType.user, eUIspeakerType.skillBoost, this.skillBoost.clip[stage]);
-      bool flag3 = stage > 0;
-      if (flag3)
+      if (stage > 0)
       {
         this.skillBoost.goGlow[stage - 1].SetActive(false);
       }
     }
     // Attack speed and cast speed share the same attackSpeed bonus.
-    this.remote.playerControl.setComp(this.remote.playerControl.component, eCompType.aSpeedTotal, (int)this.remote.playerControl.getComp(this.remote.playerControl.component, eCompType.aSpeedTotal).x + num, 0);
-    this.remote.playerControl.setComp(this.remote.playerControl.component, eCompType.castSpeedMod, (int)this.remote.playerControl.getComp(this.remote.playerControl.component, eCompType.castSpeedMod).x + num, 0);
-    this.remote.playerControl.setComp(this.remote.playerControl.component, eCompType.critChTotal, (int)this.remote.playerControl.getComp(this.remote.playerControl.component, eCompType.critChTotal).x + num2, 0);
-    this.remote.playerControl.setComp(this.remote.playerControl.component, eCompType.attackTotal, (int)this.remote.playerControl.getComp(this.remote.playerControl.component, eCompType.attackTotal).x + num3, 0);
+    this.remote.playerControl.setComp(this.remote.playerControl.component, eCompType.aSpeedTotal, (int)this.remote.playerControl.getComp(this.remote.playerControl.component, eCompType.aSpeedTotal).x + attackSpeed, 0);
+    this.remote.playerControl.setComp(this.remote.playerControl.component, eCompType.castSpeedMod, (int)this.remote.playerControl.getComp(this.remote.playerControl.component, eCompType.castSpeedMod).x + attackSpeed, 0);
+    this.remote.playerControl.setComp(this.remote.playerControl.component, eCompType.critChTotal, (int)this.remote.playerControl.getComp(this.remote.playerControl.component, eCompType.critChTotal).x + critChance, 0);
+    this.remote.playerControl.setComp(this.remote.playerControl.component, eCompType.attackTotal, (int)this.remote.playerControl.getComp(this.remote.playerControl.component, eCompType.attackTotal).x + attackRating, 0);
     this.remote.playerControl.UpdateStats();
   }
 
@@ -533,8 +506,7 @@ public partial class Game_Control : MonoBehaviour {
     // frame. Each one that turns on resets stayDelay to 5 seconds.
     for (int i = 3; i >= 0; i--)
     {
-      bool flag = this.skillBoost.value > this.skillBoost.triggerValue[i] && !this.skillBoost.isActive[i];
-      if (flag)
+      if (this.skillBoost.value > this.skillBoost.triggerValue[i] && !this.skillBoost.isActive[i])
       {
         this.skillBoost.stayDelay = 5f;
         this.AdjustSkillBoost(i, true);
@@ -542,8 +514,7 @@ public partial class Game_Control : MonoBehaviour {
     }
     for (int j = 0; j < 4; j++)
     {
-      bool flag2 = this.skillBoost.value < this.skillBoost.triggerValue[j] && this.skillBoost.isActive[j];
-      if (flag2)
+      if (this.skillBoost.value < this.skillBoost.triggerValue[j] && this.skillBoost.isActive[j])
       {
         this.AdjustSkillBoost(j, false);
       }
@@ -551,19 +522,16 @@ public partial class Game_Control : MonoBehaviour {
     // The drain speeds up over time and is capped at drainMax. For example, with drainMod 0.1 the
     // drain reaches 0.05 after half a second.
     this.skillBoost.drain += this.skillBoost.drainMod * Time.deltaTime;
-    bool flag3 = this.skillBoost.drain > this.skillBoost.drainMax;
-    if (flag3)
+    if (this.skillBoost.drain > this.skillBoost.drainMax)
     {
       this.skillBoost.drain = this.skillBoost.drainMax;
     }
     // The meter only drains once the 5-second stayDelay has run out. When it reaches 0, the drain
     // is reset so the next fill starts slowly.
-    bool flag4 = this.skillBoost.stayDelay < 0f;
-    if (flag4)
+    if (this.skillBoost.stayDelay < 0f)
     {
       this.skillBoost.value -= this.skillBoost.drain * Time.deltaTime;
-      bool flag5 = this.skillBoost.value < 0f;
-      if (flag5)
+      if (this.skillBoost.value < 0f)
       {
         this.skillBoost.value = 0f;
         this.skillBoost.drain = 0f;
@@ -588,33 +556,30 @@ public partial class Game_Control : MonoBehaviour {
   {
     for (int i = 0; i < this.remote.dungeonControl.activeSectors.Length; i++)
     {
-      bool flag = this.remote.dungeonControl.activeSectors[i] != null;
-      if (flag)
+      if (this.remote.dungeonControl.activeSectors[i] != null)
       {
-        bool flag2 = false;
+        bool inPVS = false;
         // A sector stays active only if its index is in the PVS list of the player's current
         // sector. Every other sector is hidden, and its enemies are taken off the active enemy
         // list.
-        foreach (int num in this.remote.dungeonControl.activeSectors[this.remote.playerControl.movement.sectorNow].PVS)
+        foreach (int pvsSector in this.remote.dungeonControl.activeSectors[this.remote.playerControl.movement.sectorNow].PVS)
         {
-          bool flag3 = i == num;
-          if (flag3)
+          if (i == pvsSector)
           {
-            flag2 = true;
+            inPVS = true;
             break;
           }
         }
-        bool flag4 = flag2;
-        if (flag4)
+        if (inPVS)
         {
           this.remote.dungeonControl.activeSectors[i].ROOT.SetActive(true);
         }
         else
         {
           this.remote.dungeonControl.activeSectors[i].ROOT.SetActive(false);
-          foreach (Enemy_Control enemy_Control in this.remote.dungeonControl.activeSectors[i].enemy)
+          foreach (Enemy_Control enemy in this.remote.dungeonControl.activeSectors[i].enemy)
           {
-            this.remote.spawnControl.RemoveFromEnemyList(eEnemyList.active, enemy_Control);
+            this.remote.spawnControl.RemoveFromEnemyList(eEnemyList.active, enemy);
           }
         }
       }
@@ -626,8 +591,7 @@ public partial class Game_Control : MonoBehaviour {
     // Opening any window turns off slot 0, the HUD state. Closing a window turns the HUD back on
     // only when none of the window slots from 1 to 10 is still open.
     this.guiInfo[(int)mode].on = state;
-    bool flag = state;
-    if (flag)
+    if (state)
     {
       this.controlsHUD.SetActive(false);
       this.SfxPlay(eUIsoundType.windowOpen, eUIspeakerType.ambient, null);
@@ -636,8 +600,7 @@ public partial class Game_Control : MonoBehaviour {
     else
     {
       this.SfxPlay(eUIsoundType.windowClose, eUIspeakerType.ambient, null);
-      bool flag2 = !this.guiInfo[1].on && !this.guiInfo[2].on && !this.guiInfo[4].on && !this.guiInfo[5].on && !this.guiInfo[6].on && !this.guiInfo[3].on && !this.guiInfo[8].on && !this.guiInfo[9].on && !this.guiInfo[10].on && !this.guiInfo[7].on;
-      if (flag2)
+      if (!this.guiInfo[1].on && !this.guiInfo[2].on && !this.guiInfo[4].on && !this.guiInfo[5].on && !this.guiInfo[6].on && !this.guiInfo[3].on && !this.guiInfo[8].on && !this.guiInfo[9].on && !this.guiInfo[10].on && !this.guiInfo[7].on)
       {
         this.guiInfo[0].on = true;
         // waitMouseUp is set so that the click which closed the window is not also read as
@@ -648,8 +611,7 @@ public partial class Game_Control : MonoBehaviour {
     }
     // If the mouse button is already held when a window opens or closes, that window waits for the
     // button to be released before it accepts input.
-    bool mouseButton = Input.GetMouseButton(0);
-    bool waitMouseUp = mouseButton;
+    bool waitMouseUp = Input.GetMouseButton(0);
     switch (mode)
     {
       case eGuiMode.inventory:
@@ -685,8 +647,7 @@ public partial class Game_Control : MonoBehaviour {
         break;
       case eGuiMode.skills:
         {
-          bool flag3 = state;
-          if (flag3)
+          if (state)
           {
             this.remote.targetInfoControl.InitEnemyInfo(null);
             this.remote.skillControl.remote.playerControl = InstanceFinder.Find<Player_Control>();
@@ -706,8 +667,7 @@ public partial class Game_Control : MonoBehaviour {
         break;
       case eGuiMode.options:
         {
-          bool flag4 = state;
-          if (flag4)
+          if (state)
           {
             this.remote.gameSettingsControl.oldGraphicsQuality = this.gameSettings.graphicsQuality;
             this.remote.targetInfoControl.InitEnemyInfo(null);
@@ -762,66 +722,62 @@ public partial class Game_Control : MonoBehaviour {
 
   public void InitDamageMessage(Vector3 pos, DamageClass damage, bool crit = false, bool missed = false, bool blocked = false)
   {
-    bool showDamageNumbers = this.gameSettings.showDamageNumbers;
-    if (showDamageNumbers)
+    if (this.gameSettings.showDamageNumbers)
     {
-      strDamageMessage strDamageMessage = default(strDamageMessage);
-      strDamageMessage.pos = this.gameCamera.WorldToScreenPoint(pos);
+      strDamageMessage damageMessage = default(strDamageMessage);
+      damageMessage.pos = this.gameCamera.WorldToScreenPoint(pos);
       // WorldToScreenPoint puts y = 0 at the bottom of the screen, and this flips it so y = 0 is
       // at the top. For example, on a 1080-pixel-high screen a point at y = 1000 becomes y = 80.
-      strDamageMessage.pos.y = (float)Screen.height - strDamageMessage.pos.y;
+      damageMessage.pos.y = Screen.height - damageMessage.pos.y;
       // The jitter is scaled by boxSide. Horizontal jitter only moves the number left, by up to
       // 0.2 boxes. Vertical jitter ranges from 1.2 boxes up to 0.8 boxes down, so numbers from
       // repeated hits do not sit exactly on top of each other.
-      strDamageMessage.pos.x = strDamageMessage.pos.x + UnityEngine.Random.Range(-0.2f, 0f) * this.boxSide;
-      strDamageMessage.pos.y = strDamageMessage.pos.y + UnityEngine.Random.Range(-1.2f, 0.8f) * this.boxSide;
-      strDamageMessage.scale = 1f;
-      bool flag = missed;
-      if (flag)
+      damageMessage.pos.x = damageMessage.pos.x + UnityEngine.Random.Range(-0.2f, 0f) * this.boxSide;
+      damageMessage.pos.y = damageMessage.pos.y + UnityEngine.Random.Range(-1.2f, 0.8f) * this.boxSide;
+      damageMessage.scale = 1f;
+      if (missed)
       {
-        strDamageMessage.damage = "闪避";
-        strDamageMessage.color = this.colorMiss;
+        damageMessage.damage = "闪避";
+        damageMessage.color = this.colorMiss;
       }
       else
       {
-        bool flag2 = blocked;
-        if (flag2)
+        if (blocked)
         {
-          strDamageMessage.damage = "格挡";
-          strDamageMessage.color = this.colorBlock;
+          damageMessage.damage = "格挡";
+          damageMessage.color = this.colorBlock;
         }
         else
         {
           // The damage value is truncated toward zero before it is shown, so 12.9 is displayed as
           // 12.
-          strDamageMessage.damage = ((int)damage.scale).ToString();
-          strDamageMessage.scale = 0.8f;
-          bool flag3 = crit;
-          if (flag3)
+          damageMessage.damage = ((int)damage.scale).ToString();
+          damageMessage.scale = 0.8f;
+          if (crit)
           {
-            strDamageMessage.scale = 1.6f;
+            damageMessage.scale = 1.6f;
           }
-          strDamageMessage.color = this.colorDamageType[(int)damage.type];
+          damageMessage.color = this.colorDamageType[(int)damage.type];
         }
       }
-      strDamageMessage.progress = 0f;
+      damageMessage.progress = 0f;
       // The box width grows with the character count, so a 3-digit number gets three times the
       // width of a 1-digit one; the next line then shifts the box left by half that width to
       // centre it on the hit point.
-      strDamageMessage.width = (float)strDamageMessage.damage.Length * this.boxSide;
-      strDamageMessage.pos.x = strDamageMessage.pos.x - strDamageMessage.width / 2f;
+      damageMessage.width = damageMessage.damage.Length * this.boxSide;
+      damageMessage.pos.x = damageMessage.pos.x - damageMessage.width / 2f;
       // The scale is set to 0.8 here for every message type, after the branches above have chosen
       // their own scale.
-      strDamageMessage.scale = 0.8f;
-      this.damageList.Add(strDamageMessage);
+      damageMessage.scale = 0.8f;
+      this.damageList.Add(damageMessage);
     }
   }
 
   public void AddArenaMultiplierPos(Vector3 pos)
   {
-    Vector2 vector = this.gameCamera.WorldToScreenPoint(pos);
-    vector.y = (float)Screen.height - vector.y - 0.5f * this.boxSide;
-    this.arenaMultiplierPos.Add(vector);
+    Vector2 screenPos = this.gameCamera.WorldToScreenPoint(pos);
+    screenPos.y = Screen.height - screenPos.y - 0.5f * this.boxSide;
+    this.arenaMultiplierPos.Add(screenPos);
   }
 
   private void AdjustDynamicLight()
