@@ -106,14 +106,18 @@ public class PlayGamesManager : MonoBehaviour
         }
     }
 
-    public static void WriteCloudData(string fileName, object objectData)
+    /// <summary>
+    /// Writes objectData as JSON to fileName. A migration names the old file in oldFileName; it is
+    /// deleted only once the write has succeeded.
+    /// </summary>
+    public static void WriteCloudData(string fileName, object objectData, string oldFileName = null)
     {
         if (Social.localUser.authenticated)
         {
             Debug.Log("GPG.WriteCloudData(" + objectData.GetType().ToString() + ") .... initiated");
             ((PlayGamesPlatform)Social.Active).SavedGame.OpenWithAutomaticConflictResolution(fileName, DataSource.ReadCacheOrNetwork, ConflictResolutionStrategy.UseMostRecentlySaved, (status, game) =>
             {
-                OnCloudDataOpenedForWrite(status, game, objectData);
+                OnCloudDataOpenedForWrite(status, game, objectData, oldFileName);
             });
         }
         else
@@ -122,7 +126,7 @@ public class PlayGamesManager : MonoBehaviour
         }
     }
 
-    static void OnCloudDataOpenedForWrite(SavedGameRequestStatus status, ISavedGameMetadata game, object objectData)
+    static void OnCloudDataOpenedForWrite(SavedGameRequestStatus status, ISavedGameMetadata game, object objectData, string oldFileName)
     {
         Debug.Log("GPG.OnCloudDataOpenedForWrite(" + objectData.GetType().ToString() + ") .... " + status.ToString());
         switch (status)
@@ -132,30 +136,17 @@ public class PlayGamesManager : MonoBehaviour
                 var rawData = Encoding.UTF8.GetBytes(stringified);
                 Debug.Log("GPG.settings serialized");
                 SavedGameMetadataUpdate update = new SavedGameMetadataUpdate.Builder().Build();
-                ((PlayGamesPlatform)Social.Active).SavedGame.CommitUpdate(game, update, rawData, OnCloudDataWritten);
+                ((PlayGamesPlatform)Social.Active).SavedGame.CommitUpdate(game, update, rawData, (writeStatus, writtenGame) =>
+                {
+                    OnCloudDataWritten(writeStatus, writtenGame);
+                    if (oldFileName != null && writeStatus == SavedGameRequestStatus.Success) DeleteCloudData(oldFileName);
+                });
                 break;
             default: break;
         }
     }
 
     
-
-    private static void WriteCloudDataThenDelete(string fileName, object objectData, string oldFileName)
-    {
-        if (!Social.localUser.authenticated) return;
-        ((PlayGamesPlatform)Social.Active).SavedGame.OpenWithAutomaticConflictResolution(fileName, DataSource.ReadCacheOrNetwork, ConflictResolutionStrategy.UseMostRecentlySaved, (status, game) =>
-        {
-            Debug.Log("GPG.OnCloudDataOpenedForWrite(" + fileName + ") .... " + status.ToString());
-            if (status != SavedGameRequestStatus.Success) return;
-            var rawData = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(objectData));
-            SavedGameMetadataUpdate update = new SavedGameMetadataUpdate.Builder().Build();
-            ((PlayGamesPlatform)Social.Active).SavedGame.CommitUpdate(game, update, rawData, (writeStatus, writtenGame) =>
-            {
-                Debug.Log("GPG.OnCloudDataWritten" + fileName + " .... " + writeStatus.ToString());
-                if (writeStatus == SavedGameRequestStatus.Success) DeleteCloudData(oldFileName);
-            });
-        });
-    }
 
     static void OnCloudDataWritten(SavedGameRequestStatus status, ISavedGameMetadata game)
     {
@@ -286,7 +277,7 @@ public class PlayGamesManager : MonoBehaviour
                         startControl.loadDataSettingsCompleted = true;
                         Debug.Log("GPG: loadDataSettingsCompleted set to " + startControl.loadDataSettingsCompleted);
                     }
-                    WriteCloudDataThenDelete("settingsData.hgd", cloudSettings, "settings.igd");
+                    WriteCloudData("settingsData.hgd", cloudSettings, "settings.igd");
                 }
                 catch (Exception e)
                 {
@@ -425,7 +416,7 @@ public class PlayGamesManager : MonoBehaviour
                         startControl.loadDataStashCompleted = true;
                         Debug.Log("GPG: loadDataStashCompleted set to " + startControl.loadDataStashCompleted);
                     }
-                    WriteCloudDataThenDelete("StashData.hgd", cloudStashData, "Stash.igd");
+                    WriteCloudData("StashData.hgd", cloudStashData, "Stash.igd");
                 }
                 catch (Exception e)
                 {
@@ -582,7 +573,7 @@ public class PlayGamesManager : MonoBehaviour
                         startControl.cloudPlayerDataCount--;
                         Debug.Log("GPG.decrease cloudPlayerDataCount to " + startControl.cloudPlayerDataCount);
                     }
-                    WriteCloudDataThenDelete(cloudPlayerData.player_name + ".hgp", cloudPlayerData, cloudPlayerData.player_name + ".agd");
+                    WriteCloudData(cloudPlayerData.player_name + ".hgp", cloudPlayerData, cloudPlayerData.player_name + ".agd");
                 }
                 catch (Exception e)
                 {
