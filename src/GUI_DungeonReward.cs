@@ -794,6 +794,7 @@ public class GUI_DungeonReward : MonoBehaviour
         tierUpRatingMax = 0;
         tierUpRating = 0;
         tierUpRatingOld = 0;
+        tierUpRatingLastFrame = 0;
 
         // Calculate rating and max
         CalculateTierupRating();

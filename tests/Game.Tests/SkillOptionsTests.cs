@@ -237,6 +237,16 @@ public class SkillOptionsTests
         Assert.True(game.arcade.stageCleared[0]);
         // the reward item lies on the floor of the hub
         Assert.Contains(loot.floorItems, l => l.Item == item);
+
+        // the next stage's count-up only adds to the score
+        score = game.arcade.score;
+        reward.InitTierup();
+        for (int f = 0; f < 400; f++)
+        {
+            Play.Frames(1);
+            Assert.True(game.arcade.score >= score, "score fell from " + score + " to " + game.arcade.score);
+            score = game.arcade.score;
+        }
         Assert.Empty(StandIn.errors);
     }
 
