@@ -198,16 +198,17 @@ public partial class Game_Control : MonoBehaviour
                         // hold back unique enemies until half of the wave has been spawned
                         if (arenaControl.spawnList[spawnID].quality == eEnemyQualityType.unique)
                         {
-                            // A unique entry at the chosen index blocks spawning for this tick
-                            // while more than half the wave is still queued. Without random order
-                            // index 0 is always chosen, so a unique entry at the front delays all
-                            // spawning until the list shrinks below half. maxEnemyCount / 2 is
-                            // integer division, so 7 gives 3.
+                            // A unique entry at the chosen index is held back while more than
+                            // half the wave is still queued. With random order the tick ends;
+                            // without it the first entry that is not unique spawns instead.
+                            // maxEnemyCount / 2 is integer division, so 7 gives 3.
                             if (arenaControl.spawnList.Count > (arenaControl.currentWave.maxEnemyCount / 2))
                             {
                                 // This break leaves the whole switch section; spawning is retried
                                 // on a later tick, and lastSpawnTime has already been reset.
-                                break;
+                                if (arenaControl.currentWave.randomSpawnOrder) break;
+                                spawnID = arenaControl.spawnList.FindIndex(spawn => spawn.quality != eEnemyQualityType.unique);
+                                if (spawnID < 0) break;
                             }
                         }
 

@@ -449,6 +449,27 @@ public class LevelTests
         Assert.Empty(StandIn.errors);
     }
 
+    [Fact]
+    public void AFinalWaveInFixedOrderSpawnsTheOthersBeforeItsBoss()
+    {
+        ToArena();
+        ArenaControl arena = InGame.Game.arenaControl;
+        List<ArenaClass.strArenaStage.strWave> waves = arena.stage[arena.stageIndex].wave;
+        for (int i = 0; i < waves.Count; i++)
+        {
+            ArenaClass.strArenaStage.strWave wave = waves[i];
+            wave.randomSpawnOrder = false;
+            waves[i] = wave;
+        }
+        // the boss comes first in the final wave's list
+        for (int i = 0; i < 30 && arena.controlStage != eArenaControlStage.waveDelay; i++) Play.Frames(1);
+        arena.waveIndex = waves.Count - 1;
+        for (int i = 0; i < 30 * 60 && arena.controlStage != eArenaControlStage.wavePlay; i++) Play.Frames(1);
+        Assert.Equal(eArenaControlStage.wavePlay, arena.controlStage);
+        Assert.Contains(UnityEngine.Object.FindObjectsOfType<Enemy_Control>(), e => e.quality == eEnemyQualityType.unique);
+        Assert.Empty(StandIn.errors);
+    }
+
     /// <summary>A character at stage 16 continued in arena mode from the start menu.</summary>
     internal static void ToArena()
     {
