@@ -915,7 +915,7 @@ private static readonly string[] eSocketItemTypeNames = Enum.GetNames(typeof(eSo
         else
         {
             Debug.Log("no unique-properties found in " + item.keyName);
-            return null;
+            return new List<PropertyClassNew>();
         }
     }
 

@@ -38,6 +38,12 @@ public class ItemTests
         Assert.Equal("item.HuntersCap", set.key_nameID);
         Assert.NotNull(set.setData);
         Assert.Equal(eItemQuality.rare, items.GetItem(eItemType.helm, eItemQuality.set, 5).quality);
+
+        // a set base without fixed properties drops with none
+        Resources.Load<BaseItemClass>("Data/SetItem/HuntersGrip").tempProp.Clear();
+        ItemClass grip = items.GetItem(eItemType.gloves, eItemQuality.set, 5);
+        Assert.Equal("item.HuntersGrip", grip.key_nameID);
+        Assert.Empty(grip.property);
         Assert.Empty(StandIn.errors);
     }
 
