@@ -74,6 +74,7 @@ public class GUI_target : MonoBehaviour
                 item.SetActive(false);
             }
             enemy = null;
+            lastEnemy = null;
         }
         else if(newEnemy != lastEnemy || newEnemy.life != oldLife)//init or update from enemy
         {

@@ -500,6 +500,10 @@ public class ItemTests
             player.userGotoTarget(walk);
             Play.Frames(20);
         }
+        // the walk shows it; hidden (options) and targeted again, its life unchanged, it shows again
+        target.InitEnemyInfo(null);
+        target.InitEnemyInfo(enemy);
+        Assert.True(target.goEnemyInfoBg.activeInHierarchy);
         enemy.resistance[(int)eDamageType.fire] = 0.5f;
         enemy.resistance[(int)eDamageType.ice] = 1f;
         enemy.GetDamage(new List<DamageClass> { new DamageClass(eDamageType.poison, 2f, 6f) });
