@@ -721,8 +721,9 @@ public class Quest_Manager : MonoBehaviour
     }
 
     /// <summary>
-    /// Overwrites an existing quest with a follow-up's settings but keeps its counter and object,
-    /// so it stays in the same list slot. isStoryQuest is not copied and keeps its old value.
+    /// Overwrites an existing quest with a follow-up's settings and restarts its counter, but keeps
+    /// its object, so it stays in the same list slot. isStoryQuest is not copied and keeps its old
+    /// value.
     /// </summary>
     public void UpdateQuest(QuestClass oldQuest, QuestEditor quest)
     {
@@ -763,6 +764,7 @@ public class Quest_Manager : MonoBehaviour
         oldQuest.monClass = quest.monClass;
         oldQuest.enemyQuality = quest.quality;
         oldQuest.actionCount = quest.actionCount;
+        oldQuest.counter = 0;
         // Must come after link, level and the action fields are copied, because CreateEvent reads
         // them.
         oldQuest.questEvent = CreateEvent(oldQuest);

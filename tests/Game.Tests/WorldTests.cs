@@ -159,6 +159,8 @@ public class WorldTests
         Assert.Contains(quests.questList[(int)eQuestList.open], q => q.questID == "quest.lever");
         int gold = Play.Find<GUI_Inventory>().gold;
         Player_Control p = InGame.Player;
+        // counted once, so the follow-up must start its own count from 0
+        quests.questList[(int)eQuestList.open].Find(q => q.questID == "quest.lever").actionCount = 1;
 
         InGame.Use(InGame.Trigger(eLogicObject.triggerUnique));
 
@@ -167,7 +169,7 @@ public class WorldTests
         Assert.Equal(2, p.lvl);
         // the follow-up continues the same quest under its own ID
         Assert.DoesNotContain(quests.questList[(int)eQuestList.open], q => q.questID == "quest.lever");
-        Assert.Contains(quests.questList[(int)eQuestList.open], q => q.questID == "quest.skeletons");
+        Assert.Equal(0, quests.questList[(int)eQuestList.open].Find(q => q.questID == "quest.skeletons").counter);
         Assert.Empty(StandIn.errors);
     }
 
